@@ -1,0 +1,29 @@
+namespace Lorneren.Bikes.Model.Enums
+{
+    /// <summary>
+    /// An unset ApplicationState reads as AR, the first member; inserting members shifts the int
+    /// value of every later one.
+    /// </summary>
+    public enum ApplicationState
+    {
+        AR,
+        Configure,
+        ConfigureColor,
+        ConfigureDetails,
+        ConfigurePacksDetail,
+        ConfigurePacksList,
+        ConfigureCategoryList,
+        CountrySelect,
+        Explore,
+        ShopList,
+        Categories,
+        RangeMenu,
+        SettingsMenu,
+        RangeSelect,
+        BikeVideos,
+        AccessoriesCatalogue,
+        Models,
+        OnBoarding,
+        Review
+    };
+}

@@ -1,0 +1,13 @@
+namespace Lorneren.Bikes.View.Components.ModelsPanel
+{
+    /// <summary>
+    /// An unset CarouselState reads as Focused, the first member.
+    /// </summary>
+    public enum CarouselState
+    {
+        Focused,
+        PreDrag,
+        Dragging,
+        Selected
+    } 
+}

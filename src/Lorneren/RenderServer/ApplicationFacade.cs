@@ -1,0 +1,69 @@
+using Lorneren.RenderServer.Controller.Commands.Prepare;
+using Lorneren.RenderServer.View.Components;
+using Lorneren.RenderServer.View.Mediators;
+using PureMVC.Core;
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
+
+namespace Lorneren.RenderServer
+{
+    public class ApplicationFacade : Facade
+	{
+        public const string STARTUP = "Startup";
+        public string instanceKey;
+		
+        public ApplicationBehaviour AppBehavior
+		{
+			get
+			{
+				return _AppBehaviour;
+			}
+		}
+
+        protected ApplicationBehaviour _AppBehaviour;
+
+        public ApplicationFacade (string aKey) : base(aKey) 
+        { 
+            instanceKey = aKey; 
+        }
+        
+        public static IFacade GetInstance ()
+        {
+            return GetInstance ("RenderServer");
+        }
+        
+        /// <summary>
+        /// Creates and registers the facade under its key on first use. Later calls return the
+        /// instance from the map.
+        /// </summary>
+        public static new IFacade GetInstance (string key)
+        {
+            if (!m_instanceMap.ContainsKey (key))
+            {
+                new ApplicationFacade (key);
+            }
+
+            return m_instanceMap [key];
+        }
+
+        public void Startup (ApplicationBehaviour aApplication)
+        {
+			_AppBehaviour = aApplication;
+
+			// Sends the behaviour as the body of STARTUP, which runs StartupCommand.
+			SendNotification(STARTUP, aApplication);
+		}
+        
+        public void DestroyApplication()
+        {
+            SendNotification("RenderServer.CoreApplicationDestroyed");
+        }
+
+        protected override void InitializeController ()
+        {
+            base.InitializeController ();
+
+            RegisterCommand (STARTUP, typeof (StartupCommand));
+        }
+    }
+}
