@@ -223,6 +223,14 @@ namespace Lorneren.Bikes.Controller
 			return (Bike.Pack != null && Bike.Pack.Accessories.Contains(aAccessory));
 		}
 
+		/// <summary>
+		/// True when an item on the bike requires this one, so removing it removes that item too.
+		/// </summary>
+		private bool IsChildConflict(AccessoryVO aAccessory)
+		{
+			return aAccessory.Dependants.Any(aVO => Bike.Accessories.Contains(aVO));
+		}
+
 
 		/// <summary>
 		/// With no conflict handler attached, the action runs at once, as if the user had

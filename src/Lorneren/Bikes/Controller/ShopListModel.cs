@@ -17,12 +17,12 @@ namespace Lorneren.Bikes.Controller
 
         private ProductDataProxy TheProductDataProxy
         {
-            get { return ApplicationFacade.GetInstance().RetrieveProxy(ProductDataProxy.ProxyName) as ProductDataProxy; }
+            get { return ApplicationFacade.GetInstance().RetrieveProxy(ProductDataProxy.NAME) as ProductDataProxy; }
         }
 
         private BikeProxy TheBikeProxy
         {
-            get { return ApplicationFacade.GetInstance().RetrieveProxy(BikeProxy.ProxyName) as BikeProxy; }
+            get { return ApplicationFacade.GetInstance().RetrieveProxy(BikeProxy.NAME) as BikeProxy; }
         }
 
         public ShopListModel(BikeVO aBike)

@@ -27,8 +27,8 @@ namespace Lorneren.Bikes.Controller.Commands
             // below to tell them apart.
             base.Execute(notification);
 
-            ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.ProxyName);
-            LocalizationProxy theLocalizationProxy = (LocalizationProxy)Facade.RetrieveProxy(LocalizationProxy.ProxyName);
+            ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.NAME);
+            LocalizationProxy theLocalizationProxy = (LocalizationProxy)Facade.RetrieveProxy(LocalizationProxy.NAME);
 
             //If we're in a sub configure state, we go back one state to let the user navigate more easily
             if (ApplicationProxy.IsConfigState(theApplicationProxy.State))
@@ -79,8 +79,8 @@ namespace Lorneren.Bikes.Controller.Commands
         protected void SeeConfigurationState(ApplicationState state)
         {
             //If its from Bike, we just show the explore mode with the bigger menu
-            ProductDataProxy theProductDataProxy = (ProductDataProxy)Facade.RetrieveProxy(ProductDataProxy.ProxyName);
-            ConfigureProxy theConfigureProxy = (ConfigureProxy)Facade.RetrieveProxy(ConfigureProxy.ProxyName);
+            ProductDataProxy theProductDataProxy = (ProductDataProxy)Facade.RetrieveProxy(ProductDataProxy.NAME);
+            ConfigureProxy theConfigureProxy = (ConfigureProxy)Facade.RetrieveProxy(ConfigureProxy.NAME);
             switch (state)
             {
                 case ApplicationState.Configure:

@@ -1,5 +1,6 @@
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Proxies.Analytics;
+using Lorneren.Core;
 using Lorneren.Core.Model.Proxies.Loading;
 
 using PureMVC.Interfaces;
@@ -17,8 +18,8 @@ namespace Lorneren.Bikes.Controller.Commands
 	*/
     public class LogApplicationStartedCommand : SimpleCommand
     {
-        private LocalizationProxy theLocalizationProxy { get { return Facade.RetrieveProxy(LocalizationProxy.ProxyName) as LocalizationProxy; } }
-        private ApplicationProxy theApplicationProxy { get { return Facade.RetrieveProxy(ApplicationProxy.ProxyName) as ApplicationProxy; } }
+        private LocalizationProxy theLocalizationProxy { get { return Facade.RetrieveProxy(LocalizationProxy.NAME) as LocalizationProxy; } }
+        private ApplicationProxy theApplicationProxy { get { return Facade.RetrieveProxy(ApplicationProxy.NAME) as ApplicationProxy; } }
 
         /**
 		* Execute logic for this command
@@ -39,7 +40,7 @@ namespace Lorneren.Bikes.Controller.Commands
             yield return 0; //waits one frame so that logo panel is showing
             SendNotification(Constants.ShowActivityIndicator, CoreConstants.LOADING_ANIMATION_KEY);
 
-            AnalyticsProxy theAnalyticsProxy = (AnalyticsProxy)Facade.RetrieveProxy(AnalyticsProxy.ProxyName);
+            AnalyticsProxy theAnalyticsProxy = (AnalyticsProxy)Facade.RetrieveProxy(AnalyticsProxy.NAME);
             theAnalyticsProxy.LogEvent(AnalyticsConstants.Category.CONFIGURATOR, AnalyticsConstants.Action.START, AnalyticsConstants.Label.SPLASH_SCREEN);
 
             // Marks when loading starts so the data loaded command can measure the load time; it
@@ -51,16 +52,16 @@ namespace Lorneren.Bikes.Controller.Commands
             AssetBundlesProxy theAssetBundlesProxy = (AssetBundlesProxy)Facade.RetrieveProxy(AssetBundleConstants.MANIFEST_LOADER);
             theAssetBundlesProxy.LoadManifests();
 
-            AssetMappingProxy theAssetMappingProxy = (AssetMappingProxy)Facade.RetrieveProxy(AssetMappingProxy.ProxyName);
+            AssetMappingProxy theAssetMappingProxy = (AssetMappingProxy)Facade.RetrieveProxy(AssetMappingProxy.NAME);
             theAssetMappingProxy.LoadData();
 
-            USPCameraProxy theUSPCameraProxy = (USPCameraProxy)Facade.RetrieveProxy(USPCameraProxy.ProxyName);
+            USPCameraProxy theUSPCameraProxy = (USPCameraProxy)Facade.RetrieveProxy(USPCameraProxy.NAME);
             theUSPCameraProxy.LoadData();
 
-            MediaProxy theMediaProxy = (MediaProxy)Facade.RetrieveProxy(MediaProxy.ProxyName);
+            MediaProxy theMediaProxy = (MediaProxy)Facade.RetrieveProxy(MediaProxy.NAME);
             theMediaProxy.LoadData();
 
-            OnBoardingProxy theOnBoardingProxy = (OnBoardingProxy)Facade.RetrieveProxy(OnBoardingProxy.ProxyName);
+            OnBoardingProxy theOnBoardingProxy = (OnBoardingProxy)Facade.RetrieveProxy(OnBoardingProxy.NAME);
             theOnBoardingProxy.LoadData();
         }
     }

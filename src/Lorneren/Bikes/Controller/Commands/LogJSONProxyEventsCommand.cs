@@ -24,7 +24,7 @@ namespace Lorneren.Bikes.Controller.Commands
 
             // For example a type of "error" gives a category of the APP_LOGS value followed by
             // "_ERROR".
-            string theEventCategory = Analytics.AnalyticsConstants.Category.APP_LOGS + "_" + theEvent.Type.ToUpper();
+            string theEventCategory = AnalyticsConstants.Category.APP_LOGS + "_" + theEvent.Type.ToUpper();
 
             string theEventAction        = theEvent.FileId.Replace("-", "_");
             string theEventLabel         = string.IsNullOrEmpty(theEvent.Message) ? "" : theEvent.Message;

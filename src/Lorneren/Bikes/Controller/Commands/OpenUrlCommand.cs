@@ -31,7 +31,7 @@ namespace Lorneren.Bikes.Controller.Commands
 
         private void ShowOpenUrlNotification(NotificationResponseHandler aResponseHandler)
         {
-            LocalizationProxy theLocalizationProxy = Facade.RetrieveProxy(LocalizationProxy.ProxyName) as LocalizationProxy;
+            LocalizationProxy theLocalizationProxy = Facade.RetrieveProxy(LocalizationProxy.NAME) as LocalizationProxy;
             // Title and body fall back to "NA" when no translation is found.
             NotificationVO theVO = new NotificationVO
             {

@@ -28,7 +28,7 @@ namespace Lorneren.Bikes.Controller.Commands
         {
             // The body must be a UseCameraRequest; any other body throws on this cast.
             UseCameraRequest theRequest = (UseCameraRequest)aNotification.Body;
-            CameraProxy theCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.ProxyName);
+            CameraProxy theCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.NAME);
 
             //If we've already requested access
             if (theCameraProxy.HasRequestedForCameraAccess)
@@ -38,7 +38,7 @@ namespace Lorneren.Bikes.Controller.Commands
                 {
                     // Access was granted earlier, so the observer is answered at once without
                     // prompting again.
-                    theRequest.NotifyObserver(new Notification(NotificationResponseHandler.YES_ACTION, theRequest));
+                    theRequest.NotifyObserver(new Notification(UseCameraRequest.RESULT_YES, theRequest));
                 }
                 else
                 {
@@ -51,13 +51,13 @@ namespace Lorneren.Bikes.Controller.Commands
                         LanguageUtilities.GetText(NotificationKeys.CAMERA_ACCESS_CANCEL, Texts.DEFAULT_CAMERA_ACCESS_CANCEL),
                         LanguageUtilities.GetText(NotificationKeys.CAMERA_OPEN_SETTINGS, Texts.DEFAULT_CAMERA_OPEN_SETTINGS)
                     );
-                    theRequest.NotifyObserver(new Notification(NotificationResponseHandler.NO_ACTION, theRequest));
+                    theRequest.NotifyObserver(new Notification(UseCameraRequest.RESULT_NO, theRequest));
                 }
             }
             //If we've not requested access, we do
             else
             {
-                ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.ProxyName);
+                ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.NAME);
                 // Commands are not MonoBehaviours, so the polling coroutine runs on the
                 // application proxy.
                 theApplicationProxy.StartCoroutine(RequestCameraAccess(theRequest));
@@ -66,7 +66,7 @@ namespace Lorneren.Bikes.Controller.Commands
 
         private IEnumerator RequestCameraAccess(UseCameraRequest aRequest)
         {
-            CameraProxy theCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.ProxyName);
+            CameraProxy theCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.NAME);
             theCameraProxy.RequestCameraAccess();
 
             // Polls every half second until the proxy records that the system prompt was answered;
@@ -79,12 +79,12 @@ namespace Lorneren.Bikes.Controller.Commands
             //If user accepted
             if (theCameraProxy.HasAccessToCamera)
             {
-                aRequest.NotifyObserver(new Notification(NotificationResponseHandler.YES_ACTION, aRequest));
+                aRequest.NotifyObserver(new Notification(UseCameraRequest.RESULT_YES, aRequest));
             }
             //If user refused
             else
             {
-                aRequest.NotifyObserver(new Notification(NotificationResponseHandler.NO_ACTION, aRequest));
+                aRequest.NotifyObserver(new Notification(UseCameraRequest.RESULT_NO, aRequest));
             }
         }
     }

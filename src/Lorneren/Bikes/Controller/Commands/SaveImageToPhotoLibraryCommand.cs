@@ -22,7 +22,7 @@ namespace Lorneren.Bikes.Controller.Commands
                 return;
             }
 
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
 
             // Asks for photo library access only once; later calls either save at once or point
             // the user to settings.
@@ -35,7 +35,7 @@ namespace Lorneren.Bikes.Controller.Commands
                 }
                 else
                 {
-                    CameraProxy aCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.ProxyName);
+                    CameraProxy aCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.NAME);
                     aCameraProxy.ShowNoAccessDialog
                     (
                         LanguageUtilities.GetText(NotificationKeys.SAVE_PHOTOS, Texts.DEFAULT_SAVE_PHOTOS),
@@ -47,7 +47,7 @@ namespace Lorneren.Bikes.Controller.Commands
             }
             else
             {
-                ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.ProxyName);
+                ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.NAME);
                 // The request is polled in a coroutine on the application proxy, because commands
                 // cannot run coroutines.
                 theApplicationProxy.StartCoroutine(RequestPhotoLibraryAccess(theImageData));
@@ -56,7 +56,7 @@ namespace Lorneren.Bikes.Controller.Commands
 
         private IEnumerator RequestPhotoLibraryAccess(byte[] aData)
         {
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
             theShareProxy.RequestPhotoLibraryAccess();
 
             // Checks every half second until the proxy records that the prompt was answered.
@@ -75,7 +75,7 @@ namespace Lorneren.Bikes.Controller.Commands
 
         private void ShowSavedNotification()
         {
-            CameraProxy aCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.ProxyName);
+            CameraProxy aCameraProxy = (CameraProxy)Facade.RetrieveProxy(CameraProxy.NAME);
             aCameraProxy.ShowAlert
             (
                 LanguageUtilities.GetText(NotificationKeys.IMAGE_SAVED, Texts.DEFAULT_IMAGE_SAVED),

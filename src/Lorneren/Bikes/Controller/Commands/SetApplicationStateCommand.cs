@@ -25,13 +25,13 @@ namespace Lorneren.Bikes.Controller.Commands
 		*/
         public override void Execute(INotification aNotification)
         {
-            ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.ProxyName);
-            ProductDataProxy theProductDataProxy = (ProductDataProxy)Facade.RetrieveProxy(ProductDataProxy.ProxyName);
+            ApplicationProxy theApplicationProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.NAME);
+            ProductDataProxy theProductDataProxy = (ProductDataProxy)Facade.RetrieveProxy(ProductDataProxy.NAME);
 
             ApplicationState aNewState = (ApplicationState)aNotification.Body;
 
             //Before going to a new state, we stop AR if activated
-            ARProxy theARProxy = (ARProxy)Facade.RetrieveProxy(ARProxy.ProxyName);
+            ARProxy theARProxy = (ARProxy)Facade.RetrieveProxy(ARProxy.NAME);
             // AR is stopped whenever the app leaves for any other state while AR is starting.
             if (aNewState != ApplicationState.AR && theARProxy.IsStarting)
                 SendNotification(Constants.StopAR);

@@ -12,7 +12,7 @@ namespace Lorneren.Bikes.Controller.Commands
     {
         public override void Execute(INotification aNotification)
         {
-            ApplicationProxy aAppProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.ProxyName);
+            ApplicationProxy aAppProxy = (ApplicationProxy)Facade.RetrieveProxy(ApplicationProxy.NAME);
             // The body must be a MenuState; any other body throws on this cast.
             aAppProxy.Menu = (Model.Enums.MenuState)aNotification.Body;
         }

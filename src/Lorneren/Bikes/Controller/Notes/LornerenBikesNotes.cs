@@ -8,7 +8,7 @@ namespace Lorneren.Bikes.Controller.Notes
     /// name, so each value must stay unique, and changing one disconnects every listener that uses
     /// it.
     /// </summary>
-    public static class LornerenBikesNotes {
+    public class LornerenBikesNotes {
 
         //
         // Application State

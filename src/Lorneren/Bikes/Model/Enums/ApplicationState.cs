@@ -1,11 +1,12 @@
 namespace Lorneren.Bikes.Model.Enums
 {
     /// <summary>
-    /// An unset ApplicationState reads as AR, the first member; inserting members shifts the int
+    /// An unset ApplicationState reads as None, the first member; inserting members shifts the int
     /// value of every later one.
     /// </summary>
     public enum ApplicationState
     {
+        None,
         AR,
         Configure,
         ConfigureColor,
@@ -24,6 +25,14 @@ namespace Lorneren.Bikes.Model.Enums
         AccessoriesCatalogue,
         Models,
         OnBoarding,
-        Review
+        Review,
+        ConfigExterior,
+        ConfigInterior,
+        ConfigAccessories,
+        ConfigPacks,
+        ConfigSummary,
+        MyBike,
+        Configurator,
+        ConfiguratorDesktop
     };
 }

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using PureMVC.Patterns;
-using ES3Internal;
 using Lorneren.Core.Configuration;
 using Lorneren.Core.Model.VO;
 using Lorneren.Core.Model.Enums;
 using Lorneren.Bikes.Model.VO.API;
-using BestHTTP;
 
 namespace Lorneren.Bikes.Model.Proxies
 {

@@ -1,7 +1,6 @@
 using Lorneren.Bikes.Configuration;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.Proxies.Analytics;
-using Lorneren.Bikes.Utilities;
 using Lorneren.Bikes.View.Enums;
 using Alsanex.UnityLib.Utilities.Logging;
 using PureMVC.Patterns;
@@ -142,6 +141,12 @@ namespace Lorneren.Bikes.Model.Proxies
         {
             switch (applicationState)
             {
+                case ApplicationState.Configure:
+                case ApplicationState.ConfigureColor:
+                case ApplicationState.ConfigureDetails:
+                case ApplicationState.ConfigurePacksDetail:
+                case ApplicationState.ConfigurePacksList:
+                case ApplicationState.ConfigureCategoryList:
                 case ApplicationState.ConfigExterior:
                 case ApplicationState.ConfigInterior:
                 case ApplicationState.ConfigAccessories:

@@ -11,7 +11,6 @@ using System.Collections;
 using Lorneren.Core.Model.Proxies.Loading;
 using Lorneren.Core.Model.Proxies;
 using Lorneren.Core.Model.VO;
-using Lorneren.Core.Utilities;
 using Lorneren.Core.Model.Enums;
 using Alsanex.UnityLib.Utilities.Logging;
 

@@ -1,15 +1,11 @@
 using Lorneren.Bikes.Configuration;
-using Alsanex.UnityLib.Model.Proxies;
-using Alsanex.UnityLib.Model.Proxies.Data;
 using PureMVC.Patterns;
 
-using Lorneren.Bikes.Utilities;
 using Lorneren.Bikes.Model.VO;
 using Lorneren.Bikes.Model.Enums;
 using RSG;
 using Lorneren.Core.Model;
 using Lorneren.Core.Model.Proxies.Loading;
-using Lorneren.Core.Model.Proxies.ProductData;
 using Lorneren.Core.Model.Proxies;
 using Lorneren.Core.Configuration;
 using Lorneren.Core.Model.VO;

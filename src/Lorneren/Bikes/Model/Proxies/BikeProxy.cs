@@ -1,10 +1,6 @@
 using Lorneren.Bikes.Configuration;
-using BestHTTP;
-using Alsanex.UnityLib.Model.Proxies;
-using Alsanex.UnityLib.Model.VO;
 using Alsanex.UnityLib.Utilities;
 using Alsanex.UnityLib.Utilities.Logging;
-using Alsanex.UnityLib.Utilities.Serializable;
 using PureMVC.Patterns;
 
 using System;
@@ -13,11 +9,8 @@ using Lorneren.Bikes.View;
 using Lorneren.Bikes.Model.VO;
 using System.Collections.Generic;
 using Lorneren.Core.Model.Proxies;
-using Lorneren.Core.Model.Proxies.Data;
 using Lorneren.Core.Configuration;
 using Lorneren.Core.Model.VO;
-using Lorneren.Core.Model.Proxies.ProductData;
-using Lorneren.Core.Utilities;
 using Lorneren.Bikes.Model.Proxies.ProductData;
 
 

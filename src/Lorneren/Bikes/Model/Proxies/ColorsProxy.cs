@@ -3,7 +3,6 @@ using Lorneren.Bikes.Configuration;
 using Lorneren.Bikes.Model.VO;
 using Lorneren.Core.Model.Proxies;
 using Lorneren.Core.Model.Proxies.Loading;
-using Lorneren.Core.Model.VO.Loading;
 using RSG;
 using UnityEngine;
 using Lorneren.Bikes.Model.Enums;

@@ -1,6 +1,5 @@
 using Lorneren.Bikes.Controller;
 using Lorneren.Bikes.Model.VO;
-using Lorneren.Core.Model.VO.API.URS;
 
 namespace Lorneren.Bikes.Model.Proxies
 {
@@ -25,11 +24,11 @@ namespace Lorneren.Bikes.Model.Proxies
 
         public float TotalPrice { get { return GetTotalPrice(TheBikeProxy.Bike); } }
 
-        public string VariantPriceFormatted { get { return LanguageUtilities.GetFormattedPrice(VariantPrice, isPriceFloat: true); } }
+        public string VariantPriceFormatted { get { return LanguageUtilities.GetFormattedPrice(VariantPrice); } }
 
-        public string BikePriceFormatted { get { return LanguageUtilities.GetFormattedPrice(BikePrice, isPriceFloat: true); } }
+        public string BikePriceFormatted { get { return LanguageUtilities.GetFormattedPrice(BikePrice); } }
 
-        public string TotalPriceFormatted { get { return LanguageUtilities.GetFormattedPrice(TotalPrice, isPriceFloat: true); } }
+        public string TotalPriceFormatted { get { return LanguageUtilities.GetFormattedPrice(TotalPrice); } }
 
         //=========================== PUBLIC METHODS ==============
 
@@ -103,7 +102,7 @@ namespace Lorneren.Bikes.Model.Proxies
 		}
 
 		public string GetTotalPriceFormatted(BikeVO aBike) {
-			return LanguageUtilities.GetFormattedPrice(GetTotalPrice(aBike), isPriceFloat: true);
+			return LanguageUtilities.GetFormattedPrice(GetTotalPrice(aBike));
 		}
 
 	}

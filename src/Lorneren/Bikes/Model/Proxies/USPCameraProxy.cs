@@ -38,7 +38,7 @@ namespace Lorneren.Bikes.Model.Proxies
                 Loaded = true;
                 var dataArray = (ArrayList) data["usps"];
                 SeeData(dataArray);
-                this.SendNotification("AssetMappingLoaded");
+                this.SendNotification("USPSLoaded");
             }).Catch(e =>
             {
                 Debug.LogError(e);

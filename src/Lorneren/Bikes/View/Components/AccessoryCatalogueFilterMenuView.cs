@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Utils;
 
 namespace Lorneren.Bikes.View.Components
 {

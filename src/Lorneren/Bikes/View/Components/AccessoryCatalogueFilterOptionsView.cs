@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using Lorneren.Bikes.Model;
-using Lorneren.Bikes.Model.Proxies.Service;
 using Lorneren.Bikes.View.Components;
 using Alsanex.UnityLib;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Lorneren.Bikes.Model;
-using Lorneren.Bikes.Model.Proxies.Service;
 using Alsanex.UnityLib;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Lorneren.Bikes.Model.Enums;

@@ -3,7 +3,6 @@ using Lorneren.Bikes.Model.Proxies.Analytics;
 using Alsanex.UnityLib;
 using Alsanex.UnityLib.Animation;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

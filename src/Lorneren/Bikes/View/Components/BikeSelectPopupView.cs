@@ -1,10 +1,8 @@
 using Lorneren.Bikes.Model;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Proxies.Analytics;
-using Lorneren.Bikes.Model.Proxies.Service;
 using Alsanex.UnityLib.Animation;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using Alsanex.UnityLib.Input;
 using Alsanex.UnityLib.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorneren.Bikes.ViewModel;
 using Lorneren.Bikes.Model;
 using Lorneren.Bikes.View.Components.Animation;
 

@@ -1,6 +1,5 @@
 using System;
 using Lorneren.Bikes.Model;
-using Lorneren.Bikes.ViewModel;
 using Alsanex.UnityLib.UI;
 using UnityEngine;
 using UnityEngine.UI;

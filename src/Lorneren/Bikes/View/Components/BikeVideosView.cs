@@ -2,13 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using Alsanex.UnityLib.Graphics;
-using Alsanex.UnityLib.UI.Layouts;
 using Alsanex.UnityLib.UI;
 using Alsanex.UnityLib.Input;
 
 using Alsanex.UnityLib.Animation;
-using DG.Tweening;
 using UnityEngine.EventSystems;
 
 namespace Lorneren.Bikes.View.Components

@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Alsanex.UnityLib.Tweening;
-using Alsanex.UnityLib.Managers;
 using Lorneren.Bikes.Controller.Commands;
 using Lorneren.Bikes.View.Components.Settings;
 using UnityEngine.Assertions;
 using System.Linq;
-using Lorneren.Bikes.Data.Net.Remote;
 
 
 namespace Lorneren.Bikes.View.Components

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Alsanex.UnityLib.UI;
-using Alsanex.UnityLib.Tweening;
-using Alsanex.UnityLib.Log;
-using Alsanex.UnityLib.Async;
 
 namespace Lorneren.Bikes.View.Components
 {	

@@ -1,7 +1,6 @@
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.VO;
 using Lorneren.Bikes.View.Enums;
-using Alsanex.UnityLib.View;
 using UnityEngine;
 
 namespace Lorneren.Bikes.View.Components

@@ -4,7 +4,6 @@ using UnityEngine;
 using Alsanex.UnityLib.UI;
 using UnityEngine.UI;
 using System;
-using Lorneren.Bikes.Model.Utilities;
 using Alsanex.UnityLib.Input;
 using Alsanex.UnityLib.Animation;
 

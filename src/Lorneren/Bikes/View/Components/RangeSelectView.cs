@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Alsanex.UnityLib.UI;
 using Alsanex.UnityLib.Input;
-using Alsanex.UnityLib.Socket;
-using Alsanex.UnityLib.Model;
 using Alsanex.UnityLib.Animation;
 using Object = UnityEngine.Object;
 

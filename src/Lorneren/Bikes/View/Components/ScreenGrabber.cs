@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Lorneren.Bikes.View.Components
 {
-	public delegate void ScreenGrabHandler(Texture2D aTexture);
-	
 	/// <summary>
 	/// Copies the rendered frame into a texture when IsGrabbing is set and passes it to
 	/// OnScreenGrab.

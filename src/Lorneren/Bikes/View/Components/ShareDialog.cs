@@ -28,7 +28,7 @@ namespace Lorneren.Bikes.View.Components
 		public EventHandler ShareDefaultapp;
 
 		public Material PostEffectMaterial;
-	    public Texture Logo;
+	    public Texture2D Logo;
 
 	    public Texture Texture
 	    {

@@ -1,3 +1,4 @@
+using Lorneren.Bikes.Controller.Notes;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Proxies.Analytics;
 using Lorneren.Bikes.Model.Proxies.ProductData;
@@ -11,6 +12,25 @@ namespace Lorneren.Bikes.View.Mediators
 	/// </summary>
 	public class BaseMediator : Mediator
 	{
+		protected const string ApplicationStateChangeNotification = LornerenBikesNotes.APPLICATION_STATE_CHANGED;
+		protected const string SetApplicationStateNotification = LornerenBikesNotes.SET_APPLICATION_STATE;
+		protected const string ScreenOrientationChangedNotification = LornerenBikesNotes.SCREEN_ORIENTATION_CHANGED;
+		protected const string ShareNotification = LornerenBikesNotes.SHARE;
+		protected const string ARStoppingNotification = LornerenBikesNotes.AR_STOPPING;
+		protected const string ARStoppedNotification = LornerenBikesNotes.AR_STOPPED;
+		protected const string BikeChangedNotification = LornerenBikesNotes.BIKE_CHANGED;
+		protected const string BikeFeatureChangedNotification = LornerenBikesNotes.BIKE_FEATURE_CHANGED;
+		protected const string SceneTextureChangedNotification = LornerenBikesNotes.SCENE_TEXTURE_CHANGED;
+		protected const string BackgroundImageChangedNotification = LornerenBikesNotes.BACKGROUND_IMAGE_CHANGED;
+		protected const string RegisterTextNotification = LornerenBikesNotes.REGISTER_TEXT;
+		protected const string OpenExternalLinkNotification = LornerenBikesNotes.OPEN_EXTERNAL_LINK;
+		protected const string RangeCategorySelectedNotification = LornerenBikesNotes.RANGE_CATEGORY_SELECTED;
+		protected const string RangeCategoryClosedNotification = LornerenBikesNotes.RANGE_CATEGORY_CLOSED;
+		protected const string ShowActivityIndicatorNotification = LornerenBikesNotes.SHOW_ACTIVITY_INDICATOR;
+		protected const string HideActivityIndicatorNotification = LornerenBikesNotes.HIDE_ACTIVITY_INDICATOR;
+		protected const string ShowSettingsNotification = LornerenBikesNotes.SHOW_SETTINGS;
+		protected const string ShowTermsNotification = LornerenBikesNotes.SHOW_TERMS;
+
 		/// <summary>
 		/// Each property looks the proxy up again on every access. The "as" forms yield null when
 		/// the proxy is missing or has another type.

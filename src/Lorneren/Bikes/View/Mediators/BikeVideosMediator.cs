@@ -1,4 +1,3 @@
-using Lorneren.Bikes.Common;
 using Lorneren.Bikes.Model.Constants;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Proxies.Analytics;

@@ -4,13 +4,14 @@ using PureMVC.Interfaces;
 using Lorneren.Bikes.Configuration;
 using UnityEngine;
 using Lorneren.Bikes.View.Components;
+using ViewController = Lorneren.Bikes.View.Components.ViewController;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.Constants;
-using Lorneren.Bikes.Model.Proxies.Loading;
 using Lorneren.Bikes.View.Enums;
 using RSG;
 using System;
 using Lorneren.Bikes.Model.VO;
+using Lorneren.Bikes.Model.VO.API;
 using Lorneren.Core.Model.Proxies.Loading;
 using Lorneren.Bikes.View;
 
@@ -275,7 +276,7 @@ public class CategoriesPanelMediator : BaseMediator
 
 			foreach (BikeCategory cat in Enum.GetValues(typeof(BikeCategory)))
 			{
-				if (cat != BikeCategory.NONE)
+				if (cat != BikeCategory.None)
 				{
 					var nrOfModels = TheBikeProxy.Models.FindAll(b => b.category == cat).Count;
 

@@ -1,5 +1,4 @@
 using Lorneren.Bikes.Model.Enums;
-using Lorneren.Bikes.Model.Proxies.Accessories;
 using Lorneren.Bikes.View.Components;
 
 namespace Lorneren.Bikes.View.Mediators

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Lorneren.Bikes.View.Components;
-using Alsanex.Bikes.Core;
 using PureMVC.Interfaces;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Enums;
-using Lorneren.Bikes.View.Components.Popups;
-using Lorneren.Bikes.Model.VO.Proxies;
 using RSG;
 using UnityEngine;
 using UnityEngine.UI;

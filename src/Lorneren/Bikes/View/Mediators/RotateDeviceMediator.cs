@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Lorneren.Bikes.View.Components;
-using Alsanex.Bikes.Core;
 using PureMVC.Interfaces;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.VO;
 using RSG;
-using Lorneren.ReviewTool.View.Mediators;
 using Lorneren.Bikes.Model.Enums;
 
 namespace Lorneren.Bikes.View.Mediators

@@ -3,13 +3,8 @@ using System.Collections.Generic;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.View.Components;
 using PureMVC.Interfaces;
-using ProgressKit;
-using Alsanex.Bikes.AR.Components;
-using Alsanex.Bikes.AR.EventArgs;
-using Lorneren.Bikes.Enums;
 using Lorneren.Bikes.Model.Proxies;
 using Vuforia;
-using Lorneren.ReviewTool.View.Mediators;
 using Lorneren.Bikes.Model.VO.API;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using Lorneren.Bikes.View.Components;
 using PureMVC.Interfaces;
 using Lorneren.Bikes.Model.Proxies;
 using Lorneren.Bikes.Model.Enums;
-using Lorneren.Bikes.View.Components.Popups;
 using RSG;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using Lorneren.Bikes.View.Components;
 using PureMVC.Interfaces;
 using UnityEngine;
 using Lorneren.Bikes.Configuration;
-using Lorneren.Bikes.Configuration.BikeConfiguration;
 using Lorneren.Bikes.Model;
 
 namespace Lorneren.Bikes.View.Mediators

@@ -3,7 +3,6 @@ using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
 using Lorneren.Bikes.View.Components;
-using Lorneren.Bikes.Model.Utilities;
 using Lorneren.Bikes.Model;
 
 namespace Lorneren.Bikes.View.Mediators

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LornerenBikes.Model.VO;
 
 namespace Lorneren.Core.Controller.Notes
 {

@@ -1,4 +1,3 @@
-using Lorneren.Bikes.Model.Vo;
 using Lorneren.Bikes.View.Components.Cameras;
 using Lorneren.Bikes.View.Components.Viewcontroller;
 using Lorneren.Bikes.View.Enums;
@@ -130,8 +129,8 @@ namespace Lorneren.RenderServer.View.Mediators
         {
             switch (aState) {
 
-                case ApplicationState.APPLICATION_STATE_CONFIGURING:
-                case ApplicationState.APPLICATION_STATE_EXPLORING:
+                case ApplicationState.Ready:
+                case ApplicationState.Render:
                     // Activated before switching mode and quality, since the camera handlers below
                     // only act while the object is active.
                     _ViewController.gameObject.SetActive(true);
@@ -191,9 +190,9 @@ namespace Lorneren.RenderServer.View.Mediators
                 SendNotification("ConfigureExploreStopped");
             }
 
-            // In ORBIT360 the rendering mode is kept and only interaction switches; otherwise both
+            // In Explore the rendering mode is kept and only interaction switches; otherwise both
             // switch to Explore.
-            if (RenderingMode.ORBIT360 == _ViewController.RenderingMode) {
+            if (RenderingMode.Explore == _ViewController.RenderingMode) {
                 _ViewController.SetInteractionMode(InteractionMode.Explore);
 
             } else {

@@ -25,12 +25,11 @@ namespace Lorneren.ReviewTool.Controller.Commands
 			// unknown names throw.
 			ApplicationState newState = (ApplicationState)System.Enum.Parse(typeof(ApplicationState),notification.Body.ToString());
 			
-			// Notifies only on a real change, so repeating the same state sends nothing.
+			// Notifies only on a real change, so repeating the same state sends nothing. The
+			// proxy's State setter announces the change.
 			if ( newState != theApplicationProxy.State )
 			{
 				theApplicationProxy.State = newState;
-				
-				SendNotification("ReviewTool.ApplicationStateChanged", newState);
 			}
 		}
 		#endregion

@@ -21,7 +21,7 @@ namespace Lorneren.ReviewTool.Controller.Notes
     /// the reference to the constant, whereas a string mismatch is not caught
     /// at compile time.
     /// </remarks>
-    public static class ReviewToolNotes
+    public static class ReviewToolNotification
     {
         /// <summary>
         /// Every notification name starts with this prefix, so changing it renames all of them at
@@ -145,7 +145,7 @@ namespace Lorneren.ReviewTool.Controller.Notes
         /// The value reads "ReviewManagerAPIError"; it is matched by the exact string, not by the
         /// constant name.
         /// </summary>
-        public const string REVIEW_MANAGER_APIERROR             = NAME + "ReviewManagerAPIError";
+        public const string REVIEW_MANAGER_API_ERROR            = NAME + "ReviewManagerAPIError";
         public const string REVIEW_MANAGER_ACCESS_DENIED        = NAME + "ReviewManagerAccessDenied";
         public const string INPUT_KEYBOARD_RETURN_PRESSED       = NAME + "InputKeyboardReturnPressed";
 

@@ -32,6 +32,30 @@ namespace Lorneren.ReviewTool.Model.Enums
 		
 		public const string CLOSED					= "Closed";
 
+		// Short names of the statuses above, as the proxy and the mediators use them.
+		public const string INT_APPROVED						= INTERNAL_APPROVED;
+		public const string INT_APPROVED_WITH_CHANGES			= INTERNAL_APPROVED_W_CHANGES;
+		public const string INT_REJECTED						= INTERNAL_REJECTED;
+		public const string EXT_APPROVED						= EXTERNAL_APPROVED;
+		public const string EXT_APPROVED_WITH_CHANGES			= EXTERNAL_APPROVED_W_CHANGES;
+		public const string EXT_REJECTED						= EXTERNAL_REJECTED;
+		public const string EXT_REVIEW_APPROVED					= EXTERNAL_REVIEW_APPROVED;
+		public const string EXT_REVIEW_APPROVED_WITH_CHANGES	= EXTERNAL_REVIEW_APPROVED_W_CHANGES;
+		public const string EXT_REVIEW_REJECTED					= EXTERNAL_REVIEW_REJECTED;
+		public const string EXT_REVIEW_IN_PROGRESS				= EXTERNAL_REVIEW_IN_PROGRESS;
+		public const string EXT_APPROVAL_IN_PROGRESS			= EXTERNAL_APPROVAL_IN_PROGRESS;
+		public const string READY_FOR_EXT_REVIEW				= EXTERNAL_READY_FOR_REVIEW;
+
+		// Review outcomes as shown to the user (TRS_: translated) and as an item decision; the
+		// values are those GetReviewStatus returns.
+		public const string TRS_APPROVED						= SessionItemStatus.APPROVED;
+		public const string TRS_APPROVED_WITH_CHANGES			= SessionItemStatus.APPROVED_W_CHANGES;
+		public const string TRS_REJECTED						= SessionItemStatus.REJECTED;
+		public const string TRS_NEW								= SessionItemStatus.NEW;
+		public const string SessionItemAPPROVED					= SessionItemStatus.APPROVED;
+		public const string SessionItemAPPROVED_WITH_CHANGES	= SessionItemStatus.APPROVED_W_CHANGES;
+		public const string SessionItemREJECTED					= SessionItemStatus.REJECTED;
+
 		/// <summary>
 		/// Unknown or null statuses stay white, and EXTERNAL_READY_FOR_REVIEW,
 		/// EXTERNAL_READY_FOR_APPROVAL and EXTERNAL_APPROVAL_IN_PROGRESS are not listed, so they

@@ -1,6 +1,6 @@
 namespace Lorneren.ReviewTool.Model.Enums
 {
-    public static class UserRole {
+    public static class Roles {
         /// <summary>
         /// Role values are lowercase strings, so a comparison must match their case.
         /// </summary>

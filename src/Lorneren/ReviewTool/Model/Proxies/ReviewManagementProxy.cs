@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using PureMVC.Patterns;
 using PureMVC.Interfaces;
+using Lorneren.ReviewTool.Controller.Notes;
 using Lorneren.ReviewTool.Model.Enums;
 using Lorneren.ReviewTool.Model.VO;
 using Alsanex.UnityLib.Utilities.Parsers;

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorneren.Core.Model.VO.Media;
 using Lorneren.Core.Model.Proxies.Loading;
-using Lorneren.ReviewTool.View.Components.Loading;
 using RSG;
 using Lorneren.Bikes.Model.Enums;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using PureMVC.Interfaces;
 using Lorneren.ReviewTool.Model.Enums;
+using Lorneren.Bikes.View.Components;
 
 namespace Lorneren.ReviewTool.View.Mediators
 {

@@ -1,4 +1,3 @@
-using Lorneren.Bikes.Controller.Notifications;
 using Lorneren.Bikes.Model.Proxies;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;

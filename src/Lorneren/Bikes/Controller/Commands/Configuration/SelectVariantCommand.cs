@@ -72,7 +72,7 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
 					if (theColor != null)
 					{
 						// The bike only changes when both a variant and a colour were resolved.
-						bikeProxy.SetBike(new global::Lorneren.Bikes.Model.VO.BikeVO(theVariant, theColor));
+						bikeProxy.SetBike(new global::Lorneren.Bikes.Model.VO.BikeVO(theVariant, theColor), false);
 
 						SendNotification("VariantChanged", theVariant);
 					}

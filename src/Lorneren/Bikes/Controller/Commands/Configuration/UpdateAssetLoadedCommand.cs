@@ -42,7 +42,7 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
 					theModel.AssetBundleLoaded = aState;
 					// Setting State fires the model's OnStateChange only when the value actually
 					// changes.
-					theModel.State = (aState) ? ModelState.LOADED : ModelState.NOT_LOADED;
+					theModel.State = (aState) ? ModelState.Loaded : ModelState.NotLoaded;
 				}
 			}
 		}

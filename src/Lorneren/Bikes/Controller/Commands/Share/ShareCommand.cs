@@ -18,7 +18,7 @@ namespace Lorneren.Bikes.Controller.Commands.Share
         {
             // The cast throws if the mediator is missing; only a null view component gets the
             // warning.
-            ViewController theViewController = ((ViewControllerMediator)Facade.RetrieveMediator(ViewControllerMediator.MediatorName)).ViewComponent as ViewController;
+            ViewController theViewController = ((ViewControllerMediator)Facade.RetrieveMediator(ViewControllerMediator.NAME)).ViewComponent as ViewController;
             if (theViewController == null)
             {
                 Debug.LogWarning("No viewController found.");

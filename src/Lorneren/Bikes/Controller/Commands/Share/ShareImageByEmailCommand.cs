@@ -22,7 +22,7 @@ namespace Lorneren.Bikes.Controller.Commands.Share
 
             // Always null, so the email is sent with no link.
             string firebaseDynamicLink = null;
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
             // The attachment always has the same fixed JPEG file name whatever the bike model.
             theShareProxy.ShareByEmail
             (

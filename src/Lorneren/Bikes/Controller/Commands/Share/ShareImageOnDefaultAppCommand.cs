@@ -20,7 +20,7 @@ namespace Lorneren.Bikes.Controller.Commands.Share
                 return;
             }
 
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
             // The localized share text goes with the image to the platform's default share target.
             theShareProxy.ShareImageOnDefaultApp(LanguageUtilities.GetText(NotificationKeys.SHARE_FACEBOOK_SHARE, Texts.DEFAULT_SHARE_FACEBOOK_SHARE), theImageData);
 

@@ -20,7 +20,7 @@ namespace Lorneren.Bikes.Controller.Commands.Share
                 return;
             }
 
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
             // Only the image is passed; no caption is added.
             theShareProxy.ShareImageOnFacebook(theImageData);
         }

@@ -21,8 +21,8 @@ namespace Lorneren.Bikes.Controller.Commands.Share
                 return;
             }
 
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
-            BikeProxy theBikeProxy = (BikeProxy)Facade.RetrieveProxy(BikeProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
+            BikeProxy theBikeProxy = (BikeProxy)Facade.RetrieveProxy(BikeProxy.NAME);
 
             // The hashtag comes from the current bike's model, so a bike must be loaded before
             // sharing.

@@ -21,8 +21,8 @@ namespace Lorneren.Bikes.Controller.Commands.Share
                 return;
             }
 
-            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.ProxyName);
-            BikeProxy theBikeProxy = (BikeProxy)Facade.RetrieveProxy(BikeProxy.ProxyName);
+            ShareProxy theShareProxy = (ShareProxy)Facade.RetrieveProxy(ShareProxy.NAME);
+            BikeProxy theBikeProxy = (BikeProxy)Facade.RetrieveProxy(BikeProxy.NAME);
 
             // Uses the same model hashtag as the Twitter share, so a bike must be loaded.
             theShareProxy.ShareImageOnWhatsApp(Config.GetShareHashTag(theBikeProxy.Bike.Model), theImageData);

@@ -4,10 +4,7 @@ using Firebase;
 using Firebase.Analytics;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.VO;
-using Lorneren.Bikes.View.AR;
 using Alsanex.UnityLib.Utilities.Logging;
-using Proxies;
-using Proxies.Localization;
 using UnityEngine;
 
 namespace Lorneren.Bikes.Model.Proxies.Analytics
@@ -61,6 +58,18 @@ namespace Lorneren.Bikes.Model.Proxies.Analytics
 		public const string CAT_VIDEOS 				= "Videos";
 
 		public const string CAT_ONBOARDING	 		= "OnBoarding";
+
+		public const string CATEGORY_CONFIGURATOR 	= CAT_CONFIGURATOR;
+		public const string CategoryConfigurator 	= CAT_CONFIGURATOR;
+		public const string CategoryRange 			= CAT_RANGE;
+		public const string CategoryFindDealer 		= CAT_DEALER_LINK;
+
+		public const string LabelMenu 				= ACTION_MENU;
+		public const string LabelOpenSettings 		= "OpenSettings";
+		public const string LabelCloseSettings 		= "CloseSettings";
+		public const string LabelLanguage 			= "Language";
+		public const string LabelTerms 				= "Terms";
+		public const string LabelBikeVideos 		= "BikeVideos";
 
 		public const string ACTION_SHARE_PHOTO 			= "Share";
 		public const string ACTION_ENTRY 				= "Entry";

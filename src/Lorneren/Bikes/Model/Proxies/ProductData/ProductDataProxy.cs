@@ -4,9 +4,6 @@ using Lorneren.Bikes.Model.Proxies.Analytics;
 using Lorneren.Bikes.Model.VO;
 using Lorneren.Bikes.Model.VO.API;
 using Lorneren.Bikes.Model.Enums;
-using Lorneren.Bikes.Model.Proxies.Versioning;
-using Lorneren.Bikes.Model.VO.Localization;
-using Lorneren.Bikes.View.Context.SubContext.TitleOverlay;
 using Lorneren.Core.Model.VO;
 using Lorneren.Core.Model.Enums;
 using PureMVC.Patterns;
@@ -17,8 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Lorneren.Assets.Source.LornerenBikes.Model.Enums;
-using Lorneren.Core.Configuration;
-using Lorneren.Core.Utilities;
 using Lorneren.Bikes.View.Enums;
 
 namespace Lorneren.Bikes.Model.Proxies.ProductData

@@ -2,8 +2,6 @@ using UnityEngine;
 
 using Alsanex.UnityLib.Input;
 using Alsanex.UnityLib.Math;
-using ObjectTarget = Vuforia.ObjectTarget;
-using Alsanex.UnityLib.Util;
 
 namespace Lorneren.Bikes.View.Components.Cameras
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Alsanex.UnityLib.Input;
 using Alsanex.UnityLib.Math;
-using ObjectTarget = Vuforia.ObjectTarget;
 
 namespace Lorneren.Bikes.View.Components.Cameras
 {

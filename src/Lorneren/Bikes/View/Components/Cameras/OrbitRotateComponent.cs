@@ -3,7 +3,6 @@ using UnityEngine;
 using Alsanex.UnityLib.Input;
 using Alsanex.UnityLib.Math;
 using Vector2 = UnityEngine.Vector2;
-using Lorneren.ReviewTool.View.Components;
 using System.Linq;
 
 namespace Lorneren.Bikes.View.Components.Cameras

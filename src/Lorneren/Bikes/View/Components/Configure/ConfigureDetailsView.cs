@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorneren.Bikes.View.Components.Common;
 using Lorneren.Bikes.Model;
 using Alsanex.UnityLib.Animation;
-using Lorneren.Bikes.App.Common;
 using Alsanex.UnityLib.UI;
 
 namespace Lorneren.Bikes.View.Components.Configure

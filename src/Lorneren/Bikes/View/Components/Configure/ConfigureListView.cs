@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Lorneren.Bikes.View.Components.Common;
 
 namespace Lorneren.Bikes.View.Components.Configure
 {

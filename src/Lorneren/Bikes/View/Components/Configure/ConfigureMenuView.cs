@@ -2,12 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections.Generic;
-using Lorneren.Bikes.Controller.Signals;
 using Lorneren.Bikes.Model.VO;
-using Lorneren.Bikes.View.Components.Base;
-using Lorneren.Bikes.View.Components.Common;
 using Lorneren.Bikes.View.Components.Animation;
-using Lorneren.Bikes.App.Common;
 using Alsanex.UnityLib.UI;
 
 namespace Lorneren.Bikes.View.Components.Configure

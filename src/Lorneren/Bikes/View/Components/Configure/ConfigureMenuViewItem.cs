@@ -1,4 +1,3 @@
-using Lorneren.Bikes.App.Common;
 using Lorneren.Bikes.Model;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -6,6 +6,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
     public enum CarouselState
     {
         Focused,
+        Initial = Focused,
         PreDrag,
         Dragging,
         Selected

@@ -7,9 +7,7 @@ using UnityEngine.EventSystems;
 using Alsanex.UnityLib.Animation;
 using Alsanex.UnityLib.Input;
 using Lorneren.Bikes.Model.Enums;
-using Lorneren.Bikes.Model.Valueobjects;
 
-using UnityEngine.UI.Extensions.Examples;
 
 namespace Lorneren.Bikes.View.Components.ModelsPanel
 {

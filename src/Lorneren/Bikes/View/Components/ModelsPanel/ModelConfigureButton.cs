@@ -2,15 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using PureMVC.Interfaces;
 
-using Lorneren.Bikes.AR.Model;
-using Lorneren.Bikes.Constants;
-using Lorneren.Bikes.Events;
 
-using Alsanex.UnityLib.Mediator;
 using Alsanex.UnityLib.Utilities;
 
-using PureMVC.MultiCore.Patterns.Mediator;
-using PureMVC.MultiCore.Interfaces;
 using Lorneren.Bikes.Model.Enums;
 
 namespace Lorneren.Bikes.View.Components.ModelsPanel

@@ -5,8 +5,6 @@ using Lorneren.Bikes.Controller.Notes;
 using Lorneren.Core.Controller.Notes;
 using Lorneren.Bikes.View;
 using Lorneren.Bikes.Controller.Commands;
-using Alsanex.UnityLib.View;
-using LornerenBikes.Model.VO;
 using Lorneren.Bikes.Model.VO;
 
 namespace Lorneren.Bikes.View.Components.ModelsPanel

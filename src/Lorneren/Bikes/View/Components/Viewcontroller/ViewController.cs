@@ -205,7 +205,7 @@ namespace Lorneren.Bikes.View.Components.Viewcontroller
         /// <summary>
         /// Always transitions, even to the same mode, using the given transform as reference.
         /// </summary>
-        public void SetInteractionMode(InteractionMode aInteractionMode, CameraTransform aCameraTransform)
+        public void SetInteractionMode(InteractionMode aInteractionMode, CameraTransform aCameraTransform = null)
         {
             InteractionMode oldInteractionMode = _InteractionMode;
             _InteractionMode = aInteractionMode;

@@ -18,7 +18,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Prepare
     public class DataLoadedCommand : SimpleCommand
     {
         private AssetBundlesProxy theAssetBundlesProxy { get { return (Facade.RetrieveProxy("LoadAssetBundlesProxy") as AssetBundlesProxy); } }
-        private ApplicationProxy theApplicationProxy { get { return (Facade.RetrieveProxy("ApplicationProxy") as ApplicationProxy); } }
+        private Lorneren.RenderServer.Model.Proxies.ApplicationProxy theApplicationProxy { get { return (Facade.RetrieveProxy("ApplicationProxy") as Lorneren.RenderServer.Model.Proxies.ApplicationProxy); } }
         private AssetMappingProxy theAssetMappingProxy { get { return (Facade.RetrieveProxy("AssetMappingProxy") as AssetMappingProxy); } }
         private CameraDataProxy theCameraProxy { get { return (Facade.RetrieveProxy("CameraDataProxy") as CameraDataProxy); } }
 

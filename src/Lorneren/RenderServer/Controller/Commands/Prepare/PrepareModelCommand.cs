@@ -17,7 +17,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Prepare
         public override void Execute(INotification aNote)
         {
             // The body must be the ApplicationBehaviour that started the facade.
-            Facade.RegisterProxy(new ApplicationProxy((ApplicationBehaviour)aNote.Body));
+            Facade.RegisterProxy(new Lorneren.RenderServer.Model.Proxies.ApplicationProxy((ApplicationBehaviour)aNote.Body));
             
             JSONProxy jsonProxy = new JSONProxy();
             

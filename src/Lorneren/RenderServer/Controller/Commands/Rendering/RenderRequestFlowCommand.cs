@@ -139,6 +139,46 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
 
         protected void HandleUpdatedBikeConfiguration(bool aIsReady)
         {
+            if (!aIsReady)
+            {
+                SendRenderError(RenderError.MODEL_LOAD_ERROR);
+                return;
+            }
+
+            // The capture steps of ScreenShotScript: render the camera into an off-screen target,
+            // read it back into a texture and encode it. Camera and textures are made once and kept.
+            int theWidth = Upscale * Width;
+            int theHeight = Upscale * Height;
+            if (MainCam == null)
+            {
+                MainCam = Camera.main;
+            }
+            if (AARenderTexture == null)
+            {
+                AARenderTexture = new RenderTexture(theWidth, theHeight, 24, RenderTextureFormat.ARGB32);
+                AARenderTexture.antiAliasing = AntiAliasing;
+                Screenshot = new Texture2D(theWidth, theHeight, TextureFormat.RGB24, false);
+            }
+
+            // A request names its camera preset; without one the camera stays where it is.
+            RenderRequestVO theRequest = GetRenderRequest();
+            if (!string.IsNullOrEmpty(theRequest.Camera))
+            {
+                GetCameraDataProxy().GetCamera(theRequest.Camera).ApplyTo(MainCam);
+            }
+
+            MainCam.targetTexture = AARenderTexture;
+            MainCam.ResetAspect();
+            MainCam.Render();
+
+            RenderTexture.active = AARenderTexture;
+            Screenshot.ReadPixels(new Rect(0, 0, theWidth, theHeight), 0, 0);
+            Screenshot.Apply();
+
+            MainCam.targetTexture = null;
+            RenderTexture.active = null;
+
+            HandleScreenshotComplete(Screenshot.EncodeToJPG(JpgQuality), ".jpg");
         }
 
         //Called when the server has created a screenshot for the bike

@@ -6,6 +6,9 @@ using Lorneren.Bikes.View.Components.Loading;
 using UnityEngine;
 using Lorneren.Bikes.View.Components;
 using Lorneren.Bikes.View.Mediators;
+using ViewControllerMediator = Lorneren.ReviewTool.View.Mediators.ViewControllerMediator;
+using ModelControllerMediator = Lorneren.ReviewTool.View.Mediators.ModelControllerMediator;
+using SceneImageMediator = Lorneren.ReviewTool.View.Mediators.SceneImageMediator;
 
 namespace Lorneren.ReviewTool.Controller.Commands.Prepare
 {

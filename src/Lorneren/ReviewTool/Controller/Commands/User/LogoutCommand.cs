@@ -27,11 +27,14 @@ namespace Lorneren.ReviewTool.Controller.Commands.User
         }
         
         /// <summary>
-        /// Clears the state in order: login status, then the current user, then the saved login
-        /// data (sent as null).
+        /// Forgets the signed-in user and token in the proxy, then clears the state in order: login
+        /// status, then the current user, then the saved login data (sent as null).
         /// </summary>
         protected void LogOut ()
         {
+            ReviewManagementProxy lReviewManagementProxy = Facade.RetrieveProxy("ReviewManagementProxy") as ReviewManagementProxy;
+            lReviewManagementProxy.LogOut();
+
             SendNotification("ReviewTool.LoginStatusChanged", LoginState.LOGOUT);
             SendNotification("ReviewTool.UserChanged", null);
             SendNotification("ReviewTool.SaveLoginData", null);

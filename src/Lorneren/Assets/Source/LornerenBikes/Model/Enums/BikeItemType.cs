@@ -9,6 +9,10 @@ namespace Lorneren.Assets.Source.LornerenBikes.Model.Enums
         PACK,
         KIT,
         KITITEM,
-        DEFAULT
+        DEFAULT,
+        INTERVAL,
+        SERVICE,
+        PAINT,
+        XKIT
     };
 }

@@ -1,0 +1,128 @@
+// Stand-in for the Vuforia Engine (namespace Vuforia), plain: initialisation succeeds when asked, there is no
+// camera feed (no background texture) and nothing is ever tracked.
+using System;
+using UnityEngine;
+
+namespace Vuforia
+{
+    /// <summary>The component on the AR camera; Instance is the one that woke last, else the one in the scene.</summary>
+    public class VuforiaBehaviour : MonoBehaviour
+    {
+        private static VuforiaBehaviour _Instance;
+
+        public static VuforiaBehaviour Instance
+        {
+            get
+            {
+                if (_Instance == null) _Instance = FindObjectOfType<VuforiaBehaviour>();
+                return _Instance;
+            }
+        }
+
+        protected virtual void Awake()
+        {
+            _Instance = this;
+        }
+    }
+
+    public class VuforiaRuntime
+    {
+        public enum InitState
+        {
+            NOT_INITIALIZED,
+            INITIALIZED
+        }
+
+        public static VuforiaRuntime Instance { get; } = new VuforiaRuntime();
+
+        public InitState InitializationState { get; private set; }
+
+        public void InitVuforia()
+        {
+            InitializationState = InitState.INITIALIZED;
+        }
+
+        public void UnloadVuforia()
+        {
+            InitializationState = InitState.NOT_INITIALIZED;
+        }
+    }
+
+    public class VuforiaManager
+    {
+        public static VuforiaManager Instance { get; } = new VuforiaManager();
+
+        public bool Initialized
+        {
+            get { return VuforiaRuntime.Instance.InitializationState == VuforiaRuntime.InitState.INITIALIZED; }
+        }
+    }
+
+    /// <summary>Keeps the callbacks; with no camera feed the video background never changes, so none is called.</summary>
+    public class VuforiaARController
+    {
+        private Action _VideoBgConfigChanged;
+        private Action _BackgroundTextureChanged;
+
+        public static VuforiaARController Instance { get; } = new VuforiaARController();
+
+        public void RegisterVideoBgConfigChangedCallback(Action callback) { _VideoBgConfigChanged += callback; }
+        public void UnregisterVideoBgConfigChangedCallback(Action callback) { _VideoBgConfigChanged -= callback; }
+        public void RegisterBackgroundTextureChangedCallback(Action callback) { _BackgroundTextureChanged += callback; }
+        public void UnregisterBackgroundTextureChangedCallback(Action callback) { _BackgroundTextureChanged -= callback; }
+    }
+
+    public class VuforiaRenderer
+    {
+        public struct Vec2I
+        {
+            public int x;
+            public int y;
+        }
+
+        public struct VideoTextureInfo
+        {
+            public Vec2I textureSize;
+            public Vec2I imageSize;
+        }
+
+        public static VuforiaRenderer Instance { get; } = new VuforiaRenderer();
+
+        /// <summary>No camera feed: null.</summary>
+        public Texture VideoBackgroundTexture
+        {
+            get { return null; }
+        }
+    }
+
+    public static class VuforiaRuntimeUtilities
+    {
+        public static ScreenOrientation ScreenOrientation
+        {
+            get { return Screen.orientation; }
+        }
+
+        public static bool IsPortraitOrientation
+        {
+            get { return Screen.orientation == ScreenOrientation.Portrait || Screen.orientation == ScreenOrientation.PortraitUpsideDown; }
+        }
+    }
+
+    /// <summary>A tracked target; never tracked here.</summary>
+    public class TrackableBehaviour : MonoBehaviour
+    {
+        public enum Status
+        {
+            NO_POSE,
+            DETECTED,
+            TRACKED,
+            EXTENDED_TRACKED
+        }
+
+        public struct StatusChangeResult
+        {
+            public Status PreviousStatus;
+            public Status NewStatus;
+        }
+    }
+}
