@@ -1,15 +1,156 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
+using Alsanex.UnityLib.UI;
+using Lorneren.Bikes;
+using Lorneren.Bikes.Configuration;
+using Lorneren.Bikes.View.Components;
+using Lorneren.Bikes.View.Components.Configuration;
+using Lorneren.Bikes.View.Components.Configure;
+using Lorneren.Bikes.View.Components.Configure.Packs;
+using Lorneren.Bikes.View.Components.Loading;
+using Lorneren.Bikes.View.Components.UserMenu;
+using Lorneren.Bikes.View.Components.ViewController;
+using Lorneren.Bikes.View.Components.Animation;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Player
 {
-    /// <summary>The scene roots that Bikes's start looks up.</summary>
+    /// <summary>
+    /// The scene roots that Bikes's start looks up, by name and by type, each active with the component asked
+    /// for; the serialized references a scene would wire get a fresh object of the field's type.
+    /// --feeds URL points Core Config's product API and static data roots at the feed stand-in (stubs/feeds).
+    /// </summary>
     public static class BikesScene
     {
+        public const string DefaultFeeds = "http://127.0.0.1:8642/";
+        const int WireDepth = 3;
+
         public static void Build(Dictionary<string, string> aOptions)
         {
             Resources.Root = Program.ResourceRoots("src/Alsanex/UnityLib/Resources", "src/Lorneren/Bikes/Resources");
-            new GameObject("Application").AddComponent<Lorneren.Bikes.ApplicationBehaviour>();
+            Application.platform = RuntimePlatform.Android;
+            Screen.width = 1080;
+            Screen.height = 1920;
+            var theFeeds = Program.Option(aOptions, "--feeds", DefaultFeeds).TrimEnd('/') + "/";
+            Lorneren.Core.Configuration.Config.API_PATH = Lorneren.Core.Configuration.Config.API_PATH_STAGING = theFeeds + "api/products/v1/";
+            Lorneren.Core.Configuration.Config.DATA_PATH = Lorneren.Core.Configuration.Config.DATA_PATH_STAGING = theFeeds + "dist/";
+
+            var theRoots = new List<GameObject>();
+            GameObject Root(string aName, Transform aParent, params Type[] aTypes)
+            {
+                var theObject = new GameObject(aName);
+                if (aParent == null) {
+                    theObject.SetActive(false);
+                    theRoots.Add(theObject);
+                }
+                else theObject.transform.SetParent(aParent, false);
+                foreach (var theType in aTypes) Wire(theObject.AddComponent(theType), 0);
+                return theObject;
+            }
+            Root("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+            Root("UI Camera", null, typeof(Camera));
+            Root("BikeConfiguration", null, typeof(BikeConfiguration), typeof(ColorConfiguration));
+            Root("BikeModelPrefab", Root("Bike", null).transform);
+            Root("AfricaTwin_baseplane", null, typeof(MeshRenderer));
+            Root("CameraDirectionalLights", null);
+            Root("ARCamera", Root("Vuforia", null).transform, typeof(Camera), typeof(Vuforia.VuforiaBehaviour));
+            Root("BackgroundPlane", null);
+            Root("GroundPlaneUI", null, typeof(GroundPlaneUI));
+            var theCanvas = Root("Canvas", null, typeof(Canvas), typeof(CanvasScaler)).transform;
+            Root("SceneImage", Root("SceneContainer", Root("SceneImageCanvas", null, typeof(Canvas)).transform).transform, typeof(SceneImage));
+            var theColors = Root("ColorSelector", theCanvas, typeof(ColorSelectorView)).transform;
+            Child(theColors, "ColorBar/Template", typeof(Button), typeof(Image));
+            Child(theColors, "ColorBar/Template/Image", typeof(Image));
+            Child(theColors, "ColorBar/Template/SelectedImage/Price", typeof(Text));
+            Child(theColors, "ColorBar/Template/SelectedImage", typeof(BaseFadeTransitionBehavior));
+            Child(theColors, "selectText", typeof(BaseFadeTransitionBehavior));
+            foreach (var theName in new[] { "StartARButton", "StopARButton", "ARShareButton" }) Root(theName, theCanvas, typeof(FadeButton));
+            Root("BackButton", theCanvas, typeof(MenuButtonView), typeof(Button));
+            var theLoading = Root("LoadingPanel", theCanvas, typeof(LoadingPanel), typeof(Image), typeof(CanvasGroup)).transform;
+            Child(theLoading, "AnimatingBar", typeof(Image));
+            Child(theLoading, "ProgressLabel", typeof(CanvasGroup));
+            Root("ActivityIndicator", theCanvas);
+            var theConfigure = Root("ConfigurePanel", theCanvas, typeof(ConfigurePanelView)).transform;
+            foreach (var theType in new[] { typeof(ConfigureMenuView), typeof(PacksListView), typeof(PacksDetailsView), typeof(PacksDetailsOverlayView), typeof(ConfigureDetailsView), typeof(ConfigureListView) })
+                Root(theType.Name, theConfigure, theType);
+            var theViews = new Dictionary<Type, Transform>();
+            foreach (var theType in new[] { typeof(BikeSelector), typeof(TitleOverlay), typeof(ShareDialog), typeof(Lorneren.Bikes.View.Components.ShopList.ShopList),
+                typeof(ConfigureExploreFadeComponent), typeof(FeatureSlider), typeof(UserMenuView), typeof(TermsPanel), typeof(SettingsPanelView),
+                typeof(NotificationsPanel), typeof(BlockerView), typeof(RangeMenuView), typeof(RangeSelectView), typeof(BikeSelectView), typeof(BikeVideosView),
+                typeof(SettingsMenuView), typeof(AccessoryCatalogueView), typeof(RotateDeviceView), typeof(MissingAccessoryIconOverlay), typeof(VideoPlayerView),
+                typeof(OnBoardingView) })
+                theViews[theType] = Root(theType.Name, theCanvas, theType).transform;
+            Child(theViews[typeof(BikeSelector)], "", typeof(ListTween));
+            var theShare = theViews[typeof(ShareDialog)];
+            Child(theShare, "Image", typeof(RawImage));
+            Child(theShare, "Background", typeof(Image));
+            foreach (var theName in new[] { "FacebookButton", "TwitterButton", "PhotoLibraryButton", "WhatsappButton", "EmailButton", "DefaultappButton", "CloseButton" })
+                Child(theShare, theName, typeof(Button));
+            var theRangeMenu = theViews[typeof(RangeMenuView)];
+            theRangeMenu.GetComponent<RangeMenuView>().MenuItems = new List<RangeMenuView.RangeMenuItem> {
+                new RangeMenuView.RangeMenuItem { ID = "RANGE", Label = "APP_MENU_RANGE_SELECTION" }, new RangeMenuView.RangeMenuItem { ID = "ACCESSORIES", Label = "APP_MENU_ACCESSORIES_CATALOGUE" },
+                new RangeMenuView.RangeMenuItem { ID = "VIDEOS", Label = "APP_MENU_VIDEO_GALLERY" }, new RangeMenuView.RangeMenuItem { ID = "DEALER", Label = "APP_MENU_CONTACT_A_DEALER" } };
+            Child(theRangeMenu, "Background", typeof(Image), typeof(ImageScaler));
+            Child(theRangeMenu, "OpenSettings", typeof(Button));
+            var theSettingsMenu = theViews[typeof(SettingsMenuView)];
+            theSettingsMenu.GetComponent<SettingsMenuView>().MenuItems = new List<SettingsMenuView.SettingsMenuItem> {
+                new SettingsMenuView.SettingsMenuItem { ID = "LANGUAGE", Label = "APP_COUNTRY_SELECT" }, new SettingsMenuView.SettingsMenuItem { ID = "TERMS", Label = "APP_T&C'S_T&C'S" } };
+            Child(theSettingsMenu, "Background", typeof(Image));
+            Child(theSettingsMenu, "CloseSettings", typeof(Button));
+            foreach (var theMenu in new[] { theRangeMenu, theSettingsMenu, theViews[typeof(RangeSelectView)].Find("ExpandView") }) {
+                Child(theMenu, "GridView/gridViewItem/Icon", typeof(Image));
+                Child(theMenu, "GridView/gridViewItem/Text", typeof(Text));
+            }
+
+            foreach (var theRoot in theRoots) theRoot.SetActive(true);            foreach (var theRoot in theRoots) theRoot.SetActive(true);
+            new GameObject("Application").AddComponent<ApplicationBehaviour>();
+        }
+
+        // The child at aPath (made where missing; "" is aParent itself), with the components asked for.
+        static Transform Child(Transform aParent, string aPath, params Type[] aTypes)
+        {
+            var theTransform = aParent;
+            foreach (var theName in aPath.Split('/', StringSplitOptions.RemoveEmptyEntries)) {
+                var theChild = theTransform.Find(theName);
+                if (theChild == null) {
+                    theChild = new GameObject(theName).transform;
+                    theChild.SetParent(theTransform, false);
+                }
+                theTransform = theChild;
+            }
+            foreach (var theType in aTypes)
+                if (theTransform.GetComponent(theType) == null) Wire(theTransform.gameObject.AddComponent(theType), 1);
+            return theTransform;
+        }
+
+        // Gives each unassigned serialized reference a fresh object of the field's type, as a scene wires it.
+        static void Wire(Component aComponent, int aDepth)
+        {
+            if (aComponent == null) return;
+            for (var theType = aComponent.GetType(); theType != null && theType != typeof(MonoBehaviour); theType = theType.BaseType)
+                foreach (var theField in theType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (theField.IsInitOnly || theField.IsDefined(typeof(NonSerializedAttribute)) || !(theField.IsPublic || theField.IsDefined(typeof(SerializeField)))
+                        || !typeof(Object).IsAssignableFrom(theField.FieldType) || theField.GetValue(aComponent) as Object) continue;
+                    var theValue = Create(theField.FieldType, theField.Name, aComponent.transform, aDepth);
+                    if (theValue != null) theField.SetValue(aComponent, theValue);
+                }
+        }
+
+        static Object Create(Type aType, string aName, Transform aParent, int aDepth)
+        {
+            if (aType == typeof(Texture) || aType == typeof(Texture2D)) return new Texture2D(2, 2) { name = aName };
+            if (aType == typeof(Sprite)) return Sprite.Create(new Texture2D(2, 2), new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+            if (aType == typeof(Material)) return new Material(Shader.Find(aName)) { name = aName };
+            if (aType != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(aType) || aType.IsAbstract) || aDepth >= WireDepth) return null;
+            var theObject = new GameObject(aName);
+            theObject.transform.SetParent(aParent, false);
+            if (aType == typeof(GameObject)) return theObject;
+            var theComponent = theObject.AddComponent(aType);
+            Wire(theComponent, aDepth + 1);
+            return theComponent;
         }
     }
 }

@@ -18,7 +18,9 @@ namespace Lorneren.ReviewTool.View.Components
 		public Text title;
 		public Text body;
 		public Button btn1;
+		public Text btn1Label;
 		public Button btn2;
+		public Text btn2Label;
 		public Dropdown dropdown;
 
 		private void Awake()
@@ -32,8 +34,10 @@ namespace Lorneren.ReviewTool.View.Components
 			title.text = aDialog.Title;
 			body.text = aDialog.Body;
 
-			SetButton(btn1, aDialog.Btn1Active, aDialog.Btn1Label);
-			SetButton(btn2, aDialog.Btn2Active, aDialog.Btn2Label);
+			btn1.gameObject.SetActive(aDialog.Btn1Active);
+			btn1Label.text = aDialog.Btn1Label;
+			btn2.gameObject.SetActive(aDialog.Btn2Active);
+			btn2Label.text = aDialog.Btn2Label;
 
 			dropdown.gameObject.SetActive(aDialog.DropdownActive);
 			if (aDialog.DropdownActive)
@@ -48,12 +52,6 @@ namespace Lorneren.ReviewTool.View.Components
 		public void Hide()
 		{
 			gameObject.SetActive(false);
-		}
-
-		private void SetButton(Button aButton, bool aActive, string aLabel)
-		{
-			aButton.gameObject.SetActive(aActive);
-			aButton.GetComponentInChildren<Text>().text = aLabel;
 		}
 	}
 }
