@@ -4,6 +4,9 @@ using System.Reflection;
 using Alsanex.UnityLib.UI;
 using Lorneren.Bikes;
 using Lorneren.Bikes.Configuration;
+using Lorneren.Bikes.Model.Enums;
+using Lorneren.Bikes.Model.Proxies;
+using Lorneren.Core.Model.VO;
 using Lorneren.Bikes.View.Components;
 using Lorneren.Bikes.View.Components.Configuration;
 using Lorneren.Bikes.View.Components.Configure;
@@ -12,8 +15,11 @@ using Lorneren.Bikes.View.Components.Loading;
 using Lorneren.Bikes.View.Components.UserMenu;
 using Lorneren.Bikes.View.Components.ViewController;
 using Lorneren.Bikes.View.Components.Animation;
+using PureMVC.Interfaces;
+using PureMVC.Patterns;
 using UnityEngine;
 using UnityEngine.UI;
+using Config = Lorneren.Core.Configuration.Config;
 using Object = UnityEngine.Object;
 
 namespace Player
@@ -26,7 +32,11 @@ namespace Player
     public static class BikesScene
     {
         public const string DefaultFeeds = "http://127.0.0.1:8642/";
-        const int WireDepth = 3;
+        const int WireDepth = 5;
+        // Components a script gets with GetComponent on its own GameObject, which the scene puts there.
+        static readonly Dictionary<Type, Type[]> Siblings = new Dictionary<Type, Type[]> {
+            [typeof(BikeSelector)] = new[] { typeof(ListTween) }, [typeof(ConfigureMenuView)] = new[] { typeof(ListTween) },
+            [typeof(CloseButtonView)] = new[] { typeof(Animator) }, [typeof(MenuButtonView)] = new[] { typeof(Button) } };
 
         public static void Build(Dictionary<string, string> aOptions)
         {
@@ -35,9 +45,14 @@ namespace Player
             Screen.width = 1080;
             Screen.height = 1920;
             var theFeeds = Program.Option(aOptions, "--feeds", DefaultFeeds).TrimEnd('/') + "/";
-            Lorneren.Core.Configuration.Config.API_PATH = Lorneren.Core.Configuration.Config.API_PATH_STAGING = theFeeds + "api/products/v1/";
-            Lorneren.Core.Configuration.Config.DATA_PATH = Lorneren.Core.Configuration.Config.DATA_PATH_STAGING = theFeeds + "dist/";
+            Config.API_PATH = Config.API_PATH_STAGING = theFeeds + "api/products/v1/";
+            Config.DATA_PATH = Config.DATA_PATH_STAGING = theFeeds + "dist/";
 
+            // ApplicationBehaviour first in the script order (Unity's Script Execution Order): its Start registers the
+            // mediators before the views' own Start runs.
+            var theApplication = new GameObject("Application");
+            theApplication.SetActive(false);
+            theApplication.AddComponent<ApplicationBehaviour>();
             var theRoots = new List<GameObject>();
             GameObject Root(string aName, Transform aParent, params Type[] aTypes)
             {
@@ -68,7 +83,7 @@ namespace Player
             Child(theColors, "ColorBar/Template/SelectedImage", typeof(BaseFadeTransitionBehavior));
             Child(theColors, "selectText", typeof(BaseFadeTransitionBehavior));
             foreach (var theName in new[] { "StartARButton", "StopARButton", "ARShareButton" }) Root(theName, theCanvas, typeof(FadeButton));
-            Root("BackButton", theCanvas, typeof(MenuButtonView), typeof(Button));
+            Root("BackButton", theCanvas, typeof(MenuButtonView));
             var theLoading = Root("LoadingPanel", theCanvas, typeof(LoadingPanel), typeof(Image), typeof(CanvasGroup)).transform;
             Child(theLoading, "AnimatingBar", typeof(Image));
             Child(theLoading, "ProgressLabel", typeof(CanvasGroup));
@@ -76,6 +91,7 @@ namespace Player
             var theConfigure = Root("ConfigurePanel", theCanvas, typeof(ConfigurePanelView)).transform;
             foreach (var theType in new[] { typeof(ConfigureMenuView), typeof(PacksListView), typeof(PacksDetailsView), typeof(PacksDetailsOverlayView), typeof(ConfigureDetailsView), typeof(ConfigureListView) })
                 Root(theType.Name, theConfigure, theType);
+            Child(theConfigure, "ConfigureMenuView/Buttons/Mask/Content");
             var theViews = new Dictionary<Type, Transform>();
             foreach (var theType in new[] { typeof(BikeSelector), typeof(TitleOverlay), typeof(ShareDialog), typeof(Lorneren.Bikes.View.Components.ShopList.ShopList),
                 typeof(ConfigureExploreFadeComponent), typeof(FeatureSlider), typeof(UserMenuView), typeof(TermsPanel), typeof(SettingsPanelView),
@@ -83,7 +99,8 @@ namespace Player
                 typeof(SettingsMenuView), typeof(AccessoryCatalogueView), typeof(RotateDeviceView), typeof(MissingAccessoryIconOverlay), typeof(VideoPlayerView),
                 typeof(OnBoardingView) })
                 theViews[theType] = Root(theType.Name, theCanvas, theType).transform;
-            Child(theViews[typeof(BikeSelector)], "", typeof(ListTween));
+            Child(theViews[typeof(BikeSelectView)], "DownloadIndicatorTemplate/DownloadIndicator", typeof(Image));
+            foreach (var theLayout in new[] { "LayoutPortrait", "LayoutLandscape" }) Child(theViews[typeof(OnBoardingView)], theLayout + "/Progress/ItemTemplate", typeof(Image));
             var theShare = theViews[typeof(ShareDialog)];
             Child(theShare, "Image", typeof(RawImage));
             Child(theShare, "Background", typeof(Image));
@@ -105,8 +122,9 @@ namespace Player
                 Child(theMenu, "GridView/gridViewItem/Text", typeof(Text));
             }
 
-            foreach (var theRoot in theRoots) theRoot.SetActive(true);            foreach (var theRoot in theRoots) theRoot.SetActive(true);
-            new GameObject("Application").AddComponent<ApplicationBehaviour>();
+            foreach (var theRoot in theRoots) theRoot.SetActive(true);
+            theApplication.SetActive(true);
+            new GameObject("PlayerLog").AddComponent<PlayerLog>().SkipOnBoarding = aOptions.ContainsKey("--skip-onboarding");
         }
 
         // The child at aPath (made where missing; "" is aParent itself), with the components asked for.
@@ -122,7 +140,7 @@ namespace Player
                 theTransform = theChild;
             }
             foreach (var theType in aTypes)
-                if (theTransform.GetComponent(theType) == null) Wire(theTransform.gameObject.AddComponent(theType), 1);
+                if (theTransform.gameObject.GetComponent(theType) == null) Wire(theTransform.gameObject.AddComponent(theType), 1);
             return theTransform;
         }
 
@@ -130,6 +148,11 @@ namespace Player
         static void Wire(Component aComponent, int aDepth)
         {
             if (aComponent == null) return;
+            if (Siblings.TryGetValue(aComponent.GetType(), out var theSiblings)) Child(aComponent.transform, "", theSiblings);
+            if (aComponent is ScrollRect theScroll) {
+                theScroll.viewport = (RectTransform)Child(theScroll.transform, "Viewport");
+                theScroll.content = (RectTransform)Child(theScroll.transform, "Viewport/Content");
+            }
             for (var theType = aComponent.GetType(); theType != null && theType != typeof(MonoBehaviour); theType = theType.BaseType)
                 foreach (var theField in theType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
                     if (theField.IsInitOnly || theField.IsDefined(typeof(NonSerializedAttribute)) || !(theField.IsPublic || theField.IsDefined(typeof(SerializeField)))
@@ -151,6 +174,41 @@ namespace Player
             var theComponent = theObject.AddComponent(aType);
             Wire(theComponent, aDepth + 1);
             return theComponent;
+        }
+    }
+
+    /// <summary>
+    /// The player's console view of the start: once the facade is up, logs the load progress, each state and the
+    /// bikes in BikeConfiguration.Models when they are (re)built. With --skip-onboarding it taps the onboarding's
+    /// Skip button, as the user would, when the first start shows the onboarding video.
+    /// </summary>
+    public class PlayerLog : MonoBehaviour
+    {
+        public bool SkipOnBoarding;
+
+        void Update()
+        {
+            var theFacade = ApplicationBehaviour.Instance.Facade;
+            if (theFacade == null) return;
+            if (!theFacade.HasMediator(Log.NAME)) theFacade.RegisterMediator(new Log());
+            if (SkipOnBoarding && ((ApplicationProxy)theFacade.RetrieveProxy(ApplicationProxy.NAME)).State == ApplicationState.OnBoarding)
+                foreach (var theButton in FindObjectsOfType<Button>())
+                    if (theButton.name == "SkipButton") theButton.onClick.Invoke();
+        }
+
+        class Log : Mediator
+        {
+            public new const string NAME = "PlayerLog";
+            public Log() : base(NAME) { }
+            public override IEnumerable<string> ListNotificationInterests { get { return new[] { "DataLoadedProgress", "BikeDataLoaded", "ApplicationStateChanged", "RequestNotificationPanel" }; } }
+            public override void HandleNotification(INotification aNote)
+            {
+                var theModels = ((BikeProxy)Facade.RetrieveProxy(BikeProxy.NAME)).Models;
+                Debug.Log("[player] " + aNote.Name + ": " + (aNote.Name == "BikeDataLoaded"
+                    ? string.Join(", ", theModels.ConvertAll(m => m.Name + " (" + m.NameStr + ", " + m.category + ", " + string.Join("/", m.ValidVariantIds) + ")"))
+                    : aNote.Body is float theProgress ? theProgress.ToString("P0")
+                    : aNote.Body is NotificationRequestVO theRequest ? theRequest.NotificationType : aNote.Body));
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Player
@@ -21,6 +22,8 @@ namespace Player
             }
             int theFrames = int.Parse(Option(Options(aArgs), "--frames", "0"));
             EnginePlayer.Run(theFrames);
+            // Unity destroys the scene when the player quits.
+            EnginePlayer.Reset();
             return 0;
         }
 
@@ -54,13 +57,19 @@ namespace Player
             return aOptions.TryGetValue(aName, out var theValue) ? theValue : aDefault;
         }
 
-        /// <summary>The repository root (the folder holding src/), found upward from the running assembly.</summary>
+        /// <summary>
+        /// The repository root (the folder holding src/), found upward from the running assembly, the current folder
+        /// or this source file (an output folder outside the repository, e.g. -p:ArtifactsPath=/tmp/...).
+        /// </summary>
         public static string SourceRoot()
         {
-            var theFolder = new DirectoryInfo(AppContext.BaseDirectory);
-            while (theFolder != null && !Directory.Exists(Path.Combine(theFolder.FullName, "src", "Lorneren"))) theFolder = theFolder.Parent;
-            return theFolder == null ? Directory.GetCurrentDirectory() : theFolder.FullName;
+            foreach (var theStart in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(SourceFile()) })
+                for (var theFolder = new DirectoryInfo(theStart); theFolder != null; theFolder = theFolder.Parent)
+                    if (Directory.Exists(Path.Combine(theFolder.FullName, "src", "Lorneren"))) return theFolder.FullName;
+            return Directory.GetCurrentDirectory();
         }
+
+        static string SourceFile([CallerFilePath] string aPath = "") { return aPath; }
 
         /// <summary>Unity merges every Resources folder of a project; the program's are listed here.</summary>
         public static string ResourceRoots(params string[] aFolders)

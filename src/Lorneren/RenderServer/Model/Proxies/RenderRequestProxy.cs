@@ -59,6 +59,7 @@ namespace Lorneren.RenderServer.Model.Proxies
             if (!ValidateRequest(aRequest))
             {
                 Debug.LogWarning("RenderRequestVO is not valid");
+                aRequest.Socket.EmitAck(aRequest.Packet, null);
                 return;
             }
                 

@@ -44,6 +44,15 @@ namespace Lorneren.Bikes.View.Components.ShopList
 		private List<Button> _Items = new List<Button>();
 		private bool _IsKioskMode;
 
+		/// <summary>
+		/// Starts hidden, as the share dialog does; the mediator shows it in the ShopList state.
+		/// </summary>
+		protected override void Start()
+		{
+			base.Start();
+			Hide(0f, 0f);
+		}
+
 		public void SetKioskMode(bool aIsKioskMode)
 		{
 			_IsKioskMode = aIsKioskMode;

@@ -123,7 +123,8 @@ namespace Lorneren.Core.Model.Proxies.Loading
                             Debug.LogError("JSONProxy::GetJSON: error loading JSON: " + url + " error: " + e.Message);
                             LogEvent(aFileId, "loaderError", e.Message);
                             resolve(GetCachedJSON(filePath));
-                        });
+                        // With no stored copy the fallback throws; the caller's Catch then gets it.
+                        }).Catch(reject);
                     }
                     else
                     {
@@ -144,7 +145,7 @@ namespace Lorneren.Core.Model.Proxies.Loading
                         {
                             Debug.LogError("JSONProxy::GetJSON: error loading JSON: " + url + " error: " + e.Message);
                             resolve(GetCachedJSON(filePath));
-                        });
+                        }).Catch(reject);
                     }
                 }
             });

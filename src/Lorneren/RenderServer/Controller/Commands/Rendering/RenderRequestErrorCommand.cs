@@ -57,7 +57,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                     text += "Screenshot transfer error";
                     break;
                 case RenderError.SCREENSHOT_WRITE_ERROR:
-                    text += "Screenshot transfer error";
+                    text += "Screenshot write error";
                     break;
                 case RenderError.INTERNAL_ERROR:
                 // Unlisted values fall through to the same text as INTERNAL_ERROR.

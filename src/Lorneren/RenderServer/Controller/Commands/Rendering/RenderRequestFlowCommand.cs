@@ -104,6 +104,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
             if (bikeMap == null)
             {
                 //NOT FOUND!
+                SendRenderError(RenderError.MODEL_LOAD_ERROR);
                 return;
             }
             basicBikeVO.Model = bikeMap.Model;
@@ -195,6 +196,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                 Debug.LogWarning("Socket or Packet is NULL!");
 
                 SendRenderError(RenderError.INTERNAL_ERROR);
+                return;
             }
             else
             {
@@ -202,7 +204,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                 // The name joins local time to the millisecond with the socket id, e.g.
                 // "2020-01-02_03-04-05-006-abc". Two requests on one socket within the same
                 // millisecond would get the same name.
-                var fileName = string.Format("{0:yyyy-MM-dd_hh-mm-ss-fff}", DateTime.Now) + "-" + currentRequest.Socket.Id;
+                var fileName = string.Format("{0:yyyy-MM-dd_HH-mm-ss-fff}", DateTime.Now) + "-" + currentRequest.Socket.Id;
                 // For example, persistentDataPath + "/" + name + ".jpg".
                 var filePath = persistentDataPath + Path.DirectorySeparatorChar + fileName + aExtention;
 
@@ -221,6 +223,7 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                     currentRequest.Socket.EmitAck(currentRequest.Packet, e.Message);
 
                     SendRenderError(RenderError.SCREENSHOT_WRITE_ERROR);
+                    return;
                 }
             }
 
