@@ -1,21 +1,16 @@
-using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
-using System.Text;
-using System.Threading;
 using Lorneren.ReviewTool;
 using Lorneren.ReviewTool.Model.Enums;
 using Lorneren.ReviewTool.Model.Proxies;
 using Lorneren.ReviewTool.View.Components;
 using Lorneren.ReviewTool.View.Mediators;
 using Lorneren.Tests.Support;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Lorneren.Tests.Support.ReviewDriver;
 
 namespace Lorneren.Tests
 {
@@ -23,60 +18,31 @@ namespace Lorneren.Tests
     /// ReviewTool started as the player starts it, against the review API stand-in (node stubs/review-api/server.js
     /// on port 3001, fresh from its seed for each test), driven through its views as a user would.
     /// </summary>
-    public sealed class ReviewToolTests : IDisposable
+    public sealed class ReviewToolTests : ReviewToolTest
     {
-        readonly Process _Api;
-        readonly string _Data;
-
-        public ReviewToolTests()
-        {
-            _Data = Engine.Reset();
-            _Api = Process.Start(new ProcessStartInfo("node", Path.Combine(Repository(), "stubs", "review-api", "server.js"))
-                { RedirectStandardOutput = true, RedirectStandardError = true });
-            var theListening = new ManualResetEventSlim();
-            _Api.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening")) theListening.Set(); };
-            _Api.BeginOutputReadLine();
-            var theErrors = new StringBuilder();
-            _Api.ErrorDataReceived += (s, e) => theErrors.AppendLine(e.Data);
-            _Api.BeginErrorReadLine();
-            var theClock = Stopwatch.StartNew();
-            while (!theListening.Wait(50) && !_Api.HasExited && theClock.Elapsed.TotalSeconds < 10) { }
-            if (theListening.IsSet) return;
-            if (!_Api.HasExited) _Api.Kill();
-            _Api.WaitForExit();
-            Assert.Fail("the review API stand-in did not start (is port 3001 taken?) " + theErrors);
-        }
-
-        public void Dispose()
-        {
-            EnginePlayer.Reset();
-            _Api.Kill();
-            _Api.WaitForExit();
-        }
+        public ReviewToolTests() : base("seed.json") { }
 
         [Fact]
         public void StartChecksTheSavedToken()
         {
-            Start();
+            Start(_Data);
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<LoginViewComponent>() != null);
             Assert.Null(Shown<SessionListViewComponent>());
 
-            SaveToken("tok-u1");
-            Start();
-            Engine.RunUntil(() => State == ApplicationState.SessionList && Rows().Count == 2);
+            StartAs(_Data, "tok-u1", 2);
             Assert.Equal("Mia Manager", Shown<TopMenuViewComponent>().userName.text);
 
-            SaveToken("tok-stale");
-            Start();
+            SaveToken(_Data, "tok-stale");
+            Start(_Data);
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<DialogViewComponent>() != null);
             Assert.Equal("ERROR", Shown<DialogViewComponent>().title.text);
-            Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Settings));
+            Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Settings(_Data)));
         }
 
         [Fact]
         public void LogsInThroughTheForm()
         {
-            Start();
+            Start(_Data);
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<LoginViewComponent>() != null);
             LogIn("mia@review.test", "wrong");
             Engine.RunUntil(() => Shown<DialogViewComponent>() != null);
@@ -89,14 +55,13 @@ namespace Lorneren.Tests
 
             LogIn("mia@review.test", "manager1");
             Engine.RunUntil(() => State == ApplicationState.SessionList && Rows().Count == 2);
-            Assert.Contains("\"accessToken\":\"tok-u1-", File.ReadAllText(Settings));
+            Assert.Contains("\"accessToken\":\"tok-u1-", File.ReadAllText(Settings(_Data)));
         }
 
         [Fact]
         public void ListsTheSessionsAndUsers()
         {
-            SaveToken("tok-u1");
-            Start();
+            StartAs(_Data, "tok-u1", 2);
             var theRows = ListWithUsers();
             // Newest first.
             Assert.Equal(new[] { "X-ADV accessories", "Africa Twin red" }, theRows.Select(r => r.title.text));
@@ -114,8 +79,7 @@ namespace Lorneren.Tests
         [Fact]
         public void AssignsAnApproverAndAReviewer()
         {
-            SaveToken("tok-u1");
-            Start();
+            StartAs(_Data, "tok-u1", 2);
             ListWithUsers();
             Assert.False(Row("Africa Twin red").reviewer.GetComponent<Button>().interactable);
             Click(Row("Africa Twin red").approver.GetComponent<Button>());
@@ -124,8 +88,7 @@ namespace Lorneren.Tests
             Engine.RunUntil(() => Rows().Count == 2 && Row("Africa Twin red").approver.text == "Abe Approver");
 
             // The approver picks the reviewer.
-            SaveToken("tok-u2");
-            Start();
+            StartAs(_Data, "tok-u2", 2);
             ListWithUsers();
             Click(Row("Africa Twin red").reviewer.GetComponent<Button>());
             var theDialog = Shown<DialogViewComponent>();
@@ -139,39 +102,16 @@ namespace Lorneren.Tests
         [Fact]
         public void LogsOut()
         {
-            SaveToken("tok-u1");
-            Start();
-            Engine.RunUntil(() => Rows().Count == 2);
+            StartAs(_Data, "tok-u1", 2);
             Click(Shown<TopMenuViewComponent>().logoutButton);
             Click(Shown<DialogViewComponent>().btn1);
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<LoginViewComponent>() != null);
             Assert.Null(Proxy<ReviewManagementProxy>(ReviewManagementProxy.NAME).GetUser());
-            Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Settings));
+            Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Settings(_Data)));
 
-            Start();
+            Start(_Data);
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<LoginViewComponent>() != null);
         }
-
-        static string Repository([CallerFilePath] string aThisFile = "") { return Path.GetDirectoryName(Path.GetDirectoryName(aThisFile)); }
-
-        string Settings => Path.Combine(_Data, "configs", "settings.json");
-
-        void SaveToken(string aToken)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(Settings));
-            File.WriteAllText(Settings, "{\"_id\":\"\",\"accessToken\":\"" + aToken + "\"}");
-        }
-
-        void Start()
-        {
-            Assert.True(Player.Program.Launch("reviewtool", new Dictionary<string, string> { { "--data", _Data } }));
-            EnginePlayer.RealTime = false;
-        }
-
-        // None until the behaviour's Start has made the facade.
-        static ApplicationState State => Proxy<ApplicationProxy>(ApplicationProxy.NAME)?.State ?? ApplicationState.None;
-
-        static T Proxy<T>(string aName) where T : class { return ApplicationBehaviour.Instance.Facade?.RetrieveProxy(aName) as T; }
 
         // The rows come with the (blocking) sessions call, the users a few frames later: a user's click waits for both.
         static List<SessionItemComponent> ListWithUsers()
@@ -181,29 +121,12 @@ namespace Lorneren.Tests
             return Rows();
         }
 
-        static T Shown<T>() where T : Component { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-        static List<SessionItemComponent> Rows()
-        {
-            var theList = Shown<SessionListViewComponent>();
-            return theList == null ? new List<SessionItemComponent>() : theList.itemsContainer.GetComponentsInChildren<SessionItemComponent>().ToList();
-        }
-
-        static SessionItemComponent Row(string aTitle) { return Rows().Single(r => r.title.text == aTitle); }
-
         static void LogIn(string aEmail, string aPassword)
         {
             var theLogin = Shown<LoginViewComponent>();
             theLogin.usernameInput.text = aEmail;
             theLogin.passwordInput.text = aPassword;
             Click(theLogin.loginButton);
-        }
-
-        // A click reaches only a button that is shown and interactable.
-        static void Click(Button aButton)
-        {
-            Assert.True(aButton.gameObject.activeInHierarchy && aButton.interactable, aButton.name + " is not clickable");
-            aButton.onClick.Invoke();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Vuforia Engine (namespace Vuforia), plain: initialisation succeeds when asked, there is no
-// camera feed (no background texture) and nothing is ever tracked.
+// camera feed (no background texture) and a target is tracked only when the player or a test says the camera sees
+// it (TrackableBehaviour.SetStatus).
 using System;
 using UnityEngine;
 
@@ -108,9 +109,28 @@ namespace Vuforia
         }
     }
 
-    /// <summary>A tracked target; never tracked here.</summary>
+    public interface ITrackableEventHandler
+    {
+        void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus);
+    }
+
+    /// <summary>A target; its status changes only through SetStatus, the tracker's part.</summary>
     public class TrackableBehaviour : MonoBehaviour
     {
+        private readonly System.Collections.Generic.List<ITrackableEventHandler> _Handlers = new System.Collections.Generic.List<ITrackableEventHandler>();
+
+        public Status CurrentStatus { get; private set; }
+
+        public void RegisterTrackableEventHandler(ITrackableEventHandler handler) { _Handlers.Add(handler); }
+
+        /// <summary>The camera sees the target (TRACKED) or loses it (NO_POSE): the registered handlers are told.</summary>
+        public void SetStatus(Status aStatus)
+        {
+            var thePrevious = CurrentStatus;
+            CurrentStatus = aStatus;
+            foreach (var theHandler in _Handlers.ToArray()) theHandler.OnTrackableStateChanged(thePrevious, aStatus);
+        }
+
         public enum Status
         {
             NO_POSE,

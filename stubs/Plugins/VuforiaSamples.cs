@@ -1,10 +1,10 @@
 // Stand-in for the Vuforia sample scripts (global namespace): DefaultTrackableEventHandler and GroundPlaneUI, plain.
-// The stand-in Vuforia tracks nothing, so the found / lost handlers are never reached from it.
+// The handler registers with its target on Start and turns a status change into found (detected or tracked) / lost.
 using UnityEngine;
 using UnityEngine.Events;
 using Vuforia;
 
-public class DefaultTrackableEventHandler : MonoBehaviour
+public class DefaultTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
 {
     public UnityEvent OnTargetFound = new UnityEvent();
     public UnityEvent OnTargetLost = new UnityEvent();
@@ -14,6 +14,15 @@ public class DefaultTrackableEventHandler : MonoBehaviour
     protected virtual void Start()
     {
         mTrackableBehaviour = GetComponent<TrackableBehaviour>();
+        if (mTrackableBehaviour) mTrackableBehaviour.RegisterTrackableEventHandler(this);
+    }
+
+    public void OnTrackableStateChanged(TrackableBehaviour.Status previousStatus, TrackableBehaviour.Status newStatus)
+    {
+        if (newStatus == TrackableBehaviour.Status.DETECTED || newStatus == TrackableBehaviour.Status.TRACKED || newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)
+            OnTrackingFound();
+        else
+            OnTrackingLost();
     }
 
     protected virtual void OnTrackingFound()

@@ -1,6 +1,7 @@
 // Stand-in for the review-management API that ReviewTool calls (its staging address, http://localhost:3001):
 // users with roles and passwords, tokens, sessions with items and statuses, all held in memory from a seed file,
-// and the images uploaded with a review stored and served under /files/. Node's own http module only.
+// and the images uploaded with a review stored and served under /files/, beside the session files kept in files/
+// (asset manifests, bundles in the engine stand-in's plain format, seeded feedback images). Node's own http only.
 // Every reply is the envelope {"status":"<code>","result":{...}}; a bad password or token is HTTP 401.
 // usage: node server.js [--seed FILE] [--port N]
 const fs = require('fs');
@@ -87,9 +88,12 @@ function finish(req, res, body, userId, id) {
 
 function file(req, res, body, userId, name, query) {
     if (!tokens.has(new URLSearchParams(query).get('token'))) return fail(res, 401, 'Invalid token');
-    if (!files.has(name)) return fail(res, 404, 'No file ' + name);
-    res.writeHead(200, { 'Content-Type': 'image/jpeg', 'Content-Length': files.get(name).length });
-    res.end(files.get(name));
+    const stored = path.join(__dirname, 'files', name);
+    const data = files.get(name) || (fs.existsSync(stored) && fs.readFileSync(stored));
+    if (!data) return fail(res, 404, 'No file ' + name);
+    const type = name.endsWith('.jpg') ? 'image/jpeg' : name.endsWith('.json') ? 'application/json' : 'application/octet-stream';
+    res.writeHead(200, { 'Content-Type': type, 'Content-Length': data.length });
+    res.end(data);
     return 200;
 }
 

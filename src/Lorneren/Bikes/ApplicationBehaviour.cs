@@ -89,7 +89,7 @@ namespace Lorneren.Bikes
 		// Update is called once per frame
 		void Update()
         {
-            if (Input.GetKey(KeyCode.Escape) && OnHardBackButtonPressed != null)
+            if (Input.GetKeyDown(KeyCode.Escape) && OnHardBackButtonPressed != null)
             {
                 OnHardBackButtonPressed();
             }

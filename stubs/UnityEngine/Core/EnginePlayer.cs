@@ -108,7 +108,9 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             AndroidJavaObject.Calls.Clear();
+            UniAndroidPermission.Reset();
             AssetBundle.Reset();
+            Networking.UnityWebRequest.Hosts.Clear();
             RenderTexture.Reset();
             Shader.Reset();
             Event.current = null;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Time, Debug, Application, RuntimePlatform, SystemLanguage, Screen,
 // ScreenOrientation, SystemInfo, QualitySettings, Caching): the player sets the paths, platform and screen;
-// Debug writes to the console; OpenURL logs the URL; Quit ends EnginePlayer.Run.
+// Debug writes to the console; OpenURL logs the URL and keeps it in OpenedURLs; Quit ends EnginePlayer.Run.
 using System;
 using System.IO;
 
@@ -57,7 +57,9 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+        public static readonly System.Collections.Generic.List<string> OpenedURLs = new System.Collections.Generic.List<string>();
+
+        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); OpenedURLs.Add(url); }
         public static void Quit() { EnginePlayer.QuitRequested = true; }
 
         internal static void Reset()
@@ -69,6 +71,7 @@ namespace UnityEngine
             version = "1.0";
             systemLanguage = SystemLanguage.English;
             targetFrameRate = -1;
+            OpenedURLs.Clear();
         }
         static Application() { Reset(); }
     }

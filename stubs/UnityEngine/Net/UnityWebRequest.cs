@@ -20,6 +20,9 @@ namespace UnityEngine.Networking
         bool _Disposed;
         long _Received, _Length;
 
+        // Host -> origin that its requests go to instead: the player points a fixed host the code names at this machine.
+        public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
+
         public UnityWebRequest(string aUrl, string aMethod)
         {
             url = aUrl;
@@ -61,6 +64,9 @@ namespace UnityEngine.Networking
             _Operation = new UnityWebRequestAsyncOperation();
 
             var theMessage = new HttpRequestMessage(new HttpMethod(method), url);
+            string theOrigin;
+            if (theMessage.RequestUri != null && theMessage.RequestUri.IsAbsoluteUri && Hosts.TryGetValue(theMessage.RequestUri.Host, out theOrigin))
+                theMessage.RequestUri = new Uri(new Uri(theOrigin), theMessage.RequestUri.PathAndQuery);
             string theContentType;
             _Headers.TryGetValue("Content-Type", out theContentType);
             if (uploadHandler != null && uploadHandler.data != null) {

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Events): UnityAction delegates and UnityEvent lists of listeners,
-// invoked in the order they were added.
+// invoked in the order they were added. As in Unity, the generic UnityEvent is abstract: a field needs a class of its own.
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
+    public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> aCall) { Add(aCall); }
         public void RemoveListener(UnityAction<T0, T1> aCall) { Remove(aCall); }

@@ -58,7 +58,7 @@ namespace Alsanex.UnityLib.UI {
         }
 
         public virtual void InitButtons( ) {
-            Buttons=GetComponentsInChildren<Button>();
+            Buttons=GetComponentsInChildren<Button>(true);
         }
 
         protected virtual Button getButtonByName(string aName) {

@@ -154,7 +154,9 @@ namespace Lorneren.Bikes.Controller
 		{
 			switch (aAccessory.Type)
 			{
-				// These types can appear more than once, so they never conflict by type.
+				// These types can appear more than once, so they never conflict by type; DEFAULT is
+				// every plain accessory of the feed, whose conflicts are its incompatible ones.
+				case BikeItemType.DEFAULT:
 				case BikeItemType.INTERVAL:
 				case BikeItemType.SERVICE:
 				case BikeItemType.PAINT:
@@ -214,7 +216,6 @@ namespace Lorneren.Bikes.Controller
 					return;
 				}
 				RemoveItem(aAccessory);
-			    Invalidate(aAccessory);
 			}
 		}
 
@@ -343,7 +344,7 @@ namespace Lorneren.Bikes.Controller
 					// An accessory is fitted only if it suits both the colour and the variant. Add
 					// is expected to return false when the item is already fitted, and then no
 					// event is raised.
-					if (aAccessory.IsColourGood(Bike.Color.ID) && aAccessory.IsVariantGood(Bike.Variant.Variant))
+					if (aAccessory.IsColourGood(Bike.Color.ID) && aAccessory.IsVariantGood(Bike.Variant.ID))
 						if (Bike.Accessories.Add(aAccessory))
 							if (!internalizing)
 								Invalidate(aAccessory);

@@ -304,11 +304,9 @@ namespace Lorneren.Bikes.Model.Proxies
             {
                 foreach ( ARTrackableEventHandler target in _Targets )
                 {
-                    // This cast throws if a handler is an ARTrackableEventHandler but not a
-                    // DefaultTrackableEventHandler.
-                    DefaultTrackableEventHandler handler = (DefaultTrackableEventHandler)target; 
-                    handler.OnTargetFound.RemoveAllListeners();
-                    handler.OnTargetLost.RemoveAllListeners();
+                    // The handler's own events, which hold this proxy's listeners.
+                    target.OnTargetFound.RemoveAllListeners();
+                    target.OnTargetLost.RemoveAllListeners();
                 }
                 _Targets = null;
             }

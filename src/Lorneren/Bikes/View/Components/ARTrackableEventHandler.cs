@@ -10,8 +10,10 @@ namespace Lorneren.Bikes.View.Components
     /// </summary>
     public class ARTrackableEventHandler : DefaultTrackableEventHandler
     {
-        public UnityEvent<ARTrackableEventHandler, TrackableBehaviour> OnTargetFound;
-        public UnityEvent<ARTrackableEventHandler, TrackableBehaviour> OnTargetLost;
+        [System.Serializable] public class TargetEvent : UnityEvent<ARTrackableEventHandler, TrackableBehaviour> { }
+
+        public TargetEvent OnTargetFound;
+        public TargetEvent OnTargetLost;
 
         private TrackableBehaviour trackableBehaviour;
 

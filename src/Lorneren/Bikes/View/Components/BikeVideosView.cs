@@ -289,7 +289,7 @@ namespace Lorneren.Bikes.View.Components
         {
             // Tapping any range entry while one is expanded collapses it instead of opening
             // another.
-            if (ExpandView.BikeVideoGridItem != null && aName.IndexOf("RANGE-") != -1) CollapseRange();
+            if (ExpandView.BikeVideoGridItem != null && aName.IndexOf("CAT-") != -1) CollapseRange();
             else base.HandleButtonClick(aName);
         }
 

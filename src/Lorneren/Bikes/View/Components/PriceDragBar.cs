@@ -55,18 +55,17 @@ namespace Lorneren.Bikes.View.Components
                 this.PriceRangeSelected = aRange;                
 
                 Rect aPriceBarRect = HitArea.rect;
-                // Positions scale the absolute price by width/span without subtracting
-                // PriceRange.x, unlike UpdatePriceLabels which adds it back.
-                float aMinPriceBarPos = aPriceBarRect.width / (PriceRange.y - PriceRange.x) * this.PriceRangeSelected.x;
-                float aMaxPriceBarPos = aPriceBarRect.width / (PriceRange.y - PriceRange.x) * this.PriceRangeSelected.y;
+                // Positions are measured from the range floor, as UpdatePriceLabels reads them.
+                float aMinPriceBarPos = aPriceBarRect.width / (PriceRange.y - PriceRange.x) * (this.PriceRangeSelected.x - PriceRange.x);
+                float aMaxPriceBarPos = aPriceBarRect.width / (PriceRange.y - PriceRange.x) * (this.PriceRangeSelected.y - PriceRange.x);
 
                 ResetBars(new Vector2(aMinPriceBarPos, aMaxPriceBarPos));
             }   
 
             // Setting a range from code does not count as a user change, so the flag is cleared
             // after the labels are refreshed.
-            HasUpdatedFilter = false;
             UpdatePriceLabels();
+            HasUpdatedFilter = false;
         }
 
         public void ResetFilter()

@@ -266,6 +266,7 @@ namespace Lorneren.Bikes.View.Mediators
 			View.Categories.Clear();
 			View.PriceRange = new Vector2(0f, 0f);
 			View.Popup.PriceFilter.DragBar.ResetFilter();
+			View.Popup.FilterList.SelectedItems.Clear();
 			PopulateFilterOptions();
 		}
 

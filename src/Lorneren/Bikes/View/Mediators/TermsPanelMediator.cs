@@ -140,9 +140,9 @@ namespace Lorneren.Bikes.View.Mediators
 					int aSplitIndex = termsAndConditions.Substring(0, 15000).LastIndexOf("\n");
 
 					TermsPanelView.bodyText1.text = "\n" + termsAndConditions.Substring(0, aSplitIndex);
-					// The length omits the final character of the terms, e.g. split 14990 of 20000
-					// gives 5008 characters, indices 14991 to 19998.
-					string text2 = termsAndConditions.Substring(aSplitIndex+1, termsAndConditions.Length - aSplitIndex-2);
+					// The rest after the line break, e.g. split 14990 of 20000 gives 5009 characters,
+					// indices 14991 to 19999.
+					string text2 = termsAndConditions.Substring(aSplitIndex+1, termsAndConditions.Length - aSplitIndex-1);
 					TermsPanelView.bodyText2.text = text2 + "\n\n\n";
 				}			
 				

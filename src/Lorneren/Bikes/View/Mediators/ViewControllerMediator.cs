@@ -255,8 +255,8 @@ namespace Lorneren.Bikes.View.Mediators
         {
             var tARProxy = (ARProxy)Facade.RetrieveProxy(ARProxy.NAME);
 
-            // Any finished transition outside RangeMenu stops AR if it is running.
-            if ((TheApplicationProxy.State != ApplicationState.RangeMenu) && tARProxy.IsStarted)
+            // Any finished transition outside AR stops AR if it is running.
+            if ((TheApplicationProxy.State != ApplicationState.AR) && tARProxy.IsStarted)
             {
                 SendNotification(ApplicationNotifications.StopAR);
             }

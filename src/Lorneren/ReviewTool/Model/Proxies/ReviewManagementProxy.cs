@@ -468,6 +468,9 @@ namespace Lorneren.ReviewTool.Model.Proxies {
 				// The selection notice goes out before the status notice.
 				if (value != null && this._currentSession != value) {
 					this._currentSession = value;
+					// The previous session's item goes with it; the new session's first item, if
+					// any, is selected once the session is loaded.
+					this._currentSessionItem = null;
 
 					this.SendNotification(ReviewToolNotification.SELECTED_SESSION_CHANGED, value);
 

@@ -1124,8 +1124,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
 
             foreach (BikeUspVO theUsp in aModel.Usps)
             {
-                // Loaded prefab cameras are not instantiated. Every variant that shares this USP
-                // therefore gets the same camera object.
+                // The loaded prefab camera is copied for each variant below.
                 Camera theTransitionCamera = Resources.Load<Camera>("Prefabs/Cameras/" + theUsp.Camera);
                 if (theTransitionCamera == null)
                 {
@@ -1153,6 +1152,8 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                     VariantVO theVariantVO = GetVariant(theVariant, aModel.Id);
                     if (theVariantVO != null)
                     {
+                        // A camera of its own for each variant, so each keeps its own pose.
+                        theTransitionCamera = UnityEngine.Object.Instantiate(theTransitionCamera);
                         if(theVariantVO.Features == null)
                         {
                             theVariantVO.Features = new List<FeatureVO>();
@@ -1162,8 +1163,6 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                         if (theCustomCamera != null)
                         {
                             Debug.LogWarning("Found custom camera data: " + theCustomCamera.CameraID + " - variant: " + theVariant + " pos: " + theCustomCamera.Position + " - rot: " + theCustomCamera.Rotation);
-                            // Sets the pose on the shared camera instance. After the loop it keeps
-                            // the last variant's pose, not one per variant.
                             theTransitionCamera.transform.position = theCustomCamera.Position;
                             theTransitionCamera.transform.rotation = Quaternion.Euler(theCustomCamera.Rotation.x, theCustomCamera.Rotation.y, theCustomCamera.Rotation.z);
                             // NaN means no field of view was given, so the prefab value is kept.
@@ -1373,6 +1372,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                             if (_AccessoryMap[modelId].ContainsKey(theChildId))
 							{
 								kit.AddChild(_AccessoryMap[modelId][theChildId]);
+								_AccessoryMap[modelId][theChildId].Type = BikeItemType.KITITEM;
 							}
 							else
 							{

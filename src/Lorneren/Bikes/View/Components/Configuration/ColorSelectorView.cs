@@ -166,7 +166,7 @@ namespace Lorneren.Bikes.View.Components.Configuration
 
                 // Reads the texture before the object is destroyed, since the button's child image
                 // is gone afterwards.
-                var texture = item.GetComponentInChildren<UnityEngine.UI.Image>().sprite.texture;
+                var texture = item.transform.Find("Image").GetComponent<UnityEngine.UI.Image>().sprite.texture;
                 Destroy(item.gameObject);
                 // The swatch sprite's texture is destroyed with its asset allowed, so a sprite
                 // shared elsewhere loses its texture too.

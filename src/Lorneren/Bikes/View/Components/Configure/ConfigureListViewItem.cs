@@ -145,7 +145,7 @@ namespace Lorneren.Bikes.View.Components.Configure
                 Label.color = new Color(23f/255f, 20f/255f, 20f/255f, _IsOption ? 0.5f : 1f);
                 PlusIcon.color = new Color(PlusIcon.color.r, PlusIcon.color.g, PlusIcon.color.b, aIsOption ? 0.5f : 1f);
 
-                var aButtonText = AddButton.transform.GetComponentInChildren<Text>();
+                var aButtonText = AddButton.transform.GetComponentInChildren<Text>(true);
                 if(aButtonText)
                 {
                     aButtonText.text = _IsOption ? _RemoveLabel.ToUpper() : _AddLabel.ToUpper(); 

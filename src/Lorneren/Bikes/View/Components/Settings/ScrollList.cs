@@ -67,7 +67,7 @@ namespace Lorneren.Bikes.View.Components.Settings
 			{
 				Button theRow = Instantiate(Template, Content);
 				theRow.gameObject.SetActive(true);
-				theRow.GetComponentInChildren<Text>().text = _Items[i].Label;
+				theRow.GetComponentInChildren<Text>(true).text = _Items[i].Label;
 				((RectTransform)theRow.transform).anchoredPosition = new Vector2(0f, -thePadding - i * ItemHeight);
 				int theIndex = i;
 				theRow.onClick.AddListener(() => HandleRowClick(theIndex));

@@ -94,7 +94,7 @@ namespace Lorneren.Bikes.View.Components.Configure.Packs
 
             Price.GetComponent<Text>().text = _Pack.Price;
 
-            var theImages = AddButton.gameObject.GetComponentsInChildren<Image>();
+            var theImages = AddButton.gameObject.GetComponentsInChildren<Image>(true);
             // The button image order is assumed fixed: index 0 shows for packs already chosen
             // (remove), index 1 for the rest (add).
             AddButton.targetGraphic = theImages[_Pack.IsOption ? 0 : 1];
@@ -104,7 +104,7 @@ namespace Lorneren.Bikes.View.Components.Configure.Packs
             var theTitle = _Pack.IsOption
                 ? LanguageUtilities.GetText("APP_CONFIGURATION_REMOVE", "N/A")
                 : LanguageUtilities.GetText("APP_CONFIGURATION_ADD", "N/A");
-            AddButton.gameObject.GetComponentInChildren<Text>().text = theTitle.ToUpper();
+            AddButton.gameObject.GetComponentInChildren<Text>(true).text = theTitle.ToUpper();
 
             // Coroutines cannot start on an inactive object; when hidden, Show starts the
             // scrolling check instead.
@@ -128,7 +128,7 @@ namespace Lorneren.Bikes.View.Components.Configure.Packs
             theGameObject.transform.localScale = Vector2.one;
             theGameObject.transform.Find("Title").gameObject.GetComponent<Text>().text = aItem.Title;
 
-            theGameObject.GetComponentInChildren<Button>().onClick.AddListener(() => HandleItemClick(aItem.ID));
+            theGameObject.GetComponentInChildren<Button>(true).onClick.AddListener(() => HandleItemClick(aItem.ID));
             // Items added while hidden start transparent so the scene's own fade can bring them
             // in.
             theGameObject.GetComponent<CanvasGroup>().alpha = _Visible ? 1 : 0;

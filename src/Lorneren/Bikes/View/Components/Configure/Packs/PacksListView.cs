@@ -74,7 +74,7 @@ namespace Lorneren.Bikes.View.Components.Configure.Packs
             // The separator line is dropped under the last pack only.
             theGameObject.transform.Find("Line").gameObject.SetActive(!aIsLastItem);
 
-            theGameObject.GetComponentInChildren<Button>().onClick.AddListener(() => HandleItemClick(aItem.ID));
+            theGameObject.GetComponentInChildren<Button>(true).onClick.AddListener(() => HandleItemClick(aItem.ID));
 
             var theCanvasGroup = theGameObject.GetComponent<CanvasGroup>();
             if (theCanvasGroup != null)
