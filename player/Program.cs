@@ -79,6 +79,21 @@ namespace Player
             return string.Join(Path.PathSeparator.ToString(), theRoots);
         }
 
+        /// <summary>The child at aPath below aParent, made where missing ("" is aParent itself).</summary>
+        public static Transform Node(Transform aParent, string aPath)
+        {
+            var theTransform = aParent;
+            foreach (var theName in aPath.Split('/', StringSplitOptions.RemoveEmptyEntries)) {
+                var theChild = theTransform.Find(theName);
+                if (theChild == null) {
+                    theChild = new GameObject(theName).transform;
+                    theChild.SetParent(theTransform, false);
+                }
+                theTransform = theChild;
+            }
+            return theTransform;
+        }
+
         /// <summary>A scene root: an active GameObject of that name, with the component asked for.</summary>
         public static T Root<T>(string aName, Transform aParent = null) where T : Component
         {

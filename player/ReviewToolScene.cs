@@ -112,15 +112,7 @@ namespace Player
         // The child at aPath (made where missing; "" is aParent itself), with the components asked for.
         static Transform Node(Transform aParent, string aPath, params Type[] aTypes)
         {
-            var theTransform = aParent;
-            foreach (var theName in aPath.Split('/', StringSplitOptions.RemoveEmptyEntries)) {
-                var theChild = theTransform.Find(theName);
-                if (theChild == null) {
-                    theChild = new GameObject(theName).transform;
-                    theChild.SetParent(theTransform, false);
-                }
-                theTransform = theChild;
-            }
+            var theTransform = Program.Node(aParent, aPath);
             foreach (var theType in aTypes)
                 if (theTransform.gameObject.GetComponent(theType) == null) theTransform.gameObject.AddComponent(theType);
             return theTransform;

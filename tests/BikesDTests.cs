@@ -355,8 +355,7 @@ namespace Lorneren.Tests
                 Frames(10);
             }
             Click("SELECT-" + aBike);
-            Engine.RunUntil(() => State == ApplicationState.Explore && Object.FindObjectOfType<ModelController>().BikeInstance?.name == aBike);
-            Frames(30);
+            UntilExplored(aBike);
         }
 
         // As the list's remove does it.
@@ -376,14 +375,6 @@ namespace Lorneren.Tests
             Frames(aFrames);
             Input.SetKey(KeyCode.Escape, false);
             Frames(1);
-        }
-
-        static void Turn()
-        {
-            int theWidth = Screen.width;
-            Screen.width = Screen.height;
-            Screen.height = theWidth;
-            Frames(5);
         }
 
         static Image[] Dots(FeatureSlider aSlider)
@@ -449,9 +440,6 @@ namespace Lorneren.Tests
             Frames(5);
         }
 
-        // A view as its mediator holds it, shown or not.
-        static T Mediated<T>(string aMediator) { return (T)Facade.RetrieveMediator(aMediator).ViewComponent; }
-
         static string[] Rows() { return Mediated<BikeSelector>("BikeSelectorMediator").Items.Select(i => i.name).ToArray(); }
 
         static void SelectRow(string aName)
@@ -478,7 +466,6 @@ namespace Lorneren.Tests
             Frames(2);
         }
 
-        static BikeConfiguration.Model Model(string aName) { return Proxy<BikeProxy>(BikeProxy.NAME).Models.Single(m => m.Name == aName); }
         static AssetFileManifestVO Bundle(string aName) { return Proxy<AssetBundlesProxy>(AssetBundlesProxy.NAME).GetAssetFileByAssetBundleName(aName); }
 
         static string[] ActiveParts(GameObject aBike)

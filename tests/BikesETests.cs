@@ -481,7 +481,7 @@ namespace Lorneren.Tests
         // As the bike list does with SELECT: downloads the bike's bundle, then selects the downloaded model.
         static void Open(string aId = "AfricaTwin-2019")
         {
-            var theModel = Proxy<BikeProxy>(BikeProxy.NAME).Models.Find(m => m.Name == aId);
+            var theModel = Model(aId);
             if (!theModel.AssetBundleLoaded) {
                 bool theDone = false;
                 Proxy<AssetBundlesProxy>(AssetBundlesProxy.NAME).GetAsset(theModel.AssetBundleName, () => theDone = true, e => throw e);
@@ -516,7 +516,7 @@ namespace Lorneren.Tests
 
         static ConfigurePanelView Panel { get { return ((ConfigureMediator)Facade.RetrieveMediator(ConfigureMediator.NAME)).ConfigurationView; } }
 
-        static ViewController ViewController { get { return (ViewController)Facade.RetrieveMediator(ViewControllerMediator.NAME).ViewComponent; } }
+        static ViewController ViewController { get { return Mediated<ViewController>(ViewControllerMediator.NAME); } }
 
         static void Category(string aID)
         {

@@ -25,7 +25,7 @@ namespace Lorneren.Tests
     /// </summary>
     public class BikesFTests : IClassFixture<BikesFTests.App>
     {
-        public class App : BikesApp, IDisposable
+        public class App : BikesApp
         {
             public App() : base(CopyOfFeeds())
             {
@@ -40,11 +40,7 @@ namespace Lorneren.Tests
             public string Launch(ApplicationState aState = ApplicationState.RangeMenu, string aData = null, bool aSkipOnBoarding = true)
             {
                 aData = aData ?? Path.Combine(Data, Guid.NewGuid().ToString("N"));
-                var theOptions = new Dictionary<string, string> { ["--data"] = aData, ["--feeds"] = Feeds };
-                if (aSkipOnBoarding && aState != ApplicationState.OnBoarding) theOptions["--skip-onboarding"] = "";
-                Player.Program.Launch("bikes", theOptions);
-                EnginePlayer.RealTime = false;
-                Engine.RunUntil(() => State == aState, 30);
+                Start(aData, aState, aSkipOnBoarding && aState != ApplicationState.OnBoarding);
                 Frames(20);
                 return aData;
             }
@@ -56,12 +52,6 @@ namespace Lorneren.Tests
                 var theText = File.ReadAllText(theFile);
                 File.WriteAllText(theFile, aChange(theText));
                 return new Restore(() => File.WriteAllText(theFile, theText));
-            }
-
-            void IDisposable.Dispose()
-            {
-                Dispose();
-                Directory.Delete(FeedFolder, true);
             }
 
             class Restore : IDisposable
@@ -87,7 +77,7 @@ namespace Lorneren.Tests
             Assert.Equal("en", thePanel.GetCurrentCountry());
 
             // Saved bikes: the choice waits for the dialog; No moves the list back.
-            var theDialog = ViewOf<NotificationsPanel>("NotificationsPanelMediator");
+            var theDialog = Mediated<NotificationsPanel>("NotificationsPanelMediator");
             ClickRow(thePanel, "Deutschland (Deutsch)");
             Engine.RunUntil(() => theDialog.Visible);
             Assert.Equal("CHANGE COUNTRY", theDialog.notificationsTitleText.text);
@@ -124,7 +114,7 @@ namespace Lorneren.Tests
             _App.Launch();
             SaveABike();
             var thePanel = OpenCountries();
-            var theDialog = ViewOf<NotificationsPanel>("NotificationsPanelMediator");
+            var theDialog = Mediated<NotificationsPanel>("NotificationsPanelMediator");
             var theSeen = Listen("LocaleUpdate", "ShowNotificationPanel");
             ClickRow(thePanel, "International (English)");
             Assert.Empty(theSeen);
@@ -192,7 +182,7 @@ namespace Lorneren.Tests
             var theLinks = Listen("OpenExternalLink");
             theDetails.FindDealerButton.onClick.Invoke();
             Assert.Equal(Proxy<LinksProxy>(LinksProxy.NAME).GetFindDealerLink(), theLinks.Single().Value);
-            Click(ViewOf<NotificationsPanel>("NotificationsPanelMediator"), "No");
+            Click(Mediated<NotificationsPanel>("NotificationsPanelMediator"), "No");
 
             // Back closes the details first, then the catalogue.
             theCatalogue.BackButton.onClick.Invoke();
@@ -288,7 +278,7 @@ namespace Lorneren.Tests
         {
             _App.Launch();
             Click(View<RangeMenuView>(), "VIDEOS");
-            var theVideos = ViewOf<BikeVideosView>("BikeVideosMediator");
+            var theVideos = Mediated<BikeVideosView>("BikeVideosMediator");
             Engine.RunUntil(() => State == ApplicationState.BikeVideos && theVideos.Visible);
             Frames(30);
             Assert.Equal(new[] { "CAT-Adventure:ADVENTURE", "CAT-Racing:RACING" }, theVideos.GridView.GetItems().Select(i => i.name + ":" + i.transform.Find("Text").GetComponent<Text>().text));
@@ -307,7 +297,7 @@ namespace Lorneren.Tests
             Assert.Equal(new[] { "VID-vid-fb" }, theExpand.GridView.GetItems().Select(i => i.name));
 
             var theSeen = Listen("OpenVideoPlayer", "VideoPlayerClosed");
-            var thePlayer = ViewOf<VideoPlayerView>("VideoPlayerMediator");
+            var thePlayer = Mediated<VideoPlayerView>("VideoPlayerMediator");
             Click(theExpand, "VID-vid-fb");
             Frames(5);
             Assert.Equal("vid-fb", theSeen.Single().Value);
@@ -330,7 +320,7 @@ namespace Lorneren.Tests
         public void TheFirstStartShowsTheOnboardingVideoUntilSkippedAndNotAgain()
         {
             var theData = _App.Launch(ApplicationState.OnBoarding);
-            var theView = ViewOf<OnBoardingView>("OnBoardingMediator");
+            var theView = Mediated<OnBoardingView>("OnBoardingMediator");
             var theLayout = Layout("LayoutPortrait");
             Assert.Equal("SKIP", theLayout.SkipText.text);
             Assert.True(Indicator.activeSelf);
@@ -365,7 +355,7 @@ namespace Lorneren.Tests
             Click(Layout("LayoutPortrait"), "SkipButton");
             Frames(30);
             OpenBike("ADVENTURE", "AfricaTwin-2019");
-            var theHint = ViewOf<RotateDeviceView>("RotateDeviceMediator");
+            var theHint = Mediated<RotateDeviceView>("RotateDeviceMediator");
             Assert.True(theHint.Visible);
             Assert.Equal("Rotate your device", theHint.Title.text);
 
@@ -393,7 +383,7 @@ namespace Lorneren.Tests
         public void TheDialogAnswersItsHandlerAndTheIndicatorAndBlockerFollowTheirRequesters()
         {
             _App.Launch();
-            var theDialog = ViewOf<NotificationsPanel>("NotificationsPanelMediator");
+            var theDialog = Mediated<NotificationsPanel>("NotificationsPanelMediator");
             var theAnswers = new List<bool>();
             Send("RequestNotificationPanel", new NotificationRequestVO { NotificationType = NotificationType.RemoveBike, ResponseHandler = theAnswers.Add });
             Frames(20);
@@ -422,7 +412,7 @@ namespace Lorneren.Tests
             Send("HideActivityIndicator", "B");
             Assert.False(Indicator.activeSelf);
 
-            var theBlocker = ViewOf<BlockerView>("UIBlockerMediator");
+            var theBlocker = Mediated<BlockerView>("UIBlockerMediator");
             Send("BlockViewFromInteraction", true);
             Assert.True(theBlocker.gameObject.activeSelf);
             Send("BlockViewFromInteraction", false);
@@ -431,15 +421,13 @@ namespace Lorneren.Tests
 
         // ---- the user's way through the views
 
-        static T ViewOf<T>(string aMediator) { return (T)Facade.RetrieveMediator(aMediator).ViewComponent; }
-
         // The onboarding layout made from the template of that name.
         static OnBoardingLayout Layout(string aTemplate)
         {
-            return ViewOf<OnBoardingView>("OnBoardingMediator").GetComponentsInChildren<OnBoardingLayout>().Single(l => l.name == aTemplate + "(Clone)");
+            return Mediated<OnBoardingView>("OnBoardingMediator").GetComponentsInChildren<OnBoardingLayout>().Single(l => l.name == aTemplate + "(Clone)");
         }
 
-        static GameObject Indicator { get { return (GameObject)Facade.RetrieveMediator("ActivityIndicatorMediator").ViewComponent; } }
+        static GameObject Indicator { get { return Mediated<GameObject>("ActivityIndicatorMediator"); } }
 
         static void Click(Component aView, string aName)
         {
@@ -462,32 +450,26 @@ namespace Lorneren.Tests
             Frames(30);
         }
 
-        static SettingsPanelView OpenCountries()
+        static SettingsPanelView OpenCountries() { return OpenSettings<SettingsPanelView>("LANGUAGE", "SettingsPanelMediator"); }
+
+        static TermsPanel OpenTerms() { return OpenSettings<TermsPanel>("TERMS", "TermsPanelMediator"); }
+
+        // From the range menu: the settings, then the entry given, until its panel shows.
+        static T OpenSettings<T>(string aEntry, string aMediator) where T : Alsanex.UnityLib.UI.BaseButtonBehavior
         {
             Click(View<RangeMenuView>(), "OpenSettings");
             Engine.RunUntil(() => State == ApplicationState.SettingsMenu);
             Frames(20);
-            Click(View<SettingsMenuView>(), "LANGUAGE");
-            var thePanel = ViewOf<SettingsPanelView>("SettingsPanelMediator");
+            Click(View<SettingsMenuView>(), aEntry);
+            var thePanel = Mediated<T>(aMediator);
             Engine.RunUntil(() => thePanel.Visible);
             return thePanel;
-        }
-
-        static TermsPanel OpenTerms()
-        {
-            Click(View<RangeMenuView>(), "OpenSettings");
-            Engine.RunUntil(() => State == ApplicationState.SettingsMenu);
-            Frames(20);
-            Click(View<SettingsMenuView>(), "TERMS");
-            var theTerms = ViewOf<TermsPanel>("TermsPanelMediator");
-            Engine.RunUntil(() => theTerms.Visible);
-            return theTerms;
         }
 
         static AccessoryCatalogueView OpenCatalogue()
         {
             Click(View<RangeMenuView>(), "ACCESSORIES");
-            var theCatalogue = ViewOf<AccessoryCatalogueView>("AccessoryCatalogueMediator");
+            var theCatalogue = Mediated<AccessoryCatalogueView>("AccessoryCatalogueMediator");
             Engine.RunUntil(() => State == ApplicationState.AccessoriesCatalogue && theCatalogue.MenuItems.Count > 0 && !Indicator.activeSelf);
             Frames(30);
             return theCatalogue;
@@ -556,20 +538,11 @@ namespace Lorneren.Tests
             Click(View<BikeSelectView>(), "SELECT-" + aBike);
             Frames(30);
             Click(View<BikeSelectView>(), "DownloadButton");
-            var theModel = Proxy<BikeProxy>(BikeProxy.NAME).Models.Single(m => m.Name == aBike);
+            var theModel = Model(aBike);
             Engine.RunUntil(() => theModel.AssetBundleLoaded);
             Frames(10);
             Click(View<BikeSelectView>(), "SELECT-" + aBike);
-            Engine.RunUntil(() => State == ApplicationState.Explore && Object.FindObjectOfType<ModelController>().BikeInstance?.name == aBike);
-            Frames(30);
-        }
-
-        static void Turn()
-        {
-            int theWidth = Screen.width;
-            Screen.width = Screen.height;
-            Screen.height = theWidth;
-            Frames(5);
+            UntilExplored(aBike);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Lorneren.Bikes.View.Components;
 using Lorneren.Bikes.View.Components.Loading;
@@ -10,6 +11,7 @@ using Lorneren.ReviewTool.Model.Proxies;
 using Lorneren.ReviewTool.View.Components;
 using Lorneren.ReviewTool.View.Mediators;
 using Lorneren.Tests.Support;
+using SFB;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -133,6 +135,10 @@ namespace Lorneren.Tests
             Click(Shown<DialogViewComponent>().btn1);
             Assert.DoesNotContain("POST /api/sessionitem/review/i1", _Api.Log);
 
+            // A cancelled file dialog picks no reference image.
+            Click(theAnnotation.referenceButton);
+            Assert.False(theAnnotation.referenceImage.gameObject.activeSelf);
+
             theAnnotation.commentInput.text = "Mirror missing";
             Click(theAnnotation.sendButton);
             Engine.RunUntil(() => !Busy && Status("i1") == "Internal rejected" && Item("Front").feedbackCount.text == "1");
@@ -154,8 +160,19 @@ namespace Lorneren.Tests
             Pause();
             Click(Review.approveChangesButton);
             Shown<AnnotationViewComponent>().commentInput.text = "Topbox colour";
+            // A 20x10 JPEG picked in the file dialog goes up as the reference image, beside the screenshot.
+            var theReference = Path.Combine(_Data, "reference.jpg");
+            File.WriteAllBytes(theReference, new Texture2D(20, 10).EncodeToJPG(90));
+            StandaloneFileBrowserDesktop.Paths.Enqueue(theReference);
+            Click(Shown<AnnotationViewComponent>().referenceButton);
+            Assert.Equal(20, Shown<AnnotationViewComponent>().referenceImage.texture.width);
             Click(Shown<AnnotationViewComponent>().sendButton);
             Engine.RunUntil(() => !Busy && Status("i4") == "Internal approved with changes" && Item("Rear").feedbackCount.text == "1");
+            Assert.Equal(new[] { "screenshot", "referenceImage" }, Api.CurrentSession.sessionItems.Single(i => i._id == "i4").status.Last().data.files.Select(f => f.fileType));
+            Click(Item("Rear").feedbackButton);
+            theFeedback = Feedback().Single();
+            Engine.RunUntil(() => theFeedback.refImage.sprite != null);
+            Assert.Equal((100, 50), (theFeedback.refImage.sprite.texture.width, theFeedback.refImage.sprite.texture.height));
         }
 
         [Fact]

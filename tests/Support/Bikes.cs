@@ -7,8 +7,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Lorneren.Bikes;
+using Lorneren.Bikes.Configuration;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.Proxies;
+using Lorneren.Bikes.View.Components;
 using PureMVC.Interfaces;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -72,12 +74,17 @@ namespace Lorneren.Tests.Support
             return theCopy;
         }
 
-        /// <summary>Launches Bikes afresh (same data folder: downloads and saved bikes stay) and runs it to the range menu.</summary>
-        public void Start()
+        /// <summary>
+        /// Launches Bikes afresh and runs it to the state given (the range menu by default): on the data folder given, else
+        /// on Data (downloads and saved bikes stay); with --skip-onboarding unless told not to.
+        /// </summary>
+        public void Start(string aData = null, ApplicationState aState = ApplicationState.RangeMenu, bool aSkipOnBoarding = true)
         {
-            Player.Program.Launch("bikes", new Dictionary<string, string> { ["--data"] = Data, ["--feeds"] = Feeds, ["--skip-onboarding"] = "" });
+            var theOptions = new Dictionary<string, string> { ["--data"] = aData ?? Data, ["--feeds"] = Feeds };
+            if (aSkipOnBoarding) theOptions["--skip-onboarding"] = "";
+            Player.Program.Launch("bikes", theOptions);
             EnginePlayer.RealTime = false;
-            Engine.RunUntil(() => State == ApplicationState.RangeMenu, 30);
+            Engine.RunUntil(() => State == aState, 30);
         }
 
         public void Dispose()
@@ -112,6 +119,27 @@ namespace Lorneren.Tests.Support
 
         /// <summary>The scene's (active) view of that type.</summary>
         public static T View<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+        /// <summary>A view as its mediator holds it, shown or not.</summary>
+        public static T Mediated<T>(string aMediator) { return (T)Facade.RetrieveMediator(aMediator).ViewComponent; }
+
+        public static BikeConfiguration.Model Model(string aName) { return Proxy<BikeProxy>(BikeProxy.NAME).Models.Single(m => m.Name == aName); }
+
+        /// <summary>Runs until Explore shows the bike of that name, then 30 frames more.</summary>
+        public static void UntilExplored(string aBike)
+        {
+            Engine.RunUntil(() => State == ApplicationState.Explore && Object.FindObjectOfType<ModelController>().BikeInstance?.name == aBike);
+            Frames(30);
+        }
+
+        /// <summary>The device turned: the screen's width and height swapped, then 5 frames.</summary>
+        public static void Turn()
+        {
+            int theWidth = Screen.width;
+            Screen.width = Screen.height;
+            Screen.height = theWidth;
+            Frames(5);
+        }
 
         /// <summary>Records the notifications of the given names sent from now on (name, body), through a mediator.</summary>
         public static List<KeyValuePair<string, object>> Listen(params string[] aNames)

@@ -4,8 +4,8 @@ using UnityEngine.UI;
 namespace Lorneren.ReviewTool.View.Components
 {
 	/// <summary>
-	/// The feedback dialog: the item's title, the decision being made, a screenshot of the scene
-	/// and a comment field, with send and cancel buttons.
+	/// The feedback dialog: the item's title, the decision being made, a screenshot of the scene,
+	/// a comment field and an optional reference image, with send and cancel buttons.
 	/// </summary>
 	public class AnnotationViewComponent : MonoBehaviour, IViewComponent
 	{
@@ -14,6 +14,7 @@ namespace Lorneren.ReviewTool.View.Components
 
 		public event SendDelegate OnSend;
 		public event ButtonClickDelegate OnCancel;
+		public event ButtonClickDelegate OnPickReference;
 
 		public Text title;
 		public Text status;
@@ -21,15 +22,18 @@ namespace Lorneren.ReviewTool.View.Components
 		public InputField commentInput;
 		public Button sendButton;
 		public Button cancelButton;
+		public Button referenceButton;
+		public RawImage referenceImage;
 
 		private void Awake()
 		{
 			sendButton.onClick.AddListener(() => OnSend?.Invoke(commentInput.text));
 			cancelButton.onClick.AddListener(() => OnCancel?.Invoke());
+			referenceButton.onClick.AddListener(() => OnPickReference?.Invoke());
 		}
 
 		/// <summary>
-		/// Fills the dialog for a new decision; the comment starts empty.
+		/// Fills the dialog for a new decision; the comment and reference image start empty.
 		/// </summary>
 		public void SetContent(string aTitle, string aStatus, Texture aScreenshot)
 		{
@@ -37,6 +41,13 @@ namespace Lorneren.ReviewTool.View.Components
 			status.text = aStatus;
 			screenshot.texture = aScreenshot;
 			commentInput.text = "";
+			SetReferenceImage(null);
+		}
+
+		public void SetReferenceImage(Texture aImage)
+		{
+			referenceImage.texture = aImage;
+			referenceImage.gameObject.SetActive(aImage != null);
 		}
 
 		public void Show()

@@ -1,18 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Lorneren.Bikes.View.Components.Viewcontroller;
 using Lorneren.ReviewTool.Model.Enums;
 using Lorneren.ReviewTool.Model.VO;
 using Lorneren.ReviewTool.View.Components;
 using PureMVC.Interfaces;
+using SFB;
 using UnityEngine;
 
 namespace Lorneren.ReviewTool.View.Mediators
 {
 	/// <summary>
 	/// Mediator for the feedback dialog of a reject or approve-with-changes decision. It shows the
-	/// item with a screenshot of the scene and sends the comment and screenshot as an annotation
-	/// with the decision held in AnnotationsProxy.CurrentStatus.
+	/// item with a screenshot of the scene, lets the user pick a reference image from disk, and sends
+	/// the comment and images as an annotation with the decision held in AnnotationsProxy.CurrentStatus.
 	/// </summary>
 	public class AnnotationMediator : BaseMediator
 	{
@@ -20,6 +22,7 @@ namespace Lorneren.ReviewTool.View.Mediators
 
 		private SessionItem _SessionItem;
 		private Texture2D _Screenshot;
+		private Texture2D _ReferenceImage;
 
 		public AnnotationViewComponent View
 		{
@@ -47,6 +50,7 @@ namespace Lorneren.ReviewTool.View.Mediators
 			HideView();
 			View.OnSend += View_OnSend;
 			View.OnCancel += View_OnCancel;
+			View.OnPickReference += View_OnPickReference;
 		}
 
 		public override void HandleNotification(INotification aNotification)
@@ -78,6 +82,7 @@ namespace Lorneren.ReviewTool.View.Mediators
 		{
 			_SessionItem = aSessionItem;
 			_Screenshot = CaptureScene();
+			_ReferenceImage = null;
 
 			View.SetContent(aSessionItem.title, TheAnnotationsProxy.CurrentStatus, _Screenshot);
 			ShowView();
@@ -127,8 +132,25 @@ namespace Lorneren.ReviewTool.View.Mediators
 				sessionItemID = _SessionItem._id,
 				comments = aComment,
 				sessionItemStatus = TheAnnotationsProxy.CurrentStatus,
-				annotatedImage = _Screenshot
+				annotatedImage = _Screenshot,
+				referenceImage = _ReferenceImage
 			});
+		}
+
+		/// <summary>
+		/// Opens the file dialog; a cancelled dialog keeps the image picked before, if any.
+		/// </summary>
+		private void View_OnPickReference()
+		{
+			string[] thePaths = StandaloneFileBrowser.OpenFilePanel("Reference image", "", new[] { new ExtensionFilter("Image", "jpg", "jpeg", "png") }, false);
+			if (thePaths.Length == 0)
+			{
+				return;
+			}
+
+			_ReferenceImage = new Texture2D(2, 2);
+			_ReferenceImage.LoadImage(File.ReadAllBytes(thePaths[0]));
+			View.SetReferenceImage(_ReferenceImage);
 		}
 
 		/// <summary>
