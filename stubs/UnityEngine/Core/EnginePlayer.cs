@@ -23,7 +23,6 @@ namespace UnityEngine
         static bool _QuitSent;
 
         public static bool QuitRequested { get; internal set; }
-        // Other stand-ins clear their own statics here (subscribed from their static constructors).
         // Run paces frames to the wall clock (one per deltaTime), so Time keeps up with real network replies.
         public static bool RealTime { get; set; } = true;
 
