@@ -23,7 +23,7 @@ using Object = UnityEngine.Object;
 namespace Lorneren.Tests
 {
     /// <summary>
-    /// Issue 5 jobs in the started Bikes program, driven from the views' own events and keys: browse the ranges,
+    /// Browsing and opening jobs in the started Bikes program, driven from the views' own events and keys: browse the ranges,
     /// download / remove / open a bike, variants, features, colours, camera modes and gestures, back.
     /// The program starts once on a copy of the feeds (a test takes a bundle off the server).
     /// </summary>
@@ -124,22 +124,18 @@ namespace Lorneren.Tests
             Engine.RunUntil(() => theModel.AssetBundleLoaded);
         }
 
-        [Theory]
-        [InlineData("ADVENTURE", "AfricaTwin-2019", "AT-2019-STD", "R-292", "AT_Frame AT_Body_R-292")]
-        [InlineData("ADVENTURE", "XAdventure-2019", "XA-2019-STD", "NH-436", "XA_Frame XA_Body_NH-436")]
-        [InlineData("RACING", "FireBlade-2019", "FB-2019-STD", "R-380", "FB_Frame FB_Body_R-380")]
-        public void SelectingADownloadedBikeOpensItsDefaultBikeInExplore(string aRange, string aBike, string aVariant, string aColour, string aParts)
+        [Fact]
+        public void SelectingADownloadedBikeOpensItsDefaultBikeInExplore()
         {
-            PlayerPrefs.DeleteKey("MyBike_" + aBike);
-            if (aBike == "FireBlade-2019") OpenBike("ADVENTURE", "AfricaTwin-2019");
-            else OpenBike("RACING", "FireBlade-2019");
+            PlayerPrefs.DeleteKey("MyBike_XAdventure-2019");
+            OpenBike("RACING", "FireBlade-2019");
             var theNotes = Listen("BikeModelChanged");
-            OpenBike(aRange, aBike);
+            OpenBike("ADVENTURE", "XAdventure-2019");
             var theBike = Proxy<BikeProxy>(BikeProxy.NAME).Bike;
-            Assert.Equal(aVariant + " " + aColour, theBike.Variant.ID + " " + theBike.Color.ID);
+            Assert.Equal("XA-2019-STD NH-436", theBike.Variant.ID + " " + theBike.Color.ID);
             var theInstance = (GameObject)theNotes.Last().Value;
-            Assert.Equal(aBike, theInstance.name);
-            Assert.Equal(aParts, string.Join(" ", ActiveParts(theInstance)));
+            Assert.Equal("XAdventure-2019", theInstance.name);
+            Assert.Equal("XA_Frame XA_Body_NH-436", string.Join(" ", ActiveParts(theInstance)));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ using Object = UnityEngine.Object;
 namespace Lorneren.Tests
 {
     /// <summary>
-    /// Bikes issue 6 through the started program, from an open Africa Twin: accessories and packs, prices and the
+    /// Bikes configuration jobs through the started program, from an open Africa Twin: accessories and packs, prices and the
     /// shop list, outbound links, share, AR and the analytics they log.
     /// </summary>
     public class BikesETests : IClassFixture<BikesETests.App>

@@ -19,7 +19,7 @@ using Object = UnityEngine.Object;
 namespace Lorneren.Tests
 {
     /// <summary>
-    /// Issue 7 through the started program: settings and market, terms, accessory catalogue, video gallery,
+    /// Bikes menu jobs through the started program: settings and market, terms, accessory catalogue, video gallery,
     /// onboarding, dialog / busy indicator / blocker / rotate hint. Each test launches Bikes afresh on a data
     /// folder of its own, against a copy of the feeds whose image and video URLs name this fixture's server.
     /// </summary>

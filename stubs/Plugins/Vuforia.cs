@@ -141,8 +141,6 @@ namespace Vuforia
 
         public struct StatusChangeResult
         {
-            public Status PreviousStatus;
-            public Status NewStatus;
         }
     }
 }

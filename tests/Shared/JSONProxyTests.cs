@@ -41,5 +41,12 @@ namespace Lorneren.Tests.Shared
             _Server.Put("Data/1/ranges/index.JSON", "{not json");
             Assert.Equal("adv", ((Hashtable) ((ArrayList) Engine.Await(_Proxy.GetJSON(theUrl, true, "ranges"))["ranges"])[0])["id"]);
         }
+
+        [Fact]
+        public void RejectsWhenTheServerFailsAndNoCopyIsStored()
+        {
+            _Server.Put("Data/1/markets/index.JSON", "", 500);
+            Assert.ThrowsAny<Exception>(() => Engine.Await(_Proxy.GetJSON(_Server.Root + "Data/1/markets/index.JSON", true, "markets")));
+        }
     }
 }

@@ -1,6 +1,5 @@
 using Lorneren.RenderServer.View.Components;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Lorneren.RenderServer
 {

@@ -1,6 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.SerializeField, RequireComponent, ExecuteInEditMode, AddComponentMenu;
-// UnityEngine.Serialization, UnityEngine.SceneManagement and UnityEngine.Assertions, which the code imports but
-// does not call).
+// Stand-in for the Unity engine (UnityEngine.SerializeField, RequireComponent, ExecuteInEditMode, AddComponentMenu).
 using System;
 
 namespace UnityEngine
@@ -24,23 +22,4 @@ namespace UnityEngine
     {
         public AddComponentMenu(string menuName, int order) { }
     }
-}
-
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName) { }
-    }
-}
-
-namespace UnityEngine.SceneManagement
-{
-    public static class SceneManager { }
-}
-
-namespace UnityEngine.Assertions
-{
-    public static class Assert { }
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 
     public static class GL
     {
-        public const int QUADS = 7;
-
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }

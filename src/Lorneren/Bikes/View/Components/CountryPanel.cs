@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Lorneren.Bikes.Controller.Commands;
 using Lorneren.Bikes.View.Components.Settings;
-using UnityEngine.Assertions;
 using System.Linq;
 
 

@@ -6,7 +6,6 @@ using Lorneren.Bikes.Model.VO.API;
 using PureMVC.Interfaces;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Lorneren.Bikes.Model;
 
 namespace Lorneren.Bikes.View.Mediators

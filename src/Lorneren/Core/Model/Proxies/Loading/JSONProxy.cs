@@ -66,8 +66,8 @@ namespace Lorneren.Core.Model.Proxies.Loading
         
 
         /// <summary>
-        /// The promise always resolves, never rejects; on any failure it hands back GetCachedJSON,
-        /// which ignores expiry and may end in the bundled resource.
+        /// On any failure it hands back GetCachedJSON, which ignores expiry and may end in the
+        /// bundled resource; with neither, the promise rejects.
         /// </summary>
         public IPromise<Hashtable> GetJSON(string filePath, bool cache = true, string aFileId = null)
         {

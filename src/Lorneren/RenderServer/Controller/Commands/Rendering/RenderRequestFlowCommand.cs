@@ -100,7 +100,6 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
             basicBikeVO.ID = aRequest.BikeId;
 
             AssetMapVO bikeMap = GetAssetMappingProxy().GetAssetMapOfVariant(basicBikeVO.ID);
-            // An unknown bike id also returns with no error or ack.
             if (bikeMap == null)
             {
                 //NOT FOUND!

@@ -3,7 +3,6 @@ using Lorneren.ReviewTool.Model.VO;
 using PureMVC.Interfaces;
 using PureMVC.Patterns;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Lorneren.ReviewTool.Controller.Commands.Prepare
 {
