@@ -132,6 +132,7 @@ namespace Player
             var theRangeItem = Child(theViews[typeof(RangeSelectView)], "GridView/gridViewItem", typeof(Button));
             Child(theRangeItem, "Background", typeof(Image));
             Child(theRangeItem, "Text", typeof(Text));
+            Child(theViews[typeof(RangeSelectView)], "BackToRangeButton", typeof(Button));
             var theBikeSelect = theViews[typeof(BikeSelectView)];
             foreach (var theItem in new[] { "SingleBikeItem", "MultiBikeItem" }) {
                 foreach (var theButton in new[] { "MainButton", "MoreButton" }) Child(theBikeSelect, theItem + "/" + theButton, typeof(Button));

@@ -60,6 +60,8 @@ namespace Lorneren.Tests
             Click("BackToCategoryButton");
             Engine.RunUntil(() => theClosed.Count == 1 && !theList.isActiveAndEnabled);
             Assert.True(View<RangeSelectView>().Visible);
+            Click("BackToRangeButton");
+            Engine.RunUntil(() => State == ApplicationState.RangeMenu);
             Assert.Equal(new[] { "FireBlade-2019" }, OpenRange("RACING").MenuItems.Select(i => i.ID));
         }
 
@@ -113,7 +115,8 @@ namespace Lorneren.Tests
             } finally {
                 File.WriteAllBytes(theServerFile, theContent);
             }
-            Assert.All(theNotes, n => Assert.Equal(NotificationType.NetworkError, ((NotificationRequestVO)n.Value).NotificationType));
+            Assert.Equal(NotificationType.NetworkError, ((NotificationRequestVO)Assert.Single(theNotes).Value).NotificationType);
+            Assert.DoesNotContain(Object.FindObjectsOfType<BikeSelectDownloadIndicator>(), d => d.transform.parent.name == "FireBlade-2019");
             Assert.False(theModel.AssetBundleLoaded);
             Assert.False(File.Exists(Bundle("fireblade").StoredFilePath));
 
@@ -129,8 +132,10 @@ namespace Lorneren.Tests
         {
             PlayerPrefs.DeleteKey("MyBike_XAdventure-2019");
             OpenBike("RACING", "FireBlade-2019");
+            Engine.RunUntil(() => LogoWidth() == 2);
             var theNotes = Listen("BikeModelChanged");
             OpenBike("ADVENTURE", "XAdventure-2019");
+            Engine.RunUntil(() => LogoWidth() == 4);
             var theBike = Proxy<BikeProxy>(BikeProxy.NAME).Bike;
             Assert.Equal("XA-2019-STD NH-436", theBike.Variant.ID + " " + theBike.Color.ID);
             var theInstance = (GameObject)theNotes.Last().Value;
@@ -449,6 +454,13 @@ namespace Lorneren.Tests
         {
             return Object.FindObjectOfType<TitleOverlay>().GetComponentsInChildren<CanvasGroup>().Where(g => g.alpha > 0.5f && g.transform.Find("Title"))
                 .Select(g => g.transform.Find("Title").GetComponent<Text>().text).LastOrDefault();
+        }
+
+        // The width of the logo the title overlay shows: the sample logos are blank, FireBlade's 2 wide, XAdventure's 4.
+        static int LogoWidth()
+        {
+            return Object.FindObjectOfType<TitleOverlay>().GetComponentsInChildren<CanvasGroup>().Where(g => g.alpha > 0.5f && g.GetComponent<Image>())
+                .Select(g => g.GetComponent<Image>().sprite.texture.width).LastOrDefault();
         }
 
         static Button ButtonNamed(string aName) { return Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == aName); }

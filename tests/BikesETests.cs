@@ -49,7 +49,7 @@ namespace Lorneren.Tests
             Click(View<UserMenuView>().transform, "ConfigureButton");
             Category("luggage");
             Assert.Equal(ApplicationState.ConfigureCategoryList, State);
-            Assert.Equal(new[] { "SIDE CASES ¤799.00 ADD", "TOP BOX ¤399.00 ADD" },
+            Assert.Equal(new[] { "SIDE CASES £799.00 ADD", "TOP BOX £399.00 ADD" },
                 Rows("luggage").Select(r => r.Label.text + " " + r.Price.text + " " + r.AddButton.GetComponentInChildren<Text>().text));
             var theSeen = Listen("BikeItemChanged");
             Click(Row("luggage", "at_topbox").AddButton);
@@ -189,7 +189,7 @@ namespace Lorneren.Tests
             Frames(5);
             Assert.Equal(ApplicationState.ConfigurePacksDetail, State);
             var theDetails = View<PacksDetailsView>();
-            Assert.Equal("TOP BOX SIDE CASES ¤999.00 ADD", string.Join(" ", theDetails.ParentTransform.GetComponentsInChildren<Text>().Select(t => t.text))
+            Assert.Equal("TOP BOX SIDE CASES £999.00 ADD", string.Join(" ", theDetails.ParentTransform.GetComponentsInChildren<Text>().Select(t => t.text))
                 + " " + theDetails.Price.GetComponent<Text>().text + " " + theDetails.AddButton.GetComponentInChildren<Text>().text);
             Assert.Equal("AT_Topbox AT_Sidecases", theParts());
             Assert.Equal("", Fitted);
@@ -210,7 +210,7 @@ namespace Lorneren.Tests
             Assert.Equal(ApplicationState.ConfigurePacksList, State);
             Assert.Equal("", theParts());
             var theRow = View<PacksListView>().ParentTransform.Find("COMFORT PACK");
-            Assert.Equal("COMFORT PACK 2 ITEMS ¤999.00", string.Join(" ", new[] { "Layout/Title", "Layout/DetailsLayout/Details", "Layout/DetailsLayout/Price" }.Select(n => theRow.Find(n).GetComponent<Text>().text)));
+            Assert.Equal("COMFORT PACK 2 ITEMS £999.00", string.Join(" ", new[] { "Layout/Title", "Layout/DetailsLayout/Details", "Layout/DetailsLayout/Price" }.Select(n => theRow.Find(n).GetComponent<Text>().text)));
             Click(theRow.GetComponent<Button>());
             Assert.Equal(ApplicationState.ConfigurePacksDetail, State);
             Assert.Equal("AT_Topbox AT_Sidecases", theParts());
@@ -237,17 +237,17 @@ namespace Lorneren.Tests
             Click(View<UserMenuView>().transform, "ShopListButton");
             Assert.Equal(ApplicationState.ShopList, State);
             var theList = View<ShopList>();
-            Assert.Equal("AFRICA TWIN ¤14,199.00 | Matte Black ¤14,199.00 | ¤15,896.00",
+            Assert.Equal("AFRICA TWIN £14,199.00 | Matte Black £14,199.00 | £15,896.00",
                 theList.BikeTitle.text + " " + theList.BikePrice.text + " | " + theList.ColorTitle.text + " " + theList.ColorPrice.text + " | " + theList.TotalPrice.text);
-            Assert.Equal(new[] { "Comfort Pack ¤999.00 REMOVE", "Protection Kit ¤449.00 REMOVE", "Low seat ¤249.00 REMOVE" }, ShopRows(theList));
+            Assert.Equal(new[] { "Comfort Pack £999.00 REMOVE", "Protection Kit £449.00 REMOVE", "Low seat £249.00 REMOVE" }, ShopRows(theList));
 
             // A row takes its item off the bike and stays, to be added back.
             Click(theList.transform.Find("at_seat_low").GetComponent<Button>());
             Assert.Equal("at_engineguard at_handguards at_kit_protection at_sidecases at_topbox | at_pack_comfort", Fitted);
-            Assert.Equal("Low seat ¤249.00 ADD", ShopRows(View<ShopList>())[2]);
-            Assert.Equal("¤15,647.00", theList.TotalPrice.text);
+            Assert.Equal("Low seat £249.00 ADD", ShopRows(View<ShopList>())[2]);
+            Assert.Equal("£15,647.00", theList.TotalPrice.text);
             Click(View<ShopList>().transform.Find("at_seat_low").GetComponent<Button>());
-            Assert.Equal("¤15,896.00", theList.TotalPrice.text);
+            Assert.Equal("£15,896.00", theList.TotalPrice.text);
 
             Click(theList.transform, "CloseButton");
             Assert.Equal(ApplicationState.Explore, State);
@@ -260,7 +260,7 @@ namespace Lorneren.Tests
         {
             // As the country settings set it, before a bike is opened.
             _App.Start();
-            Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "de";
+            Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "de-DE";
             Engine.RunUntil(() => Proxy<LocalizationProxy>(LocalizationProxy.NAME).GetText("APP_CTA_DEALER") == "Händler finden" && Proxy<BikeProxy>(BikeProxy.NAME).Models.Count == 3, 30);
             try {
                 PlayerPrefs.DeleteKey("MyBike_AfricaTwin-2019");
@@ -268,16 +268,15 @@ namespace Lorneren.Tests
                 Panel.AddAccessory("at_topbox");
                 Frames(2);
                 var thePricing = Proxy<PricingProxy>(PricingProxy.NAME);
-                // The market code is the culture: "de" (neutral) has no currency of its own.
-                Assert.Equal("13.999,00 ¤ 14.398,00 ¤", thePricing.BikePriceFormatted + " " + thePricing.TotalPriceFormatted);
+                Assert.Equal("13.999,00 € 14.398,00 €", thePricing.BikePriceFormatted + " " + thePricing.TotalPriceFormatted);
                 Landscape();
                 Click(View<UserMenuView>().transform, "ShopListButton");
                 // A colour with no price of its own costs the variant's.
-                Assert.Equal("Grand-Prix-Rot 13.999,00 ¤ | Topcase 399,00 ¤ ENTFERNEN", View<ShopList>().ColorTitle.text + " " + View<ShopList>().ColorPrice.text + " | " + ShopRows(View<ShopList>()).Single());
+                Assert.Equal("Grand-Prix-Rot 13.999,00 € | Topcase 399,00 € ENTFERNEN", View<ShopList>().ColorTitle.text + " " + View<ShopList>().ColorPrice.text + " | " + ShopRows(View<ShopList>()).Single());
             }
             finally {
                 GoTo(ApplicationState.RangeMenu);
-                Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "en";
+                Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "en-GB";
                 Engine.RunUntil(() => Proxy<LocalizationProxy>(LocalizationProxy.NAME).GetText("APP_CTA_DEALER") == "Find a dealer", 30);
             }
         }
@@ -320,7 +319,7 @@ namespace Lorneren.Tests
             Assert.Equal("http://127.0.0.1:8642/links/dealer?utm_source=Bike_Configurator&utm_medium=MC_App&utm_campaign=Menu", Application.OpenedURLs.Single());
 
             var theFeeds = CopyOfFeeds();
-            var theCopy = Path.Combine(theFeeds, "api", "products", "v1", "en", "app-content");
+            var theCopy = Path.Combine(theFeeds, "api", "products", "v1", "en-GB", "app-content");
             File.WriteAllText(theCopy, File.ReadAllText(theCopy).Replace("\"http://127.0.0.1:8642/links/dealer\"", "\"0800123456\""));
             using (var theApp = new BikesApp(theFeeds)) {
                 theApp.Start();
@@ -413,11 +412,11 @@ namespace Lorneren.Tests
             Assert.Contains(Analytics(), l => l.StartsWith("event Configurator ARTime="));
             Assert.Contains("event Configurator ARStop=AT-2019-STD", Analytics());
 
-            // Started again, the marker is reported once.
+            // Started again, Vuforia is initialised again and the marker is reported once.
             theSeen.Clear();
-            Click(GameObject.Find("StartARButton").GetComponent<FadeButton>());
+            StartAR();
             Object.FindObjectOfType<TrackableBehaviour>().SetStatus(TrackableBehaviour.Status.TRACKED);
-            Assert.Single(theSeen);
+            Assert.Equal(new[] { "ARStarted", "ARMarkerFound" }, theSeen.Select(s => s.Key));
         }
 
         [Fact]

@@ -70,11 +70,15 @@ namespace Lorneren.Tests
         [Fact]
         public void ChangingTheCountryAsksBeforeClearingSavedBikesAndLoadsTheNewMarket()
         {
-            _App.Launch();
+            // Saved in an earlier run: this run has not opened the bike's model.
+            var theData = _App.Launch();
             SaveABike();
+            Application.Quit();
+            EnginePlayer.Run(1);
+            _App.Launch(aData: theData);
             var thePanel = OpenCountries();
             Assert.Equal(new[] { "International (English)", "Deutschland (Deutsch)" }, thePanel.CountryList.Items.Select(i => i.Label));
-            Assert.Equal("en", thePanel.GetCurrentCountry());
+            Assert.Equal("en-GB", thePanel.GetCurrentCountry());
 
             // Saved bikes: the choice waits for the dialog; No moves the list back.
             var theDialog = Mediated<NotificationsPanel>("NotificationsPanelMediator");
@@ -85,7 +89,7 @@ namespace Lorneren.Tests
             Click(theDialog, "No");
             Frames(30);
             Assert.False(theDialog.Visible);
-            Assert.Equal("en", thePanel.GetCurrentCountry());
+            Assert.Equal("en-GB", thePanel.GetCurrentCountry());
 
             ClickRow(thePanel, "Deutschland (Deutsch)");
             Engine.RunUntil(() => theDialog.Visible);
@@ -94,7 +98,7 @@ namespace Lorneren.Tests
             var theUpdates = Listen("LocaleUpdate");
             Click(thePanel, "CloseSettings");
             Assert.False(PlayerPrefs.HasKey("MyBike_AfricaTwin-2019"));
-            Assert.Equal("de", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
+            Assert.Equal("de-DE", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
             Engine.RunUntil(() => Proxy<ProductDataProxy>(ProductDataProxy.NAME).BikeCategories.Values.Any(c => c.Name == "Abenteuer"));
             Assert.Single(theUpdates);
             Assert.Equal("Einstellungen", thePanel.headerText.text);
@@ -125,7 +129,7 @@ namespace Lorneren.Tests
             Click(thePanel, "CloseSettings");
             Frames(60);
             Assert.Equal("ShowNotificationPanel", theSeen.Single().Key);
-            Assert.Equal("en", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
+            Assert.Equal("en-GB", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
             Assert.True(PlayerPrefs.HasKey("MyBike_AfricaTwin-2019"));
             Assert.False(thePanel.gameObject.activeSelf);
         }
@@ -149,7 +153,7 @@ namespace Lorneren.Tests
         public void LongTermsAreSplitAtALineBreakWithNothingLost()
         {
             var theLong = string.Concat(Enumerable.Range(1, 400).Select(n => "Clause " + n + ": the prices shown are recommended retail prices.\n")) + "End.";
-            using (_App.Feed("api/products/v1/en/app-content", t => t.Replace("\"1. The prices shown are recommended retail prices.\\n2. Accessories may differ by market.\"", Newtonsoft.Json.JsonConvert.ToString(theLong))))
+            using (_App.Feed("api/products/v1/en-GB/app-content", t => t.Replace("\"1. The prices shown are recommended retail prices.\\n2. Accessories may differ by market.\"", Newtonsoft.Json.JsonConvert.ToString(theLong))))
                 _App.Launch();
             var theTerms = OpenTerms();
             Assert.True(theTerms.bodyText1.text.Length <= 15001);
@@ -262,7 +266,7 @@ namespace Lorneren.Tests
         public void TheGridShowsAtMostFiftyPartsAndCountsThemAll()
         {
             var theParts = string.Join(",", Enumerable.Range(1, 60).Select(n => "{\"partNumber\":\"P-" + n + "\",\"name\":\"Part " + n + "\",\"price\":" + (100 + n) + ",\"bikeIds\":[\"AfricaTwin-2019\"]}"));
-            using (_App.Feed("api/products/v1/en/accessories", t => "{\"categories\":[{\"iconType\":\"parts\",\"iconName\":\"Parts\",\"accessories\":[" + theParts + "]}]}"))
+            using (_App.Feed("api/products/v1/en-GB/accessories", t => "{\"categories\":[{\"iconType\":\"parts\",\"iconName\":\"Parts\",\"accessories\":[" + theParts + "]}]}"))
             {
                 _App.Launch();
                 var theCatalogue = OpenCatalogue();

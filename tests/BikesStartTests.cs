@@ -38,13 +38,13 @@ namespace Lorneren.Tests
         {
             _App.Start();
             // As the country settings set it: the data reloads for the market, without starting over.
-            Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "de";
+            Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market = "de-DE";
             Engine.RunUntil(() => Proxy<ProductDataProxy>(ProductDataProxy.NAME).BikeCategories.Values.Any(c => c.Name == "Abenteuer")
                 && Proxy<BikeProxy>(BikeProxy.NAME).Models.Count == 3, 30);
             Assert.Equal(ApplicationState.RangeMenu, State);
 
             _App.Start();
-            Assert.Equal("de", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
+            Assert.Equal("de-DE", Proxy<LocalizationProxy>(LocalizationProxy.NAME).Market);
             Assert.Equal("Abenteuer", Proxy<LocalizationProxy>(LocalizationProxy.NAME).GetText("APP_RANGE_ADVENTURE"));
             Assert.Equal(3, Proxy<BikeProxy>(BikeProxy.NAME).Models.Count);
         }

@@ -134,6 +134,12 @@ namespace Lorneren.Bikes.Model.Proxies
 				RegisterTrackables();
 				CreateRenderTextures();
 
+				// StopAR unloads Vuforia, so a later start initializes it again.
+				if (VuforiaRuntime.Instance.InitializationState == VuforiaRuntime.InitState.NOT_INITIALIZED)
+				{
+					VuforiaRuntime.Instance.InitVuforia();
+				}
+
 				_VuforiaBehaviour.gameObject.SetActive( true );
 				_VuforiaBehaviour.enabled = true;
                 

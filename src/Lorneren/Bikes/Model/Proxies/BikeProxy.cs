@@ -64,14 +64,14 @@ namespace Lorneren.Bikes.Model.Proxies
         }
 
 		/// <summary>
-		/// With an empty model it checks every model known to the product data.
+		/// With an empty model it checks every model of the bike data.
 		/// </summary>
 		public bool HasMyBike(string model = "")
         {
             if (model != "")
                 return PlayerPrefs.HasKey(MY_BIKE_PLAYER_PREFS_KEY + "_" + model);
 
-            List<string> allModelKeys = TheProductDataProxy.GetModels();
+            List<string> allModelKeys = Models.ConvertAll(m => m.Name);
             for (var i = 0; i < allModelKeys.Count; i++)
             {
                 if (PlayerPrefs.HasKey(MY_BIKE_PLAYER_PREFS_KEY + "_" + allModelKeys[i])) return true;
@@ -189,7 +189,7 @@ namespace Lorneren.Bikes.Model.Proxies
         {
             bool call = IsMyBike;
 
-            List<string> allModelKeys = TheProductDataProxy.GetModels();
+            List<string> allModelKeys = Models.ConvertAll(m => m.Name);
             allModelKeys.ForEach((model) => {
                 PlayerPrefs.DeleteKey( CreateMyBikeKey(model) );
             });

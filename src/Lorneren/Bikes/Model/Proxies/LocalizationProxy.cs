@@ -224,10 +224,7 @@ namespace Lorneren.Bikes.Model.Proxies
 							{
                                 _Regions = new List<RegionVO>();
 								ArrayList list = data[ "regions" ] as ArrayList;
-								// Read before the loop while _Regions is still empty, so this is
-								// the raw stored value only when it is "en"; otherwise it resolves
-								// to "en".
-								string storedMarket = Market;
+								string storedMarket = PlayerPrefs.GetString(PLAYER_PREFS_LOCALE_KEY);
 								string validMarket = null;
 								foreach ( Hashtable item in list )
 								{

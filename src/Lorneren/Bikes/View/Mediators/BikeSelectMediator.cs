@@ -413,9 +413,10 @@ namespace Lorneren.Bikes.View.Mediators
 
 					delegate(System.Exception exception) 
 					{ 
-						// Resets state so the model can be downloaded again; no message or
-						// indicator update happens on this path.
+						// Resets state so the model can be downloaded again, and takes the
+						// indicator away; no message is sent on this path.
 						theModel.State	= ModelState.NotLoaded;
+						Menu.UpdateDownloadState (theProgress, theModel.State);
 					},
 
 					delegate(float progress) 

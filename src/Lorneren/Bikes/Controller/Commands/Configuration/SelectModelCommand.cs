@@ -134,13 +134,14 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
                     texture = Resources.Load<Texture2D>("Textures/default_title");
                 }
 
-                // The sprite is built with a centred pivot, but neither it nor the Image is
-                // assigned here.
+                // The sprite is built with a centred pivot.
                 Sprite TheSprite = Sprite.Create(texture,
                 new Rect(0, 0, texture.width, texture.height),
                 new Vector2(0.5f, 0.5f));
 
                 Image TheImage = logoObject.GetComponent<Image>();
+                TheImage.sprite = TheSprite;
+                aModel.Logo = logoObject;
 
                 CheckModelLoaded(aModel, true);
                 }).Catch(e =>

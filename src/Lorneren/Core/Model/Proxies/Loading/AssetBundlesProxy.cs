@@ -300,7 +300,6 @@ namespace Lorneren.Core.Model.Proxies.Loading
 						}
 					}).Catch(exception => {
 						reject(exception);
-						SendNotification("RequestNotificationPanel", new NotificationRequestVO() {NotificationType = NotificationType.NetworkError, ResponseHandler = yesNo => {}});
 					});
 				}
 			});
