@@ -22,6 +22,7 @@ namespace Lorneren.Tests
     {
         public const string GoodRequest = "{\"bikeid\":\"AT-2019-STD\",\"bikecolor\":\"R-292\",\"partid\":[\"at_topbox\",\"at_sidecases\"]}";
         public const string UnknownBike = "{\"bikeid\":\"NO-SUCH-BIKE\",\"bikecolor\":\"R-292\"}";
+        public const string BadCamera = "{\"bikeid\":\"XA-2019-STD\",\"bikecolor\":\"R-380\",\"camera\":\"front\"}";
         public const string NextRequest = "{\"bikeid\":\"XA-2019-ABS\",\"bikecolor\":\"NH-436\",\"partid\":[\"xa_handguards\"],\"camera\":\"2\"}";
 
         readonly List<Process> _Processes = new List<Process>();
@@ -30,7 +31,7 @@ namespace Lorneren.Tests
 
         public string Feeds { get; }
 
-        public RenderServerRun() : this(GoodRequest, UnknownBike, NextRequest) { }
+        public RenderServerRun() : this(GoodRequest, UnknownBike, BadCamera, NextRequest) { }
 
         internal RenderServerRun(params string[] aRequests)
         {
@@ -98,7 +99,7 @@ namespace Lorneren.Tests
         }
     }
 
-    /// <summary>The RenderServer started in this process as the player does, serving the hub's three requests.</summary>
+    /// <summary>The RenderServer started in this process as the player does, serving the hub's four requests.</summary>
     public class RenderServerTests : IClassFixture<RenderServerRun>
     {
         readonly RenderServerRun _Run;
@@ -151,11 +152,13 @@ namespace Lorneren.Tests
         }
 
         [Fact]
-        public void AnswersAnUnknownBikeWithAnErrorAndRendersTheNextRequest()
+        public void AnswersAnUnknownBikeAndAnUnreadableCameraWithErrorsAndRendersTheNextRequest()
         {
             Assert.Equal("requestRender 2 " + RenderServerRun.UnknownBike + " -> null", _Run.WaitLine("requestRender 2 "));
-            Assert.Equal(new[] { "errorRequest \"Unable to render request: Bike data is unknown\"" }, _Run.Lines("errorRequest"));
-            Assert.True(File.Exists(AnsweredPath(_Run.WaitLine("requestRender 3 "))));
+            Assert.Equal("requestRender 3 " + RenderServerRun.BadCamera + " -> null", _Run.WaitLine("requestRender 3 "));
+            Assert.Equal(new[] { "errorRequest \"Unable to render request: Bike data is unknown\"", "errorRequest \"Unable to render request: Camera data is unknown\"" },
+                _Run.Lines("errorRequest"));
+            Assert.True(File.Exists(AnsweredPath(_Run.WaitLine("requestRender 4 "))));
         }
 
         [Fact]

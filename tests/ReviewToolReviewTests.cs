@@ -57,10 +57,14 @@ namespace Lorneren.Tests
         {
             StartAs(_Data, "tok-u1", 4);
             Open("Africa Twin red");
+            Click(Item("Side"));
             BackToList();
             Click(Row("Empty draft").GetComponent<Button>());
             Engine.RunUntil(() => State == ApplicationState.Review && !Busy && Review != null && Items().Count == 0);
             Assert.Null(Api.CurrentSessionItem);
+            // Nothing is shown to approve or reject.
+            Assert.Equal("", Review.reviewItemTitle.text);
+            Assert.False(Review.approveButton.gameObject.activeInHierarchy || Review.rejectButton.gameObject.activeInHierarchy);
         }
 
         [Fact]

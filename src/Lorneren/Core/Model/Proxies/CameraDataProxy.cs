@@ -48,7 +48,10 @@ namespace Lorneren.Core.Model.Proxies
 		{
 			CameraTransform aCamera = new CameraTransform();
 						
-			float aRotY = float.Parse(aPresetID);
+			// The preset is a yaw in degrees; one that is not a number gives null.
+			if (!float.TryParse(aPresetID, out float aRotY)) {
+				return null;
+			}
 			if (!float.IsNaN(aRotY)) {
 				aCamera.Rotation = Quaternion.Euler(0, aRotY, 0);
 			}

@@ -482,7 +482,8 @@ namespace Lorneren.ReviewTool.Model.Proxies {
 		public SessionItem CurrentSessionItem {
 			get { return this._currentSessionItem; }
 			set {
-				if (value != null && this._currentSessionItem != value) {
+				// Null (a session without items) always goes out, so the view drops the previous item.
+				if (value == null || this._currentSessionItem != value) {
 					this._currentSessionItem = value;
 
 					this.SendNotification(ReviewToolNotification.SELECTED_SESSION_ITEM_CHANGED, value);

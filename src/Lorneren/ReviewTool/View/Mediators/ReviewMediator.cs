@@ -485,8 +485,8 @@ namespace Lorneren.ReviewTool.View.Mediators
         }
 
         /// <summary>
-        /// Enables or disables the review buttons depending on whether the current user may review,
-        /// and only while the Review state is active.
+        /// Shows the review buttons only while there is a current item and the current user may
+        /// review, and only while the Review state is active.
         /// </summary>
         private void UpdateApprovalState()
         {
@@ -495,13 +495,22 @@ namespace Lorneren.ReviewTool.View.Mediators
 
             bool canUserReview = TheReviewManagementProxy.CanUserReview();
             Debug.Log("UpdateApprovalState: Can user review: " + canUserReview);
-            View.SetReviewButtonsActive(canUserReview);
+            View.SetReviewButtonsActive(canUserReview && TheReviewManagementProxy.CurrentSessionItem != null);
         }
 
         private void OnSelectedSessionItemChanged(SessionItem sessionItem)
         {
             if (TheApplicationProxy.State != ViewState)
                 return;
+
+            // No current item (a session without items): its title is cleared and the review
+            // buttons hidden.
+            if (sessionItem == null)
+            {
+                View.SetCurrentReviewItemTitle("");
+                UpdateApprovalState();
+                return;
+            }
 
             View.SetCurrentReviewItemTitle(sessionItem.title);
             View.SetFeedbackViewItemTitle(sessionItem.title);

@@ -160,11 +160,18 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                 Screenshot = new Texture2D(theWidth, theHeight, TextureFormat.RGB24, false);
             }
 
-            // A request names its camera preset; without one the camera stays where it is.
+            // A request names its camera preset; without one the camera stays where it is, and one
+            // that can't be read is answered with the camera error.
             RenderRequestVO theRequest = GetRenderRequest();
             if (!string.IsNullOrEmpty(theRequest.Camera))
             {
-                GetCameraDataProxy().GetCamera(theRequest.Camera).ApplyTo(MainCam);
+                var theCamera = GetCameraDataProxy().GetCamera(theRequest.Camera);
+                if (theCamera == null)
+                {
+                    SendRenderError(RenderError.CAMERA_ERROR);
+                    return;
+                }
+                theCamera.ApplyTo(MainCam);
             }
 
             MainCam.targetTexture = AARenderTexture;
