@@ -153,6 +153,7 @@ namespace Alsanex.UnityLib.Input {
 		/// the queue and fire at once.
 		/// </summary>
 		protected void Awake() {
+			DontDestroyOnLoad(gameObject);
 			//Finger Management
 			Input.FingerGestures.OnFingerDown += delegate (int i, Vector2 pos) {
 				BeginTouch.Invoke(this, new MonoTouchEventArgs(i, pos));
