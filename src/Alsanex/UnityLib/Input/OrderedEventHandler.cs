@@ -86,8 +86,9 @@ namespace Alsanex.UnityLib.Input {
 				}
 				// max is fixed before the loop, which is safe because edits made during the loop
 				// go to the copy.
-				for (int i = 0, max = _InvocationList.Count; i < max && !aArgs.Used; i++) {
-					_InvocationList[i].Listener(aCaller, aArgs);
+				List<InvocationListItem> list = _InvocationList;
+				for (int i = 0, max = list.Count; i < max && !aArgs.Used; i++) {
+					list[i].Listener(aCaller, aArgs);
 				}
 				// If nothing changed during the loop, both fields point at the same list again.
 				if (_MutableList == null)
