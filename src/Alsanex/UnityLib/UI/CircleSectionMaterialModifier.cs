@@ -44,7 +44,7 @@ namespace Alsanex.UnityLib.UI
             {
                 _Material = Instantiate<Material>(aBaseMaterial);
                 // The copy is hidden and unsaved so it never lands in scenes or assets. It is
-                // freed only when the base material changes.
+                // freed when the base material changes or the component is destroyed.
                 _Material.hideFlags = HideFlags.HideAndDontSave;
                 _BaseMaterial = aBaseMaterial;
             }
@@ -52,6 +52,15 @@ namespace Alsanex.UnityLib.UI
             UpdateMaterial();
 
             return _Material;
+        }
+
+        void OnDestroy()
+        {
+            if (_Material != null)
+            {
+                DestroyImmediate(_Material);
+                _Material = null;
+            }
         }
 
         /// <summary>

@@ -94,6 +94,11 @@ namespace Lorneren.Bikes.View.Components.ViewController
             }
         }
 
+        private void OnDestroy()
+        {
+            if (this._Material != null) UnityEngine.Object.Destroy(this._Material);
+        }
+
         private void UpdateMaterial()
         {
             // Falls back to a shader named AlphaBlend; if none is found the material is removed

@@ -89,6 +89,11 @@ namespace Lorneren.Bikes.View.Components.ViewController {
             Graphics.Blit(InputTexture, aTargetTexture);
         }
 
+        private void OnDestroy()
+        {
+            if (_Material != null) Destroy(_Material);
+        }
+
         private void UpdateMaterial()
         {
             // An explicitly assigned shader wins; otherwise the shader named "ARBackground" is
