@@ -40,10 +40,11 @@ namespace Alsanex.UnityLib.UI
         }
 
         /// <summary>
-        /// base.OnEnable is not called here. Only the rect and clip direction are set up.
+        /// base.OnEnable is called here to register with the canvas. Then the rect and clip direction are set up.
         /// </summary>
         protected override void OnEnable()
         {
+            base.OnEnable();
             _RectTransform = GetComponent<RectTransform>();
 
             ValidateHitArea();
