@@ -21,8 +21,9 @@ namespace Alsanex.UnityLib.Utilities.Exec {
                 
                 // Shell execution must be off for the output redirects below to be allowed.
                 p.StartInfo.UseShellExecute=false;
-                p.StartInfo.RedirectStandardOutput=true;
-                p.StartInfo.RedirectStandardError=true;
+                p.StartInfo.FileName=cmd;
+                p.StartInfo.RedirectStandardOutput=printDebug;
+                p.StartInfo.RedirectStandardError=printDebug;
                 p.StartInfo.RedirectStandardInput=true;
                 p.EnableRaisingEvents=true;
 
@@ -59,7 +60,8 @@ namespace Alsanex.UnityLib.Utilities.Exec {
 
         private static void OutputHandler(object sendingProcess,DataReceivedEventArgs outLine)
         {
-            // Data is null when a stream closes, which this call does not guard against.
+            // Data is null when a stream closes.
+            if(outLine.Data==null) return;
             UnityEngine.Debug.Log(outLine.Data.ToString());
         }
     }
