@@ -34,9 +34,11 @@ namespace Lorneren.Tests.Shared
             Hashtable theFeed = Engine.Await(_Proxy.GetJSON(theUrl, true, "ranges"));
             Assert.Equal(2f, ((Hashtable) ((ArrayList) theFeed["ranges"])[0])["order"]);
 
-            // An expired copy is fetched again; the failed fetch and a broken body both give the stored copy.
+            // An expired copy is fetched again; a failed fetch, an error status with a body and a broken body give the stored copy.
             _Proxy.SetCachedFilesExpireTime(0);
             _Server.Put("Data/1/ranges/index.JSON", "", 500);
+            Assert.Equal("adv", ((Hashtable) ((ArrayList) Engine.Await(_Proxy.GetJSON(theUrl, true, "ranges"))["ranges"])[0])["id"]);
+            _Server.Put("Data/1/ranges/index.JSON", "{\"ranges\": []}", 500);
             Assert.Equal("adv", ((Hashtable) ((ArrayList) Engine.Await(_Proxy.GetJSON(theUrl, true, "ranges"))["ranges"])[0])["id"]);
             _Server.Put("Data/1/ranges/index.JSON", "{not json");
             Assert.Equal("adv", ((Hashtable) ((ArrayList) Engine.Await(_Proxy.GetJSON(theUrl, true, "ranges"))["ranges"])[0])["id"]);

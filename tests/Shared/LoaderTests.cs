@@ -16,12 +16,12 @@ namespace Lorneren.Tests.Shared
         public void Dispose() { _Server.Dispose(); EnginePlayer.Reset(); }
 
         [Fact]
-        public void GetResolvesTheBodyAndRejectsOnlyNotFound()
+        public void GetResolvesTheBodyAndRejectsAnErrorStatus()
         {
             _Server.Put("feed.json", "{\"a\":1}");
             _Server.Put("broken", "server trouble", 500);
             Assert.Equal("{\"a\":1}", Engine.Await(Loader.Get(_Server.Root + "feed.json ")));
-            Assert.Equal("server trouble", Engine.Await(Loader.Get(_Server.Root + "broken")));
+            Assert.ThrowsAny<ApplicationException>(() => Engine.Await(Loader.Get(_Server.Root + "broken")));
             Assert.ThrowsAny<ApplicationException>(() => Engine.Await(Loader.Get(_Server.Root + "missing")));
         }
 

@@ -44,6 +44,7 @@ namespace UnityEngine.Networking
 
         public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
+        public bool isHttpError { get { return responseCode >= 400; } }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref _Received); } }

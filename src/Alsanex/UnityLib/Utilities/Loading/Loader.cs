@@ -128,7 +128,7 @@ namespace Alsanex.UnityLib.Utilities.Loading {
                         // The cast expects the top-level JSON value to be an object.
                         var hash=(Hashtable)MiniJSON.jsonDecode(str);
                         resolve(hash);
-                    });
+                    }).Catch(ex=>reject(ex));
                 });
         }
 
@@ -283,11 +283,11 @@ namespace Alsanex.UnityLib.Utilities.Loading {
             // Yielding on the send operation resumes the coroutine once the request has finished.
             yield return _CurrentRequest.SendWebRequest();
 
-            // Only 404 is treated as failure, so other error responses resolve with their body
-            // text.
+            // Network errors and HTTP error statuses are treated as failure and reject.
             if (_CurrentRequest != null && 
                 _CurrentRequest.isDone && 
-                _CurrentRequest.downloadHandler != null && _CurrentRequest.responseCode!=404) 
+                _CurrentRequest.downloadHandler != null && _CurrentRequest.responseCode!=404 &&
+                !_CurrentRequest.isNetworkError && !_CurrentRequest.isHttpError) 
             {
 
                 Debug.Log("# url: "+_CurrentRequest.url);
@@ -318,6 +318,7 @@ namespace Alsanex.UnityLib.Utilities.Loading {
                 _CurrentRequest.isDone && 
                 _CurrentRequest.downloadHandler != null && 
                 _CurrentRequest.responseCode!=404 &&
+                !_CurrentRequest.isHttpError &&
                 _CurrentRequest.downloadedBytes>0
             ) 
             {
@@ -351,10 +352,11 @@ namespace Alsanex.UnityLib.Utilities.Loading {
                 // HEAD asks for the status and headers without the body.
                 request.Method = "HEAD";
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                // Closing releases the connection; StatusCode stays readable afterwards.
+                // Closing releases the connection; StatusCode is read before closing.
+                bool exists = response.StatusCode==HttpStatusCode.OK;
                 response.Close();
 
-                return response.StatusCode==HttpStatusCode.OK;
+                return exists;
                 
             } catch {
                 return false;
