@@ -230,7 +230,7 @@ namespace Alsanex.UnityLib.Video
 			
 			// Fraction across the bar. For example, x 150 on a 600-wide bar starting at -300 gives
 			// (150+300)/600 = 0.75.
-			float x = (localCursorPosition.x - rect.x) / rect.width;
+			float x = Mathf.Clamp01((localCursorPosition.x - rect.x) / rect.width);
 			videoPlayer.time = GetVideoLength() * x;
 			UpdateProgress(x);
 		}
