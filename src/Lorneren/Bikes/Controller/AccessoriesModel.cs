@@ -330,6 +330,7 @@ namespace Lorneren.Bikes.Controller
 					BikeItemVO conflict;
 					if (TryAccessoryType(aAccessory, out conflict))
 						RemoveItem(conflict);
+					if (aAccessory.Alternates != null)
 					foreach (string alternatesId in aAccessory.Alternates)
 					{
 						AccessoryVO alternateVO = TheProductDataProxy.GetAccessory(alternatesId, "");
