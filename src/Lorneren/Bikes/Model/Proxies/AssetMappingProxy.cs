@@ -41,7 +41,7 @@ namespace Lorneren.Bikes.Model.Proxies
                 AssetMapVO lAsset = GetAssetMapOfVariant( lVariantID );
                 if (lAsset != null) {
                     // Without any year data, the bundle of the last mapped variant is kept.
-                    lCurrentBundle = lAsset.AssetBundle;
+                    if (lYear == 0) lCurrentBundle = lAsset.AssetBundle;
                     if (lAsset.Years.Count > 0) {
                         // Only the last entry of Years counts, and int.Parse throws on non-numeric
                         // text. Example: years ["2018","2019"] gives 2019, which beats an earlier
