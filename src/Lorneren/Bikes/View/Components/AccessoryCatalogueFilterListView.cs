@@ -105,6 +105,13 @@ namespace Lorneren.Bikes.View.Components
             {
                 StartSlide(true);
             }
+            else
+            {
+                StopCoroutine("DoSlide");
+                _isAnimating = false;
+                RectTransform rt = transform as RectTransform;
+                rt.anchoredPosition = new Vector2(0f, rt.anchoredPosition.y);
+            }
 
         }
 

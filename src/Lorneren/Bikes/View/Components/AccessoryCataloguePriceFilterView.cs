@@ -55,6 +55,10 @@ namespace Lorneren.Bikes.View.Components
             {
                 StartSlide(true);
             }
+            else
+            {
+                StartSlide(true, false);
+            }
         }
 
         public override void Hide(float aDuration = 0.2F, float aEndDelay = 0)
