@@ -72,7 +72,10 @@ namespace Lorneren.Bikes.View.Components
 
 		public override void Show(float aDuration = 0.2F, float aStartDelay = 0)
 		{
-			isAnimating = true;
+			if (!isVisible)
+			{
+				isAnimating = true;
+			}
 
 			gameObject.SetActive(true);
 			base.Show(aDuration, aStartDelay);
