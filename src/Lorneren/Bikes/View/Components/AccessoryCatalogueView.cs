@@ -201,6 +201,7 @@ namespace Lorneren.Bikes.View.Components
 		{
 			this.NoItemsText.gameObject.SetActive(false);
 			base.Show(aDuration, aStartDelay);
+			this.GridView.Show(aDuration, aStartDelay + 0.1f);
 		}
 
 		public override void Hide(float aDuration = 0.3f, float aEndDelay = 0)
