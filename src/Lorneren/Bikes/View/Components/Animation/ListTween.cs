@@ -54,7 +54,7 @@ namespace Lorneren.Bikes.View.Components.Animation
 			// Create a callback here
 			int comp = 0;
 			// Counts completions and calls cB once, when the last of _List.Count items finishes.
-			// With an empty list no coroutine runs, so cB is never called.
+			// With an empty list no coroutine runs, so cB is called directly after the loop.
 			System.Action emptyCb = () => { if (comp++ == _List.Count - 1) { if (cB != null) cB(); } };
 
 			// Only stops coroutines that were started by this string name, which is how both fades
@@ -90,6 +90,8 @@ namespace Lorneren.Bikes.View.Components.Animation
 				theStartDelay += theInc;
 				theInc *= AnimDampOut;
 			}
+
+			if (_List.Count == 0 && cB != null) cB();
 		}
 
 		/// <summary>
