@@ -217,8 +217,8 @@ namespace Lorneren.Bikes.View.Components
                 return;
             }
 
-            // Rows are rebuilt only when a variant is new or its active flag changed; otherwise
-            // label and price are updated in place.
+            // Rows are rebuilt only when a variant is new, removed or its active flag changed;
+            // otherwise label and price are updated in place.
             if (IsVariantsChanged(aVariantData))
             {
                 CreateVariants(aVariantData);
@@ -240,8 +240,7 @@ namespace Lorneren.Bikes.View.Components
 
         /// <summary>
         /// Returns true if any incoming variant is absent from the stored list by name and active
-        /// flag, and stores the incoming list for next time; removed variants alone do not count as
-        /// a change.
+        /// flag, or if the number of variants differs, and stores the incoming list for next time.
         /// </summary>
         protected bool IsVariantsChanged(List<BikeSelectionVO> aVariantData)
         {
@@ -267,6 +266,11 @@ namespace Lorneren.Bikes.View.Components
                 }
 
                 theCurrentData.Add(theNewData);
+            }
+
+            if (theCurrentData.Count != _CurrentData.Count)
+            {
+                theResult = true;
             }
 
             _CurrentData = theCurrentData;
