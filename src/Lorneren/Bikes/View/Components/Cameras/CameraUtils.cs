@@ -13,7 +13,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
             // Takes out the part of the view vector along the axis perpendicular to both the view
             // direction and the normal, so the angle is measured in the plane where the tilt is
             // applied.
-            Vector3 theAdjustmentAxis = Vector3.Cross(Vector3.forward, theNormalFromCamera);
+            Vector3 theAdjustmentAxis = Vector3.Cross(Vector3.forward, theNormalFromCamera).normalized;
             thePositionFromCamera -= Vector3.Dot(thePositionFromCamera, theAdjustmentAxis) * theAdjustmentAxis;
             float theAngle = Vector3.Angle(thePositionFromCamera, theNormalFromCamera);
             float theDesiredAngle = 90 - aMinimumAngle;
