@@ -371,7 +371,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
 			float oEaseBlendAmount = Easing.sineInOut(_OrbitAmount);
 			// interpol
 			_CameraTransform.Target = Vector3.Lerp(_ReferenceFixedTransform.Target + _TargetOffset, _ReferenceOrbitTransform.Target, oEaseBlendAmount);
-			_CameraTransform.Yaw = Mathf.Lerp(_ReferenceFixedTransform.Yaw, _SmoothYaw, oEaseBlendAmount);
+			_CameraTransform.Yaw = Mathf.LerpAngle(_ReferenceFixedTransform.Yaw, _SmoothYaw, oEaseBlendAmount);
 			_CameraTransform.Pitch = Mathf.Lerp(_ReferenceFixedTransform.Pitch, LimitPitch(_SmoothPitch), oEaseBlendAmount);
 			_CameraTransform.Roll = Mathf.Lerp(_ReferenceFixedTransform.Roll, _ReferenceOrbitTransform.Roll, oEaseBlendAmount);
 			_CameraTransform.TargetDistance = Mathf.Lerp(_ReferenceFixedTransform.TargetDistance, _ReferenceOrbitTransform.TargetDistance, oEaseBlendAmount);
@@ -555,8 +555,12 @@ namespace Lorneren.Bikes.View.Components.Cameras
 			float oYawDelta = aAmount * aTouch.Delta.x / oPixelToAngleFactor;
 			float oPitchDelta = aAmount * aTouch.Delta.y / oPixelToAngleFactor;
 			// The speed divides by the time since the last drag event; two events at the same time
-			// give an infinite speed, which the cap below reduces to _MaxDragSpeed.
+			// carry no usable speed and do not rotate.
 			float oDragTimeDelta = Time.time - _LastDragTime;
+			if (oDragTimeDelta <= 0)
+			{
+				return;
+			}
 			Vector2 oDragSpeed = new Vector2(oYawDelta / oDragTimeDelta, oPitchDelta / oDragTimeDelta);
 
 			if (oDragSpeed.magnitude > _MaxDragSpeed)
@@ -641,7 +645,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
 			bool aIsYawFinished = (Time.time > _AnimationStartTime + _YawAnimationDuration);
 			_SmoothYaw = _YawAnimationFunction.Evaluate(aIsYawFinished ? _YawAnimationDuration : Time.time - _AnimationStartTime);
 			bool aIsPitchFinished = (Time.time > _AnimationStartTime + _PitchAnimationDuration);
-			_SmoothPitch = _PitchAnimationFunction.Evaluate(aIsPitchFinished ? _PitchAnimationDuration : Time.time - _AnimationStartTime);
+			_SmoothPitch = InverseLimitPitch(_PitchAnimationFunction.Evaluate(aIsPitchFinished ? _PitchAnimationDuration : Time.time - _AnimationStartTime));
 
 			return aIsYawFinished && aIsPitchFinished;
 		}
