@@ -159,7 +159,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
 			
 			float delta = aTouch.Delta.x / screenDimensionSum;
 			float dragTime = Time.time - _LastDragTime;
-			float dragSpeed = Mathf.Abs(delta / dragTime);	
+			float dragSpeed = dragTime > 0f ? Mathf.Abs(delta / dragTime) : 0f;	
 			_LastDragTime = Time.time;
 		
 			if(dragSpeed > _MaxDragSpeed)
