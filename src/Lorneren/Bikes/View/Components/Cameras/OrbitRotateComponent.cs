@@ -294,12 +294,13 @@ namespace Lorneren.Bikes.View.Components.Cameras
             float theDeltaX = aTouch.Delta.x / theDeltaMultiplier;
             float theDeltaY = aTouch.Delta.y / theDeltaMultiplier;
 
-            // This is zero when two drag events arrive in one frame, and the speed below would
-            // then be infinite; the clamp at _MaxDragSpeed brings its magnitude back down, though
-            // a zero delta divided by zero gives NaN.
+            // This is zero when two drag events arrive in one frame; the speed is then taken as
+            // _MaxDragSpeed along the delta, or zero when there is no delta.
             float theDeltaTime = Time.time - _LastDragTime;
 
-            Vector2 theTouchSpeed = new Vector2(theDeltaX / theDeltaTime, theDeltaY / theDeltaTime);
+            Vector2 theTouchSpeed = theDeltaTime > 0f
+                ? new Vector2(theDeltaX / theDeltaTime, theDeltaY / theDeltaTime)
+                : new Vector2(theDeltaX, theDeltaY).normalized * _MaxDragSpeed;
             _LastDragTime = Time.time;
 
             // Caps the drag at 1.5 screen units per second, scaling the delta by the same factor
