@@ -64,7 +64,7 @@ namespace Lorneren.Bikes.View.Components
             AddListeners();
 
             MorePanel.SetActive(false);
-            foreach (Transform child in MorePanel.transform.Find("Panel/Container"))
+            foreach (Transform child in MorePanel.transform.Find("Panel/Container").Cast<Transform>().ToList())
             {
                 GameObject.DestroyImmediate(child.gameObject);
             }
@@ -442,7 +442,7 @@ namespace Lorneren.Bikes.View.Components
             if (aspect < 1.4f)
             {
                 Transform bikes = theObj.transform.Find("Bikes");
-                bikes.localScale = new Vector3(aspect, aspect, aspect);
+                bikes.localScale = Vector3.one / aspect;
                 (bikes as RectTransform).offsetMin = new Vector2(-(aspect * 100f), (bikes as RectTransform).offsetMin.y);
             }
         }
