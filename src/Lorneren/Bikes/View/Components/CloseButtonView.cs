@@ -32,10 +32,10 @@ namespace Lorneren.Bikes.View.Components
         {
             if (toState != this._CurrentState)
             {
-                this._CurrentState = toState;
                 if (this._Animator == null) this._Animator = GetComponent<Animator>();
-                // The state is recorded even when the Animator is inactive, so a repeat call while
-                // it is inactive does nothing.
+                // The state is recorded only when the Animator is active, so any call after it
+                // becomes active still reaches it.
+                this._CurrentState = this._Animator.isActiveAndEnabled ? toState : -1;
                 if (this._Animator.isActiveAndEnabled) this._Animator.SetInteger("TransitionTo", toState);
             }
         }
