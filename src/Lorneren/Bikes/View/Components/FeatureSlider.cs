@@ -447,6 +447,12 @@ namespace Lorneren.Bikes.View.Components
 				return;
 			}
 			
+			if (!MayDrag(aEventData))
+			{
+				_IsDraggingThumb = false;
+				return;
+			}
+			
 			if (!_DidDrag)
 			{
 				_DragOffset = Vector2.zero;
