@@ -115,6 +115,7 @@ namespace Lorneren.Bikes.View.Components.Loading
                 return;
             }
             base.StopCoroutine("AnimateOut");
+            base.StopCoroutine("AnimateOutSwipe");
             this._IsVisible = true;
             this._Progressing = false;
             this._CurrentProgress = 0;
@@ -148,7 +149,7 @@ namespace Lorneren.Bikes.View.Components.Loading
                 this._DestProgress = 0;
                 if (withSwipe)
                 {
-                    base.StartCoroutine(this.AnimateOutSwipe());
+                    base.StartCoroutine("AnimateOutSwipe");
                     return;
                 }
                 // Starting a coroutine on an inactive object fails, so the plain fade is skipped
