@@ -116,7 +116,9 @@ namespace Lorneren.Bikes.View.Components {
         public void Show() {
 
 			gameObject.SetActive(true);
-			ModelContainer.gameObject.SetActive(true);
+			if (ModelContainer != null) {
+				ModelContainer.gameObject.SetActive(true);
+			}
 
 			if (shadowPlane && this.BikeInstance != null) {
                 shadowPlane.SetActive(true);
@@ -126,7 +128,7 @@ namespace Lorneren.Bikes.View.Components {
         public void Hide() {
             // An inactive controller skips this, so the container can stay visible.
             if (isActiveAndEnabled) {
-                ModelContainer.gameObject.SetActive(false);
+                if (ModelContainer != null) ModelContainer.gameObject.SetActive(false);
                 gameObject.SetActive(false);
             } 
         }
@@ -186,18 +188,23 @@ namespace Lorneren.Bikes.View.Components {
         protected virtual void AddModel(GameObject theBike) {
             if (_BikeInstance != null) {
                 // A bike with the same name as the current one is ignored; the instance passed in
-                // is neither attached nor destroyed.
+                // is not attached and, unless it is the current bike, is destroyed.
                 if (_BikeInstance.name != theBike.name) {
                     Destroy(_BikeInstance);
                     Resources.UnloadUnusedAssets();
                 } else {
+                    if (theBike != _BikeInstance) {
+                        Destroy(theBike);
+                    }
                     return;
                 }
             }
 
             _BikeInstance = theBike;
             _BikeInstance.SetActive(true);
-            _BikeInstance.transform.SetParent(this.ModelContainer.transform, false);
+            if (this.ModelContainer != null) {
+                _BikeInstance.transform.SetParent(this.ModelContainer.transform, false);
+            }
             _BikeInstance.transform.localEulerAngles = new Vector3(0, 0, 0);
             if (shadowPlane) {
                 shadowPlane.SetActive(true);
@@ -236,6 +243,9 @@ namespace Lorneren.Bikes.View.Components {
             var theInstance = new GameObject(this._CurrentBundle.name);
             foreach (var assetName in _CurrentBundle.GetAllAssetNames()) {
                 var theModel = _CurrentBundle.LoadAsset<GameObject>(assetName);
+                if (theModel == null) {
+                    continue;
+                }
                 var theObject = (GameObject.Instantiate(theModel)) as GameObject;
                 theObject.SetActive(true);
                 theObject.name = theModel.name;

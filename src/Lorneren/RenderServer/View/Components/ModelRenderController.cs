@@ -108,10 +108,11 @@ namespace Lorneren.RenderServer.View.Components
             // The first model loaded for a bundle wins; later ones are not parented or cached.
             if (_Models.ContainsKey(theBundleName)) {
                 Debug.LogWarning("theBundleName already added: " + theBundleName);
+                Destroy(aBike);
                 return;
             }
 
-            aBike.transform.SetParent(ModelContainer.transform, false);
+            if (ModelContainer != null) aBike.transform.SetParent(ModelContainer.transform, false);
             aBike.transform.localEulerAngles = new Vector3(0, 0, 0);
 
             ModelRenderVO vo = new ModelRenderVO();
