@@ -503,7 +503,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
                 if (!IsFirst)
                 {
                     Vector2 p1 = new Vector2(RectTransform.position.x + offsetX, RectTransform.position.y);
-                    Vector2 p2 = new Vector2(RectTransform.position.x, height);
+                    Vector2 p2 = new Vector2(RectTransform.position.x, RectTransform.position.y + height);
 
                     // The first tile has a straight left edge, so only the later tiles test
                     // against the left slant.
@@ -511,7 +511,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
                 }
 
                 Vector2 p1n = new Vector2(RectTransform.position.x + width, RectTransform.position.y);
-                Vector2 p2n = new Vector2(RectTransform.position.x + width - offsetX, height);
+                Vector2 p2n = new Vector2(RectTransform.position.x + width - offsetX, RectTransform.position.y + height);
 
                 // The touch counts when it lies on the inner side of the right slant, and of the
                 // left slant when there is one.
