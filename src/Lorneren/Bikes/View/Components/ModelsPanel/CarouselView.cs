@@ -437,7 +437,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
                 _IsTransitioning = true;
 
                 StopCoroutine("AnimateToFocused");
-                StartCoroutine("AnimateToFocused", new ScrollAnimParams { Duration = ANIM_DUR });
+                StartCoroutine("AnimateToFocused");
             }
         }
 
@@ -530,7 +530,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
                 // Every item is sized to the focused width up front. Update then sets its actual
                 // width from its direction.
                 currItem.RectTransform.sizeDelta = new Vector2 ( CarouselItem.FOCUSED_WIDTH, rt.rect.height );
-                currItem.Index = i;
+                currItem.Index = CItems.Count;
                 CItems.Add ( currItem );
 
                 if ( lastItem != null ) {
