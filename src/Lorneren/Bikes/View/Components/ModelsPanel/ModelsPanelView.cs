@@ -210,6 +210,7 @@ namespace Lorneren.Bikes.View.Components.ModelsPanel
             if (_IsVisible && gameObject.activeSelf && Carousel != null)
             {
                 StopCoroutine("AnimateIn");
+                StopCoroutine("AnimateUIIn");
                 HideUI();
                 StartCoroutine("AnimateOut");
             }
