@@ -356,6 +356,7 @@ namespace Lorneren.Tests
         public void ExploreInPortraitShowsTheRotateHintAndTheFirstTurnToLandscapeTheOnboarding()
         {
             _App.Launch(ApplicationState.OnBoarding);
+            Engine.RunUntil(() => Layout("LayoutPortrait").Title.text == "Welcome");
             Click(Layout("LayoutPortrait"), "SkipButton");
             Frames(30);
             OpenBike("ADVENTURE", "AfricaTwin-2019");
@@ -366,7 +367,9 @@ namespace Lorneren.Tests
             Turn();
             Engine.RunUntil(() => State == ApplicationState.OnBoarding);
             var theLayout = Layout("LayoutLandscape");
-            Frames(20);
+            // The caption comes with the start of the video, not after its first loop.
+            Engine.RunUntil(() => Mediated<OnBoardingView>("OnBoardingMediator").videoPlayer.time > 1);
+            Assert.Equal("Turn the bike", theLayout.Title.text);
             Assert.False(theHint.Visible);
             Click(theLayout, "SkipButton");
             Assert.Equal(ApplicationState.Explore, State);

@@ -65,6 +65,8 @@ namespace Lorneren.Bikes.View.Components
             // and the error subscription are torn down and the handler is not added twice by
             // StartVideo.
             Dispose();
+            CurrentContentIndex = -1;
+            HighestContentIndex = -1;
 
             CurrentLayout = Instantiate<OnBoardingLayout>(aLayout, transform);
             // The prefab copy may carry listeners wired in the editor, so they are cleared before
