@@ -19,7 +19,7 @@ namespace Lorneren.Bikes.View.Components
 		{
 			var theWidth = Screen.width;
 			var theHeight = Screen.height;
-			// Sized once at Start; ReadPixels below still uses the current screen size.
+			// Sized at Start; recreated below when the screen size no longer matches.
 			RenderTexture = new Texture2D(theWidth, theHeight, TextureFormat.RGB24, false);
 		}
 
@@ -31,6 +31,12 @@ namespace Lorneren.Bikes.View.Components
 	        {
 	            var theWidth = Screen.width;
 	            var theHeight = Screen.height;
+
+	            if (RenderTexture.width != theWidth || RenderTexture.height != theHeight)
+	            {
+	                Destroy(RenderTexture);
+	                RenderTexture = new Texture2D(theWidth, theHeight, TextureFormat.RGB24, false);
+	            }
 
 	            // The 0,0 pixel was chosen randomly. Other parameters are taken from the screen size
 	            RenderTexture.ReadPixels(new Rect(0.0f, 0.0f, theWidth, theHeight), 0, 0);
