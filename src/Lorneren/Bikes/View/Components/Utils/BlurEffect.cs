@@ -60,8 +60,8 @@ namespace Lorneren.Bikes.View.Components.Utils
             var theRenderTexture2 = theTemporaryRenderTexture;
 
             // The passes ping-pong between target and temporary texture. With an odd Iterations
-            // the last result is left in the temporary texture, not in aTarget; with the default
-            // of 3 that holds.
+            // the last result is left in the temporary texture and is copied to aTarget after
+            // the loop.
             for (var theIndex = 0; theIndex < Iterations; theIndex++)
             {
                 FourTapCone(theRenderTexture1, theRenderTexture2, theIndex);
@@ -69,6 +69,11 @@ namespace Lorneren.Bikes.View.Components.Utils
                 theRenderTexture1 = theRenderTexture2;
                 theRenderTexture2 = theTemp;
                 theRenderTexture2.DiscardContents();
+            }
+
+            if (theRenderTexture1 != aTarget)
+            {
+                Graphics.Blit(theRenderTexture1, aTarget);
             }
 
             // Note: With Occlusion Culling enabled on the scene, the render texture has to be released
