@@ -90,7 +90,7 @@ namespace Lorneren.Bikes.View.Components.ViewController
                 this._IsCameraSteady = true;
                 this._SmoothRotationRate = 0f;
             }
-            else
+            else if (Time.deltaTime > 0f)
             {
                 float theRotationRate = Quaternion.Angle(theCurrentRotation, this._PreviousRotation) / Time.deltaTime;
                 // Lerping by four times the frame time makes the rate follow the measured speed
