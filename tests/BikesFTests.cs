@@ -253,6 +253,7 @@ namespace Lorneren.Tests
             theCatalogue.FilterButton.onClick.Invoke();
             Frames(30);
             SetPrice(theCatalogue.Popup, 250f, 350f);
+            Assert.Equal(new[] { "> £250.00", "< £350.00" }, Chips(theCatalogue));
             Assert.Empty(theCatalogue.MenuItems);
             Assert.True(theCatalogue.NoItemsText.gameObject.activeSelf);
             Assert.Equal("0 items", theCatalogue.Popup.FilterMenu.ResultsText.text);

@@ -455,7 +455,7 @@ namespace Lorneren.Bikes.View.Mediators
 				var obj = new AccessoryCatalogueFilterMenuView.FilterOptionItem();
 				obj.Type = AccessoryCatalogueFilterMenuView.FilterOptionType.PRICE_MIN;
 				obj.Value = View.PriceRange.x.ToString();
-				obj.Label = "< " + LanguageUtilities.GetFormattedPrice(View.PriceRange.x);
+				obj.Label = "> " + LanguageUtilities.GetFormattedPrice(View.PriceRange.x);
 				options.Add(obj);
 				filterString += obj.Value + ",";
 			}
@@ -465,7 +465,7 @@ namespace Lorneren.Bikes.View.Mediators
 				var obj = new AccessoryCatalogueFilterMenuView.FilterOptionItem();
 				obj.Type = AccessoryCatalogueFilterMenuView.FilterOptionType.PRICE_MAX;
 				obj.Value = View.PriceRange.y.ToString();
-				obj.Label = "> " + LanguageUtilities.GetFormattedPrice(View.PriceRange.y);
+				obj.Label = "< " + LanguageUtilities.GetFormattedPrice(View.PriceRange.y);
 				options.Add(obj);
 				filterString += obj.Value + ",";
 			}
