@@ -370,9 +370,14 @@ namespace Lorneren.Bikes.View.Mediators
 
 		private void		LoadModel					(string aBikeID)
 		{
-			Menu.ShowDownloadIndicator (aBikeID);
-
 			Configuration.BikeConfiguration.Model theModel	= TheBikeProxy.Models.Find(m => m.Name == aBikeID);
+
+			if (theModel == null)
+			{
+				return;
+			}
+
+			Menu.ShowDownloadIndicator (aBikeID);
 
 			// Only NotLoaded or CanUpdate models start a download, so repeated taps while
 			// Downloading are ignored.
