@@ -105,7 +105,7 @@ namespace Lorneren.Bikes.View.Mediators
 			if (aShow)
 			{
 				// Data is rebuilt only when becoming visible; already visible calls just re-show.
-				if (!BikeSelector.IsVisible)
+				if (!BikeSelector.IsVisible && TheBikeProxy.Bike != null)
 				{
 					UpdateData();
 					UpdateBike();
