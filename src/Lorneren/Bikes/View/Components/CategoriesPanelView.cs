@@ -369,7 +369,7 @@ namespace Lorneren.Bikes.View.Components
             theObj.SetActive(true);
 
             theObj.name = category.ToString();
-            theObj.transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), new Vector2(0.5f, 0.5f));
+            if (image != null) theObj.transform.Find("Image").GetComponent<Image>().sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), new Vector2(0.5f, 0.5f));
 
             Text text = theObj.GetComponentInChildren<Text>();
             text.text = category.ToString().ToUpper();

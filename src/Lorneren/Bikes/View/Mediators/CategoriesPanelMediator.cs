@@ -284,9 +284,11 @@ public class CategoriesPanelMediator : BaseMediator
 					{
 						Debug.Log("Category " + cat + " : " + nrOfModels);
 
-                        // Throws KeyNotFoundException if that category's image failed to load,
+                        // A category whose image failed to load gets a null image,
                         // since failures never add a dictionary entry.
-                        CategoriesPanel.AddCategory(cat, TheBikeProxy.Models.FindAll(b => b.category == cat), categoryImages[cat.ToString()]);
+                        Texture2D categoryImage;
+                        categoryImages.TryGetValue(cat.ToString(), out categoryImage);
+                        CategoriesPanel.AddCategory(cat, TheBikeProxy.Models.FindAll(b => b.category == cat), categoryImage);
 					}
 				}
 			}
