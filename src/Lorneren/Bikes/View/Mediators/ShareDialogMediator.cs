@@ -208,8 +208,12 @@ namespace Lorneren.Bikes.View.Mediators
 			if (camera == null)
 			{
 				Debug.LogWarning("No camera provided.");
-				// This early return leaves the overlays deactivated and the canvas in camera mode,
-				// because the restore steps at the end are skipped.
+				// The overlays and the canvas render mode are restored before this early return.
+				if (TheApplicationProxy.State != ApplicationState.ConfiguratorDesktop)
+				{
+					overlaysCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+				}
+				overlays.gameObject.SetActive(true);
 				return null;
 			}
 
