@@ -147,7 +147,7 @@ namespace Lorneren.Core.Model.Proxies.Loading
                 List<AssetFileManifestVO> theDependencies = new List<AssetFileManifestVO>();
                 theDependencies.Add(theAssetFile);
               
-                foreach (var theName in _AssetBundleManifest.GetDirectDependencies(theAssetFile.AssetBundleName)) {
+                foreach (var theName in _AssetBundleManifest != null ? _AssetBundleManifest.GetDirectDependencies(theAssetFile.AssetBundleName) : new string[0]) {
                     var theDependency = GetAssetFileByAssetBundleName(theName);
                     if (theDependency != null) {
                         theDependencies.Add(theDependency);
@@ -196,7 +196,8 @@ namespace Lorneren.Core.Model.Proxies.Loading
 					}
 				})
 				.Catch(e => {
-					Debug.LogError(e.Message);
+					Debug.LogError(e?.Message);
+					reject(e);
 				});
 			});
         }
@@ -245,14 +246,14 @@ namespace Lorneren.Core.Model.Proxies.Loading
 						reject(null);
 					}
                     else {
-                        Loader.GetAssetBundle(aItem.StoredFilePath).Then(assetBundle => resolve(assetBundle));
+                        Loader.GetAssetBundle(aItem.StoredFilePath).Then(assetBundle => resolve(assetBundle)).Catch(e => reject(e));
                     }
 				} else {
 					// Needs to be loaded
 					Loader.GetAsset(aItem.FileURL, progressHandler).Then(data => {
 						if (aItem.Size - data.Length < FILE_SIZE_DIFF) {
 							StoreAsset(data, aItem);
-							Loader.GetAssetBundle(aItem.StoredFilePath).Then(assetBundle => resolve(assetBundle));
+							Loader.GetAssetBundle(aItem.StoredFilePath).Then(assetBundle => resolve(assetBundle)).Catch(e => reject(e));
 						} else {
 							Debug.LogWarning("File size error: should be: " + aItem.Size + " - is: " + data.Length);
                             ReportError();
