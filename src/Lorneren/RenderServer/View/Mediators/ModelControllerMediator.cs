@@ -24,6 +24,7 @@ namespace Lorneren.RenderServer.View.Mediators
         #region Private + protected vars
 
         ModelRenderController _ModelController;
+        int _PendingLoadCount;
 
         #endregion
 
@@ -99,14 +100,22 @@ namespace Lorneren.RenderServer.View.Mediators
             SendNotification("RenderServer.UpdatedBikeConfig", aIsReady);
         }
 
+        private void HandleModelLoaded()
+        {
+            if (--_PendingLoadCount <= 0) {
+                _PendingLoadCount = 0;
+                _ModelController.OnModelLoaded -= HandleModelLoaded;
+            }
+            SendNotification("RenderServer.LoadedModelsUpdated", _ModelController.GetCachedBundleNames());
+        }
+
         private void HandleRequestLoadModel(String aBundleName)
         {
-            // A one-shot handler: it clears the whole OnModelLoaded delegate when it fires, so any
-            // other subscriber added before it is dropped as well.
-            _ModelController.OnModelLoaded += () => {
-                _ModelController.OnModelLoaded = null;
-                SendNotification("RenderServer.LoadedModelsUpdated", _ModelController.GetCachedBundleNames());
-            };
+            // A single handler stays subscribed while loads are pending and removes only itself
+            // once every pending load has finished.
+            if (_PendingLoadCount++ == 0) {
+                _ModelController.OnModelLoaded += HandleModelLoaded;
+            }
 
             // The bundle lookup is started one frame later rather than inside the notification
             // call.
