@@ -53,6 +53,21 @@ namespace Lorneren.Tests
         }
 
         [Fact]
+        public void ASessionWhoseBundleFailsToDownloadStillOpensForReview()
+        {
+            string theSeed = Path.Combine(_Data, "seed-missing-bundle.json");
+            File.WriteAllText(theSeed, File.ReadAllText(Path.Combine(Player.Program.SourceRoot(), "stubs", "review-api", "seed-review.json"))
+                .Replace("\"/files/africatwin\"", "\"/files/missing\""));
+            _Api.Dispose();
+            using (var theApi = new ReviewApi(theSeed))
+            {
+                StartAs(_Data, "tok-u1", 4);
+                Open("Africa Twin red");
+                theApi.Served("GET /files/missing 404");
+            }
+        }
+
+        [Fact]
         public void OpeningASessionWithoutItemsDropsThePreviousItem()
         {
             StartAs(_Data, "tok-u1", 4);

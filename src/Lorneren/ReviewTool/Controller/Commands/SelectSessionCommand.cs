@@ -187,9 +187,9 @@ namespace Lorneren.ReviewTool.Controller.Commands
 							}
                         }, (Exception exception) =>
                         {
-                            // A failed download is only logged. No further CheckProgress runs, so
-                            // review state is never set from this path.
-                            Debug.LogWarning("Error Downloading: " + theAsset.AssetBundleName);
+                            // A failed download goes through HandleError, which sets review state
+                            // and hides the indicator. No further CheckProgress runs.
+                            HandleError("Error Downloading: " + theAsset.AssetBundleName);
                         }, (float progress) =>
                         {
                             theProgress = progress;
