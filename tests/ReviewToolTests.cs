@@ -37,6 +37,7 @@ namespace Lorneren.Tests
             Engine.RunUntil(() => State == ApplicationState.Login && Shown<DialogViewComponent>() != null);
             Assert.Equal("ERROR", Shown<DialogViewComponent>().title.text);
             Assert.Contains("\"accessToken\":\"\"", File.ReadAllText(Settings(_Data)));
+            Assert.Null(Proxy<ReviewManagementProxy>(ReviewManagementProxy.NAME).GetUser());
         }
 
         [Fact]

@@ -101,6 +101,9 @@ namespace Lorneren.ReviewTool.Model.Proxies {
 							this.SendNotification(ReviewToolNotification.LOGIN_STATUS_CHANGED, LoginState.LOGIN_SUCCESSFUL);
 							this.SendNotification(ReviewToolNotification.USER_CHANGED, this._user);
 						} else {
+							if (this._user != null && this._user.access_token == aAccessToken) {
+								this._user = null;
+							}
 							this.SendNotification(ReviewToolNotification.LOGIN_STATUS_CHANGED, LoginState.LOGIN_UNSUCCESSFUL);
 							this.SendNotification(ReviewToolNotification.USER_CHANGED, null);
 							// On failure the saved login data is also cleared, so a rejected
