@@ -32,6 +32,11 @@ namespace Lorneren.ReviewTool.View.Components {
 
 		public void Show () {
 			gameObject.SetActive(true);
+			if(userFade == null || passFade == null || loginFade == null) {
+				userFade = usernameInput.GetComponentInParent<CanvasGroupAlphaTweenComponent>();
+				passFade = passwordInput.GetComponentInParent<CanvasGroupAlphaTweenComponent>();
+				loginFade = loginButton.GetComponent<CanvasGroupAlphaTweenComponent>();
+			}
 			// Only the last argument differs, rising by 0.1 per control, which gives the
 			// one-after-another fade-in.
 			userFade.FromTo(0,1,0.25f,0.1f);
