@@ -97,6 +97,7 @@ public class ScreenShotScript : MonoBehaviour
         newScreenshot.Apply();
 
         SaveTexture2DToFile(newScreenshot);
+        DestroyImmediate(newScreenshot);
 
         // Clean up. Probably doesn't matter in this context, but no harm in doing it anyway.
         camera.targetTexture = null;

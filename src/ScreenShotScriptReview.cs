@@ -201,6 +201,7 @@ public class ScreenShotScriptReview : MonoBehaviour
         newScreenshot.Apply();
 
         SaveTexture2DToFile(newScreenshot, img);
+        DestroyImmediate(newScreenshot);
 
         // Clean up. Probably doesn't matter in this context, but no harm in doing it anyway.
         camera.targetTexture = null;
