@@ -35,7 +35,7 @@ namespace Lorneren.Bikes.Controller.Commands
             {
                 // Inside configuration, back steps up one configuration level instead of leaving
                 // the configurator.
-                SeeConfigurationState(theApplicationProxy.State);
+                HandleConfigurationState(theApplicationProxy.State);
             }
             else
             {
@@ -76,7 +76,7 @@ namespace Lorneren.Bikes.Controller.Commands
         /// Maps each configuration sub-state to its parent; states not listed here send nothing, so
         /// back does nothing.
         /// </summary>
-        protected void SeeConfigurationState(ApplicationState state)
+        protected void HandleConfigurationState(ApplicationState state)
         {
             //If its from Bike, we just show the explore mode with the bigger menu
             ProductDataProxy theProductDataProxy = (ProductDataProxy)Facade.RetrieveProxy(ProductDataProxy.NAME);

@@ -90,7 +90,7 @@ namespace Lorneren.Bikes.Model.Proxies
 
 
 
-                    SeeData(catalogueList);
+                    ParseData(catalogueList);
                     SendNotification("AccessoryCatalogueDataLoaded");
                 })
                 .Catch(e => {
@@ -264,7 +264,7 @@ namespace Lorneren.Bikes.Model.Proxies
             return accessoryList;
         }
 
-        void SeeData(ArrayList theData)
+        void ParseData(ArrayList theData)
         {
             if (theData != null)
             {

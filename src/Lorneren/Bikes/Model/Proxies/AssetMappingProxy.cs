@@ -100,10 +100,10 @@ namespace Lorneren.Bikes.Model.Proxies
 
 			TheJSONProxy.GetJSON(uri, true, "mapping").Then((data) => 
 			{	
-				// Loaded is set before parsing, so it is already true if SeeData throws.
+				// Loaded is set before parsing, so it is already true if ParseData throws.
 				Loaded = true;
 				ArrayList prefabData = (ArrayList)data["prefabs"]; 
-				SeeData(prefabData);
+				ParseData(prefabData);
 				SendNotification ("AssetMappingLoaded");
 
 			}).Catch((e) => 
@@ -205,7 +205,7 @@ namespace Lorneren.Bikes.Model.Proxies
 		/// Entries with "lineup" set to false are skipped; a missing key counts as in the lineup. A
 		/// non-bool "lineup" value makes the cast throw.
 		/// </summary>
-		void SeeData( ArrayList theData )
+		void ParseData( ArrayList theData )
         {
             if(theData != null) {
 				foreach( Hashtable o in theData) {

@@ -41,11 +41,11 @@ namespace Lorneren.Bikes.Model.Proxies
 						// Set before parsing, so Loaded is true even if parsing then throws.
 						Loaded = true;
 
-						// A response without "channel" gives null, which SeeData skips, leaving an
+						// A response without "channel" gives null, which ParseData skips, leaving an
 						// empty category list.
 						ArrayList list = ( ArrayList ) data[ "channel" ];
 
-						SeeData( list );
+						ParseData( list );
 
 						SendNotification( "MediaDataLoaded" );
 					}
@@ -83,7 +83,7 @@ namespace Lorneren.Bikes.Model.Proxies
 			return null;
 		}
 
-		private void SeeData( ArrayList theData )
+		private void ParseData( ArrayList theData )
 		{
 			if ( theData != null )
 			{

@@ -111,7 +111,7 @@ namespace Lorneren.Bikes.Model.Proxies
                 // Throws if the response has no "onboarding" array or if it has another type, and
                 // the throw lands in the Catch below.
                 var dataArray = (ArrayList) data["onboarding"];
-                SeeData(dataArray);
+                ParseData(dataArray);
                 _Loaded = true;
                 this.SendNotification("OnBoardingDataLoaded");
             }).Catch(e =>
@@ -131,7 +131,7 @@ namespace Lorneren.Bikes.Model.Proxies
             });
         }
 
-        private void SeeData(ArrayList theData)
+        private void ParseData(ArrayList theData)
         {
 			if (theData != null)
             {

@@ -33,11 +33,11 @@ namespace Lorneren.Bikes.Model.Proxies
             string filePath = Config.GetDataPath() + Path.Combine("usps", Config.DATA_FILE_EXTENTION);
             TheJSONProxy.GetJSON(filePath, true, "usps").Then(data =>
             {
-                // Loaded is set before parsing, so it is already true if SeeData throws partway
+                // Loaded is set before parsing, so it is already true if ParseData throws partway
                 // through; the exception then goes to Catch.
                 Loaded = true;
                 var dataArray = (ArrayList) data["usps"];
-                SeeData(dataArray);
+                ParseData(dataArray);
                 this.SendNotification("USPSLoaded");
             }).Catch(e =>
             {
@@ -71,7 +71,7 @@ namespace Lorneren.Bikes.Model.Proxies
             return null;
         }
 
-        private void SeeData(ArrayList theData)
+        private void ParseData(ArrayList theData)
         {
             if ( theData != null)
             {

@@ -150,7 +150,7 @@ public class CategoriesPanelMediator : BaseMediator
         CategoriesPanel.OnSelectModel += HandleModelSelection;
 
         CategoriesPanel.Hide(0.0f);
-        SeeApplicationState();
+        HandleApplicationState();
     }
 
     void HandleButtons(string ID, string namebutton)
@@ -189,7 +189,7 @@ public class CategoriesPanelMediator : BaseMediator
         switch (notification.Name)
         {
             case ApplicationConstants.EVT_APPLICATION_STATE_CHANGED:
-                SeeApplicationState();
+                HandleApplicationState();
                 break;
             case ApplicationConstants.EVT_BIKE_DATA_LOADED:
                 if (TheApplicationProxy.State == ApplicationState.Categories) {
@@ -300,7 +300,7 @@ public class CategoriesPanelMediator : BaseMediator
 	/// <summary>
 	/// Only show categories when user is on "categories" page
 	/// </summary>
-	private void SeeApplicationState()
+	private void HandleApplicationState()
 	{
 		// Outside the Categories state the panel is hidden instantly rather than loaded.
 		if (TheApplicationProxy.State == ApplicationState.Categories) {

@@ -83,7 +83,7 @@ namespace Lorneren.Bikes.View.Mediators
 
             ModelsPanel.Hide(0f);
 
-            SeeApplicationState();
+            HandleApplicationState();
         }
         private void HandleButtons(string ID, string namebutton)
         {
@@ -145,11 +145,11 @@ namespace Lorneren.Bikes.View.Mediators
             switch (notification.Name)
             {
                 case "ApplicationStateChanged":
-                    SeeApplicationState();
+                    HandleApplicationState();
                     break;
 
                 case "CategoryChanged":
-                    SeeBikeCategory();
+                    HandleBikeCategory();
                     break;
 
                 case "BikeDataLoaded":
@@ -273,7 +273,7 @@ namespace Lorneren.Bikes.View.Mediators
             });
         }
 
-        private void SeeApplicationState()
+        private void HandleApplicationState()
         {
             ApplicationState aState = TheApplicationProxy.State;
 
@@ -304,7 +304,7 @@ namespace Lorneren.Bikes.View.Mediators
             }
         }
 
-        private void SeeBikeCategory()
+        private void HandleBikeCategory()
         {
 
         }

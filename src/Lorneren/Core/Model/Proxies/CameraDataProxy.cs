@@ -34,7 +34,7 @@ namespace Lorneren.Core.Model.Proxies
 				{
 					Loaded = true;
 					ArrayList xList = (ArrayList)data["cameradata"];
-					SeeData(xList);
+					ParseData(xList);
 					SendNotification("CameraDataLoaded");
 				}
 			)
@@ -58,7 +58,7 @@ namespace Lorneren.Core.Model.Proxies
 			return aCamera;
 		}
 
-		private void SeeData(ArrayList theData)
+		private void ParseData(ArrayList theData)
 		{
 			if(theData != null){
 				foreach (Hashtable track in theData) {

@@ -81,13 +81,13 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             }
 
             _Initialized = true;
-            // Ranges must be parsed before categories. SeeRanges calls ClearData, which wipes the
+            // Ranges must be parsed before categories. ParseRanges calls ClearData, which wipes the
             // category dictionary and all per-model maps. Fetching categories first would lose
             // them.
             TheJSONProxy.GetJSON(Config.GetEndPoint(ApiEndpoint.Ranges, aLocale), true, "ranges")
                 .Then(data => 
                 {
-                    SeeRanges(data);
+                    ParseRanges(data);
                     
                     // This nested call runs only after the ranges have been parsed. Loaded and
                     // LocaleLoaded fire only once both payloads are in. If either request fails,
@@ -95,7 +95,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                     TheJSONProxy.GetJSON(Config.GetEndPoint(ApiEndpoint.Categories, aLocale), true, "bikes")
                                 .Then(catData => 
                                 {
-                                    SeeCategories(catData);
+                                    ParseCategories(catData);
 
                                     _Loaded = true;
                                     SendNotification("HideActivityIndicator", "DATA");
@@ -126,7 +126,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             TheJSONProxy.GetJSON(thePath, true, "bike-" + aBikeId)
                 .Then(data =>
                 {
-                    BikeModelVO theBikeModel = SeeModelData(data);
+                    BikeModelVO theBikeModel = ParseModelData(data);
                     // A null model means the parse threw, for example on an empty variants array.
                     // That is reported the same way as a network error, so the app quits.
                     if(theBikeModel != null)
@@ -136,7 +136,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                         TheJSONProxy.GetJSON(thePath, true, "accessories-" + aBikeId)
                             .Then(accdata =>
                             {
-                                theBikeModel = SeeModelAccessoryData(accdata, theBikeModel);
+                                theBikeModel = ParseModelAccessoryData(accdata, theBikeModel);
                                 // If the accessory parse fails and returns null, nothing is sent
                                 // and no error notice appears. The caller then never receives
                                 // BikeModelDataLoaded.
@@ -577,7 +577,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             SendNotification("ClearBikeInstance");
         }
 
-        private void SeeRanges(Hashtable aData)
+        private void ParseRanges(Hashtable aData)
         {
             // A payload without "ranges" leaves all existing data untouched. ClearData runs only
             // when new ranges are present.
@@ -634,7 +634,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             return LanguageUtilities.GetText("APP_RANGE_" + rangeId, theName);
         }
 
-        private void SeeCategories(Hashtable aData)
+        private void ParseCategories(Hashtable aData)
         {
             if(aData != null && aData.ContainsKey("categories"))
             {
@@ -768,13 +768,13 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
         /// Any exception inside, including a bad cast or an empty variants array, is caught and
         /// returned as null. LoadBikeData turns that null into the quit notice.
         /// </summary>
-        private BikeModelVO SeeModelData(Hashtable aData)
+        private BikeModelVO ParseModelData(Hashtable aData)
         {
             if (aData != null)
             {
                 try
                 {
-                    Debug.Log("See Model Data: " + aData);
+                    Debug.Log("Parse Model Data: " + aData);
 
                     BikeModelVO theModel = new BikeModelVO();
                     theModel.Id = aData.ContainsKey("id") ? (string)aData["id"] : "";
@@ -897,7 +897,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                 }
                 catch (Exception e)
                 {
-                    Debug.LogWarning("Error SeeModelData: " + e.Message);
+                    Debug.LogWarning("Error ParseModelData: " + e.Message);
                     return null;
                 }
             }
@@ -921,13 +921,13 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
         /// Returns null only when parsing throws. With null input it returns the given model
         /// unchanged, and that can be null.
         /// </summary>
-        private BikeModelVO SeeModelAccessoryData(Hashtable aData, BikeModelVO aBikeModel)
+        private BikeModelVO ParseModelAccessoryData(Hashtable aData, BikeModelVO aBikeModel)
         {
             if (aData != null && aBikeModel != null)
             {
                 try
                 {
-                    Debug.Log("See Model Accessory Data: " + aBikeModel.Id + " - " + aData);
+                    Debug.Log("Parse Model Accessory Data: " + aBikeModel.Id + " - " + aData);
 
                     // Parse accessories
                     if (aData.ContainsKey("categories"))
@@ -1060,7 +1060,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                 }
                 catch (Exception e)
                 {
-                    Debug.LogWarning("Error SeeModelAccessoryData: " + e.Message);
+                    Debug.LogWarning("Error ParseModelAccessoryData: " + e.Message);
                     return null;
                 }
             }
@@ -1068,7 +1068,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             return aBikeModel;
         }
 
-        private void SeeModel(string model)
+        private void AddModel(string model)
         {
             Models.Add(model);
         }
@@ -1085,7 +1085,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
 
             VariantVO theVO = new VariantVO();
             string modelId = aModel;
-            SeeModel(modelId);
+            AddModel(modelId);
             theVO.Title = aVariant.Name;
             theVO.Model = modelId;
             theVO.ID = aVariant.Id;
@@ -1321,12 +1321,12 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
 
             // Order matters only in that all three need the finished accessory map. Each one
             // resolves references by id, so forward references in the payload still link.
-            SeeAccessoryDependencies(modelId, _AccessoryMap[modelId]);
-            SeeKit(modelId, _AccessoryMap[modelId]);
-            SeePacks(modelId, _AccessoryMap[modelId]);
+            LinkAccessoryDependencies(modelId, _AccessoryMap[modelId]);
+            LinkKitItems(modelId, _AccessoryMap[modelId]);
+            BuildPacks(modelId, _AccessoryMap[modelId]);
         }
 
-        private void SeeAccessoryDependencies(string modelId, Dictionary<string, AccessoryVO> aMap)
+        private void LinkAccessoryDependencies(string modelId, Dictionary<string, AccessoryVO> aMap)
         {
             foreach (KeyValuePair<string, AccessoryVO> theEntry in aMap)
             {
@@ -1353,7 +1353,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             }
         }
 
-        private void SeeKit(string modelId, Dictionary<string, AccessoryVO> aMap)
+        private void LinkKitItems(string modelId, Dictionary<string, AccessoryVO> aMap)
         {
             foreach (KeyValuePair<string, AccessoryVO> theEntry in aMap)
             {
@@ -1388,7 +1388,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
         /// Runs again on every reload of the same model. Packs already in the map are kept, but a
         /// new pack object still gets its accessory list.
         /// </summary>
-        private void SeePacks(string modelId, Dictionary<string, AccessoryVO> aMap)
+        private void BuildPacks(string modelId, Dictionary<string, AccessoryVO> aMap)
         {
             if (!_PackMap.ContainsKey(modelId))
             {
@@ -1461,7 +1461,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
         }
 
         /// <summary>
-        /// AssetID is the colour id itself, taken from AppColourCode, which SeeModelData sets equal
+        /// AssetID is the colour id itself, taken from AppColourCode, which ParseModelData sets equal
         /// to Id.
         /// </summary>
         private void AddColour(BikeVariantColourVO aColourVO, string aVariantId)

@@ -72,7 +72,7 @@ namespace Lorneren.Core.Model.Proxies.Loading
             jsonProxy.GetJSON(theFilePath, true, "assets").Then<AssetBundle>
 
 			         (data => {
-				        _AssetFileManifest = SeeVersionManifest(data, aFileDictionary);
+				        _AssetFileManifest = ParseVersionManifest(data, aFileDictionary);
                         var dataResults = GetAssetFilesByType("manifest");
                         theManifestBundleData = dataResults[0];
                         return LoadAssetBundle(theManifestBundleData);
@@ -435,7 +435,7 @@ namespace Lorneren.Core.Model.Proxies.Loading
 			aItemVO.Loaded = true;
 		}
 		
-		protected List<AssetFileManifestVO> SeeVersionManifest(Hashtable theManifestData, Dictionary<string,string> aFileDictionary=null)
+		protected List<AssetFileManifestVO> ParseVersionManifest(Hashtable theManifestData, Dictionary<string,string> aFileDictionary=null)
 		{
 			List<AssetFileManifestVO> theManifest = new List<AssetFileManifestVO>();
 			
