@@ -156,7 +156,7 @@ public class ScreenShotScriptReview : MonoBehaviour
         }
     }
 
-    void DoTakeScreenshot(string img)
+    void DoTakeScreenshot(string aName)
     {
         Debug.Log("Capturing image...");
 
@@ -200,7 +200,7 @@ public class ScreenShotScriptReview : MonoBehaviour
         newScreenshot.ReadPixels(new Rect(0, 0, firstWidth, firstHeight), 0, 0);
         newScreenshot.Apply();
 
-        SaveTexture2DToFile(newScreenshot, img);
+        SaveTexture2DToFile(newScreenshot, aName);
         DestroyImmediate(newScreenshot);
 
         // Clean up. Probably doesn't matter in this context, but no harm in doing it anyway.
@@ -212,10 +212,10 @@ public class ScreenShotScriptReview : MonoBehaviour
         RenderTexture.ReleaseTemporary(targetColor);
     }
         
-    public void SaveTexture2DToFile(Texture2D aTexture, string imgn)
+    public void SaveTexture2DToFile(Texture2D aTexture, string aName)
     {
         // Same model and counter overwrite the previous file, so reruns replace earlier images.
-        string fileName = string.Format("../{0}_{1}.png", imgn, Cnt);
+        string fileName = string.Format("../{0}_{1}.png", aName, Cnt);
 
         File.WriteAllBytes(fileName, aTexture.EncodeToPNG());
 

@@ -19,7 +19,7 @@ namespace Alsanex.UnityLib.UI
             var maxBounds = Vector2.zero;
             var minBounds = Vector2.zero;
 
-            var temp = new UIVertex();
+            var tl = new UIVertex();
             var tr = new UIVertex();
             var bl = new UIVertex();
             var br = new UIVertex();
@@ -30,14 +30,14 @@ namespace Alsanex.UnityLib.UI
             // partial quad would read past the vertex count.
             for (var i = 0; i < vertexCount; i += 4)
             {
-                aVertexHelper.PopulateUIVertex(ref temp, i);
+                aVertexHelper.PopulateUIVertex(ref tl, i);
                 aVertexHelper.PopulateUIVertex(ref tr, i + 1);
                 aVertexHelper.PopulateUIVertex(ref bl, i + 2);
                 aVertexHelper.PopulateUIVertex(ref br, i + 3);
             
                 // Quads with no area, such as those emitted for spaces, are skipped so they cannot
                 // stretch the bounds.
-                if (Mathf.Abs(temp.position.x - bl.position.x) * (temp.position.y - bl.position.y) <= Mathf.Epsilon)
+                if (Mathf.Abs(tl.position.x - bl.position.x) * (tl.position.y - bl.position.y) <= Mathf.Epsilon)
                     continue;
 
                 // Seeds min and max from the first visible corner; starting from zero would always
@@ -45,14 +45,14 @@ namespace Alsanex.UnityLib.UI
                 if (first)
                 {
                     first = false;
-                    minBounds = maxBounds = temp.position;
+                    minBounds = maxBounds = tl.position;
                 }
 
-                minBounds = Vector2.Min(minBounds, temp.position);
+                minBounds = Vector2.Min(minBounds, tl.position);
                 minBounds = Vector2.Min(minBounds, tr.position);
                 minBounds = Vector2.Min(minBounds, bl.position);
                 minBounds = Vector2.Min(minBounds, br.position);
-                maxBounds = Vector2.Max(maxBounds, temp.position);
+                maxBounds = Vector2.Max(maxBounds, tl.position);
                 maxBounds = Vector2.Max(maxBounds, tr.position);
                 maxBounds = Vector2.Max(maxBounds, bl.position);
                 maxBounds = Vector2.Max(maxBounds, br.position);

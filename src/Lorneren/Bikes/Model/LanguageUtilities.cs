@@ -24,7 +24,7 @@ namespace Lorneren.Bikes.Model
 							(TheLocalizationProxy.NumberFormat != null ? aPrice.ToString("C", TheLocalizationProxy.NumberFormat) : aPrice.ToString("0.00"))
 				)
 				
-				.Replace(".00 CHF", ".- CHF"); // MCOM-1971 hack
+				.Replace(".00 CHF", ".- CHF"); // whole Swiss franc amounts are written ".- CHF"
 		}
 
 		/// <summary>
@@ -35,9 +35,9 @@ namespace Lorneren.Bikes.Model
 		{
 			if(aLocalizedPrices != null)
 			{
-				float theTemp;
-				if (!aLocalizedPrices.TryGetValue(TheLocalizationProxy.Market, out theTemp)) return "";
-					return GetFormattedPrice(theTemp);
+				float thePrice;
+				if (!aLocalizedPrices.TryGetValue(TheLocalizationProxy.Market, out thePrice)) return "";
+					return GetFormattedPrice(thePrice);
 			}
 			else
 			{
@@ -62,7 +62,7 @@ namespace Lorneren.Bikes.Model
 		/// </summary>
 		public static string GetText(Dictionary<string, string> aLocalizedTexts)
 		{
-			return aLocalizedTexts.TryGetValue(TheLocalizationProxy.Market, out string theTemp) ? theTemp : "";
+			return aLocalizedTexts.TryGetValue(TheLocalizationProxy.Market, out string theText) ? theText : "";
 		}
 
 		/// <summary>

@@ -236,11 +236,11 @@ namespace Alsanex.UnityLib.Utilities.Loading {
                 yield return null;
             }
 
-            AssetBundle text=bundleLoadRequest.assetBundle;
+            AssetBundle theBundle=bundleLoadRequest.assetBundle;
 
             // A null bundle covers both a missing file and a file that is not a valid bundle.
-            if(text!=null) {
-                resolve(text);
+            if(theBundle!=null) {
+                resolve(theBundle);
             } else {
                 reject(new ApplicationException("could load assetbundle :" + url));
             }

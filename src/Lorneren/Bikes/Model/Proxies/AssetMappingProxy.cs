@@ -211,22 +211,22 @@ namespace Lorneren.Bikes.Model.Proxies
 				foreach( Hashtable o in theData) {
                     if (!o.ContainsKey((object)"lineup") || (o.ContainsKey((object)"lineup") && (bool)o[(object)"lineup"]))
                     {
-                        AssetMapVO ass = new AssetMapVO();
-                        ass.AssetBundle = (string)o[(object)"assetbundle"];
-                        ass.Model = (string)o[(object)"model"];
+                        AssetMapVO theAssetMap = new AssetMapVO();
+                        theAssetMap.AssetBundle = (string)o[(object)"assetbundle"];
+                        theAssetMap.Model = (string)o[(object)"model"];
                         if (o.ContainsKey((object)"variants"))
                         {
                             foreach (string str in (ArrayList)o[(object)"variants"])
-                                ass.Variants.Add(str);
+                                theAssetMap.Variants.Add(str);
                         }
 
 
                         if (o.ContainsKey((object)"years"))
                         {
                             foreach (string str in (ArrayList)o[(object)"years"])
-                                ass.Years.Add(str);
+                                theAssetMap.Years.Add(str);
                         }
-                        ass.ConfigParts = new List<AssetPartVO>();
+                        theAssetMap.ConfigParts = new List<AssetPartVO>();
                         if (o.ContainsKey((object)"configurableParts"))
                         {
                             foreach (Hashtable configuarablePart in (ArrayList)o[(object)"configurableParts"])
@@ -278,11 +278,11 @@ namespace Lorneren.Bikes.Model.Proxies
                                     }
 
                                 }
-                                ass.ConfigParts.Add(part);
+                                theAssetMap.ConfigParts.Add(part);
 
                             }
                         }
-                        this._AssetMaps.Add(ass);
+                        this._AssetMaps.Add(theAssetMap);
                     }
                     else
                     {

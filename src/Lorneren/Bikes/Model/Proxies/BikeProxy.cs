@@ -187,7 +187,7 @@ namespace Lorneren.Bikes.Model.Proxies
 
         public void ClearAllMyBikes()
         {
-            bool call = IsMyBike;
+            bool wasMyBike = IsMyBike;
 
             List<string> allModelKeys = Models.ConvertAll(m => m.Name);
             allModelKeys.ForEach((model) => {
@@ -196,7 +196,7 @@ namespace Lorneren.Bikes.Model.Proxies
 
             _IsMyBike = false;
 
-            if (call)
+            if (wasMyBike)
             {
                 SendNotification("IsMyBikeChanged");
             }

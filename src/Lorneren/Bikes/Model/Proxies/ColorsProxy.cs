@@ -34,9 +34,9 @@ namespace Lorneren.Bikes.Model.Proxies
                 {
 						// No break, so if several entries share the ID the last one's swatch URL
 						// wins.
-						foreach(ColorMapVO temp in coloursData){
-							if(temp.ID == ID){
-								url = temp.SwatchUrl;
+						foreach(ColorMapVO theColour in coloursData){
+							if(theColour.ID == ID){
+								url = theColour.SwatchUrl;
 							}
 						}
 				}

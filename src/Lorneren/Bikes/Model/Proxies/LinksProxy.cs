@@ -56,20 +56,20 @@ namespace Lorneren.Bikes.Model.Proxies
         {
             // The campaign value names the screen the link was opened from: the item list, the
             // configurator or the menu.
-            string analHash = "utm_source=Bike_Configurator&utm_medium=MC_App&utm_campaign=";
+            string theTrackingQuery = "utm_source=Bike_Configurator&utm_medium=MC_App&utm_campaign=";
             
             ApplicationState appState = TheApplicationProxy.State;
             if ( appState == ApplicationState.ShopList )
             {
-                analHash += "ItemList";
+                theTrackingQuery += "ItemList";
             }
             else if ( ApplicationProxy.IsConfigState( appState ) )
             {
-                analHash += "Configurator";
+                theTrackingQuery += "Configurator";
             }
             else
             {
-                analHash += "Menu";
+                theTrackingQuery += "Menu";
             }
             
             string key = null;
@@ -103,7 +103,7 @@ namespace Lorneren.Bikes.Model.Proxies
                 
                 // E.g. args "?model=X" becomes "?model=X&utm_source=..."; empty args become
                 // "?utm_source=...". Any other args without "?" are dropped.
-                args = args.IndexOf("?") != -1 ? args + "&" + analHash : "?" + analHash;
+                args = args.IndexOf("?") != -1 ? args + "&" + theTrackingQuery : "?" + theTrackingQuery;
 
                 args = theLink + args;
                 

@@ -23,11 +23,11 @@ namespace Lorneren.Bikes.View.Components
 		{
 			// Read before replacing the items so the previous choice can be restored; "en" also
 			// stands for no current item, so it is never reapplied.
-			string load = this.GetCurrentCountry();
+			string theCurrentCountry = this.GetCurrentCountry();
 			this.CountryList.SetItems(from item in aItems select item);
-			if (load != "en" )
+			if (theCurrentCountry != "en" )
 			{
-				this.SetCurrentCountry(load);
+				this.SetCurrentCountry(theCurrentCountry);
 			}
 		}    
 		

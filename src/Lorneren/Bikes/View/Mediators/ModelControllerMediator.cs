@@ -70,8 +70,8 @@ namespace Lorneren.Bikes.View.Mediators
             base.OnRegister();
 
             // The controller lives on its own new GameObject created once per registration.
-            GameObject aSuitcase = new GameObject("ModelController");
-            _ModelController = aSuitcase.AddComponent<ModelController>();
+            GameObject objModelController = new GameObject("ModelController");
+            _ModelController = objModelController.AddComponent<ModelController>();
         }
 
         public override void HandleNotification(INotification notification)
@@ -223,7 +223,7 @@ namespace Lorneren.Bikes.View.Mediators
                 BikeConfiguration.Model aBikeModel = TheBikeProxy.BikeConfiguration.Models.Find((BikeConfiguration.Model m) => m.Name == TheBikeProxy.Bike.Model);
               
                 TheAssetBundlesProxy.GetAssetBundle(aBikeModel.AssetBundleName)
-                    .Then((AssetBundle)  => { _ModelController.AddModel(AssetBundle); })
+                    .Then((aBundle)  => { _ModelController.AddModel(aBundle); })
                     .Catch((e) => { _ModelController.AddModel(aBikeModel.AssetBundleName); });
             });
         }

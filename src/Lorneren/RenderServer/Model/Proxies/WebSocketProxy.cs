@@ -155,9 +155,9 @@ namespace Lorneren.RenderServer.Model.Proxies
 
                     if (partIds != null)
                     {
-                        foreach (System.Object me in partIds)
+                        foreach (System.Object thePartId in partIds)
                         {
-                            theRequestVO.PartIds.Add(me.ToString());
+                            theRequestVO.PartIds.Add(thePartId.ToString());
                         }
                     }
                 }
@@ -168,9 +168,9 @@ namespace Lorneren.RenderServer.Model.Proxies
 
                     if (options != null)
                     {
-                        foreach (System.Object me in options)
+                        foreach (System.Object theOption in options)
                         {
-                            theRequestVO.Options.Add(me.ToString());
+                            theRequestVO.Options.Add(theOption.ToString());
                         }
                     }
                 }

@@ -31,7 +31,7 @@ namespace Lorneren.RenderServer.View.Components
         #region Public delegates + events
 
         public delegate void ModelReadyHandler(Boolean isReady);
-        public ModelReadyHandler OnModeReady;
+        public ModelReadyHandler OnModelReady;
 
         #endregion
 
@@ -68,7 +68,7 @@ namespace Lorneren.RenderServer.View.Components
                 Debug.LogWarning("model not cached: " + aBundleName);
                 // Readiness false tells listeners the bike could not be shown; nothing is changed
                 // in the scene.
-                OnModeReady?.Invoke(false);
+                OnModelReady?.Invoke(false);
                 return;
             }
 
@@ -87,7 +87,7 @@ namespace Lorneren.RenderServer.View.Components
                 item.Value.ModelObject.SetActive(item.Key == aBundleName);
             }
 
-            OnModeReady?.Invoke(true);
+            OnModelReady?.Invoke(true);
         }
 
         #endregion

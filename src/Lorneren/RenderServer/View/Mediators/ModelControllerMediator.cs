@@ -62,7 +62,7 @@ namespace Lorneren.RenderServer.View.Mediators
             _ModelController = objModelController.AddComponent<ModelRenderController>();
             // Readiness is forwarded as "RenderServer.UpdatedBikeConfig", true when the requested
             // bundle was cached and its parts shown, false otherwise.
-            _ModelController.OnModeReady += HandleModelReady;
+            _ModelController.OnModelReady += HandleModelReady;
         }
 
         public override void HandleNotification(INotification notification)
@@ -122,8 +122,8 @@ namespace Lorneren.RenderServer.View.Mediators
             ApplicationBehaviour.Instance.WaitOneFrame(delegate {
 
                 TheAssetBundlesProxy.GetAssetBundle(aBundleName)
-                    .Then(AssetBundle => {
-                        _ModelController.AddModel(AssetBundle);
+                    .Then(aBundle => {
+                        _ModelController.AddModel(aBundle);
 
                     }).Catch(e => {
                         // When the proxy rejects the bundle, loading is retried by bundle name

@@ -418,18 +418,17 @@ namespace Lorneren.ReviewTool.View.Mediators
 
         #region Feedback
         /// <summary>
-        /// Despite the parameter name, the id is a session item id; it is used both to look up the
-        /// item and to filter its annotations.
+        /// The session item id is used both to look up the item and to filter its annotations.
         /// </summary>
-        private void PopulateFeedbackItems(string aSessionId)
+        private void PopulateFeedbackItems(string aSessionItemId)
         {
             View.ClearFeedbackItems();
 
-            SessionItem sessionItem = TheReviewManagementProxy.GetSessionItemById(aSessionId);
+            SessionItem sessionItem = TheReviewManagementProxy.GetSessionItemById(aSessionItemId);
             View.SetFeedbackViewItemTitle(sessionItem.title);
             View.SetFeedbackViewStatusIcon(sessionItem.GetSessionItemStatus());
             
-            List<AnnotationVO> annotations = TheAnnotationsProxy.GetAnnotationsBySessionItemID(aSessionId);
+            List<AnnotationVO> annotations = TheAnnotationsProxy.GetAnnotationsBySessionItemID(aSessionItemId);
             int totalItems = annotations.Count;
             // Numbers the entries from 1, so three annotations are shown as 1/3, 2/3, 3/3.
             int index = 1;

@@ -84,7 +84,7 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
 		/// </summary>
 		private string GetNotificationBody(Core.Model.Enums.NotificationType aType, object aTarget, object aConflict)
 		{
-			string l_targetType = "";
+			string l_description = "";
 			switch (aType)
 			{
 				case Core.Model.Enums.NotificationType.LowDiskSpace: return LanguageUtilities.GetText("APP_NOTIFICATIONS_CATEGORY_LOW_DISK_SPACE", "You are running low on disk space. You may need to free up some space on your device for this app to work.");
@@ -100,8 +100,8 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
 				case Core.Model.Enums.NotificationType.AddDependency:
 					string TheAddDependencyCopy = LanguageUtilities.GetText ("APP_NOTIFICATIONS_CATEGORY_CONFLICT_DETAILS_3", "N/A");
 					AccessoryVO TheTargetAccessoryVO = (AccessoryVO)aTarget;
-					l_targetType = ((AccessoryVO)aConflict).Description;
-					return TheAddDependencyCopy.Replace ("<item>", l_targetType);
+					l_description = ((AccessoryVO)aConflict).Description;
+					return TheAddDependencyCopy.Replace ("<item>", l_description);
 				// For a linkage, "<item1>" is the conflict accessory and "<item2>" the target, so
 				// the target and the conflict must both be AccessoryVO.
 				case Core.Model.Enums.NotificationType.AddLinkage:
@@ -111,8 +111,8 @@ namespace Lorneren.Bikes.Controller.Commands.Configuration
 					return TheAddLinkageCopy.Replace ("<item1>", TheTargetItem1).Replace ("<item2>", TheTargetAccessoryVO.Description);
 				// The target must be a PackVO; its description fills "<pack name>".
 				case Core.Model.Enums.NotificationType.RemoveAccessoryPackConflict:
-					 l_targetType = ((PackVO)aTarget).Description;
-					return LanguageUtilities.GetText ("APP_NOTIFICATIONS_CATEGORY_CONFLICT_DETAILS_1", "N/A").Replace ("<pack name>", l_targetType);
+					 l_description = ((PackVO)aTarget).Description;
+					return LanguageUtilities.GetText ("APP_NOTIFICATIONS_CATEGORY_CONFLICT_DETAILS_1", "N/A").Replace ("<pack name>", l_description);
 				// Shares its copy key with AddLinkage, but no placeholders are replaced here.
 				case Core.Model.Enums.NotificationType.Conflict: return LanguageUtilities.GetText("APP_NOTIFICATIONS_CATEGORY_CONFLICT_DETAILS_2", "N/A");
 				case Core.Model.Enums.NotificationType.RemovePackConflict: return LanguageUtilities.GetText ("APP_NOTIFICATIONS_CATEGORY_CONFLICT_DETAILS_5", "N/A");

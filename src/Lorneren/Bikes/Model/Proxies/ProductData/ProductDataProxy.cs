@@ -1260,9 +1260,9 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                                 if(theAccessoryData.CompatibleColours != null)
                                 {
                                     theAccessory.ColorIDs = new List<string>();
-                                    foreach(string theVariant in theAccessoryData.CompatibleColours)
+                                    foreach(string theColour in theAccessoryData.CompatibleColours)
                                     {
-                                        theAccessory.ColorIDs.Add(theVariant);
+                                        theAccessory.ColorIDs.Add(theColour);
                                     }
                                 }
                                 

@@ -52,10 +52,10 @@ namespace Lorneren.Bikes.View.Components.Animation
 		public void FadeOut(System.Action cB = null, bool aImmediate = false)
 		{
 			// Create a callback here
-			int comp = 0;
+			int theDoneCount = 0;
 			// Counts completions and calls cB once, when the last of _List.Count items finishes.
 			// With an empty list no coroutine runs, so cB is called directly after the loop.
-			System.Action emptyCb = () => { if (comp++ == _List.Count - 1) { if (cB != null) cB(); } };
+			System.Action theItemDoneCb = () => { if (theDoneCount++ == _List.Count - 1) { if (cB != null) cB(); } };
 
 			// Only stops coroutines that were started by this string name, which is how both fades
 			// start them.
@@ -81,7 +81,7 @@ namespace Lorneren.Bikes.View.Components.Animation
 					EndAlpha = 0f,
 					EndX = AnimX,
 					StartX = 0f,
-					OnComplete = emptyCb,
+					OnComplete = theItemDoneCb,
 					Ease = Alsanex.UnityLib.Animation.EaseUtils.GetEaseByString(EaseOut)
 				});
 

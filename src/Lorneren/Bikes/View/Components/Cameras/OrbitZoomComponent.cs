@@ -72,11 +72,11 @@ namespace Lorneren.Bikes.View.Components.Cameras
                 {
                     // The tangent of half the vertical FOV; on portrait screens it is scaled by
                     // the aspect ratio so the narrower horizontal extent decides.
-                    var vec = Mathf.Tan(Mathf.Deg2Rad * 0.5f * _CameraTransform.FieldOfView);
+                    var theHalfFovTan = Mathf.Tan(Mathf.Deg2Rad * 0.5f * _CameraTransform.FieldOfView);
 
                     if(Screen.width < Screen.height)
                     {
-                        vec *= (float)Screen.width / (float)Screen.height;
+                        theHalfFovTan *= (float)Screen.width / (float)Screen.height;
                     }
 
                     // A radius 25% larger than the largest extent, so the fitted model keeps a
@@ -84,7 +84,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
                     var theBoundsRadius = 1.25f * Mathf.Max(Bounds.extents.x, Bounds.extents.y, Bounds.extents.z);
 
                     // The distance at which that radius fills the narrow view, never below 2.
-                    return Mathf.Max(2f, theBoundsRadius / vec);
+                    return Mathf.Max(2f, theBoundsRadius / theHalfFovTan);
                 }
                 catch (NullReferenceException)
                 {

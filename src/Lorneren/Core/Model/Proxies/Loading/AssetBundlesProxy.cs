@@ -122,8 +122,8 @@ namespace Lorneren.Core.Model.Proxies.Loading
 
         public void GetAssetBundle(string modelName, System.Action<AssetBundle> completeHandler, System.Action<System.Exception> errorHandler, System.Action<float> progressHandler = null)
         {
-            GetAssetBundle(modelName, progressHandler).Then((AssetBundle assertBundle) => { 
-				completeHandler(assertBundle);
+            GetAssetBundle(modelName, progressHandler).Then((AssetBundle assetBundle) => { 
+				completeHandler(assetBundle);
 			}, errorHandler);
         }
 		

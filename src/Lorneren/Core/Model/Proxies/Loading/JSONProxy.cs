@@ -205,21 +205,21 @@ namespace Lorneren.Core.Model.Proxies.Loading
 
             // Cutting before "/index.JSON" makes the folder path the key, as in the summary
             // example.
-            int a = url.LastIndexOf("/" + Config.DATA_FILE_EXTENTION);
+            int theCutIndex = url.LastIndexOf("/" + Config.DATA_FILE_EXTENTION);
 
-            if (a == -1)
+            if (theCutIndex == -1)
             {
-                a = url.LastIndexOf("?");
+                theCutIndex = url.LastIndexOf("?");
             }
 
-            if (a == -1)
+            if (theCutIndex == -1)
             {
-                a = url.LastIndexOf("\\");
+                theCutIndex = url.LastIndexOf("\\");
             }
 
-            if (a != -1)
+            if (theCutIndex != -1)
             {
-                url = url.Substring(0, a);
+                url = url.Substring(0, theCutIndex);
             }
             // The result is discarded, so backslashes stay in the name.
             url.Replace('\\', '/');
