@@ -835,7 +835,7 @@ namespace Lorneren.ReviewTool.Model.Proxies {
 
 				// The response code is stored as the enum name, for example "OK", not "200".
 				using (HttpWebResponse response = (HttpWebResponse)theRequest.GetResponse()) {
-					if (response != null && (int)response.StatusCode == 200) {
+					if (response != null && response.StatusCode == HttpStatusCode.OK) {
 						// grab the response and output to a string
 						using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8)) {
 							theResponse.Add("ResponseCode", response.StatusCode.ToString());
@@ -885,7 +885,7 @@ namespace Lorneren.ReviewTool.Model.Proxies {
 
 				// Get response 
 				using (HttpWebResponse response = (HttpWebResponse)theRequest.GetResponse()) {
-					if (response != null && (int)response.StatusCode == 200) {
+					if (response != null && response.StatusCode == HttpStatusCode.OK) {
 						// grab the response and output to a string
 						using (StreamReader sr = new StreamReader(response.GetResponseStream())) {
 							theResponse.Add("ResponseCode", response.StatusCode.ToString());

@@ -194,7 +194,7 @@ namespace Lorneren.Bikes.View.Components.Cameras
 
 			_ContinueMovementDirection = touchPositionAverage.normalized;
 			// Faster flicks and wider views decelerate harder, so long glides stay short.
-			float constantAcceleration = -2 * averageSpeed  - 0.5f * widthOfPlaneAcrossDistance;
+			float constantAcceleration = -_ContinueMovementAccellerationVar * averageSpeed  - _ContinueMovementAccellerationConst * widthOfPlaneAcrossDistance;
 			_ContinueMovementFunction = CubicFunction.AnimateToStandStill(0f, averageSpeed, constantAcceleration, out _ContinueMovementDuration);
 			_ContinueMovementLastMoveDistance = Vector3.zero;
 			// Starts one frame back so the first glide update already moves.

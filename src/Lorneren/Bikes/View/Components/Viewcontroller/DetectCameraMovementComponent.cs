@@ -66,7 +66,7 @@ namespace Lorneren.Bikes.View.Components.ViewController
 
         private void Awake()
         {
-            this.CameraSteadyDelay = 0.25f;
+            this.CameraSteadyDelay = CAMERA_STEADY_DELAY;
             this._Camera = base.gameObject.GetComponent<Camera>();
         }
 
@@ -96,7 +96,7 @@ namespace Lorneren.Bikes.View.Components.ViewController
                 // Lerping by four times the frame time makes the rate follow the measured speed
                 // within about a quarter second.
                 this._SmoothRotationRate = Mathf.Lerp(this._SmoothRotationRate, theRotationRate, Mathf.Clamp01(4f * Time.deltaTime));
-                if (this._SmoothRotationRate < 10f)
+                if (this._SmoothRotationRate < CAMERA_STEADY_MAX_ROTATE_RATE)
                 {
                     // Turning steady requires the delay to have passed since the last fast
                     // movement; the OR never turns it false.
