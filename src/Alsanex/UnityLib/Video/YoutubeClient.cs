@@ -40,7 +40,7 @@ namespace Alsanex.UnityLib.Video
 							// every call.
 							File.WriteAllText(Application.persistentDataPath + Path.DirectorySeparatorChar + "youtube-data.json", str);
 
-							Hashtable theData = (Hashtable)MiniJSON.jsonDecode(str) as Hashtable;
+							Hashtable theData = (Hashtable)MiniJSON.jsonDecode(str);
 
 							if (theData != null)
 							{

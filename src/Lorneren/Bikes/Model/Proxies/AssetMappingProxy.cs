@@ -209,64 +209,60 @@ namespace Lorneren.Bikes.Model.Proxies
         {
             if(theData != null) {
 				foreach( Hashtable o in theData) {
-                    if (!o.ContainsKey((object)"lineup") || (o.ContainsKey((object)"lineup") && (bool)o[(object)"lineup"]))
+                    if (!o.ContainsKey("lineup") || (o.ContainsKey("lineup") && (bool)o["lineup"]))
                     {
                         AssetMapVO theAssetMap = new AssetMapVO();
-                        theAssetMap.AssetBundle = (string)o[(object)"assetbundle"];
-                        theAssetMap.Model = (string)o[(object)"model"];
-                        if (o.ContainsKey((object)"variants"))
+                        theAssetMap.AssetBundle = (string)o["assetbundle"];
+                        theAssetMap.Model = (string)o["model"];
+                        if (o.ContainsKey("variants"))
                         {
-                            foreach (string str in (ArrayList)o[(object)"variants"])
+                            foreach (string str in (ArrayList)o["variants"])
                                 theAssetMap.Variants.Add(str);
                         }
 
 
-                        if (o.ContainsKey((object)"years"))
+                        if (o.ContainsKey("years"))
                         {
-                            foreach (string str in (ArrayList)o[(object)"years"])
+                            foreach (string str in (ArrayList)o["years"])
                                 theAssetMap.Years.Add(str);
                         }
                         theAssetMap.ConfigParts = new List<AssetPartVO>();
-                        if (o.ContainsKey((object)"configurableParts"))
+                        if (o.ContainsKey("configurableParts"))
                         {
-                            foreach (Hashtable configuarablePart in (ArrayList)o[(object)"configurableParts"])
+                            foreach (Hashtable configuarablePart in (ArrayList)o["configurableParts"])
                             {
                                 AssetPartVO part = new AssetPartVO();
                                 part.Replaces = new List<string>();
                                 part.Musts = new List<string>();
-                                if (configuarablePart.ContainsKey((object)"partid"))
+                                if (configuarablePart.ContainsKey("partid"))
                                 {
-                                    string str = (string)configuarablePart[(object)"partid"];
-                                    part.ID = str;
+                                    part.ID = (string)configuarablePart["partid"];
                                 }
-                                if (configuarablePart.ContainsKey((object)"replaceids"))
+                                if (configuarablePart.ContainsKey("replaceids"))
                                 {
                                     // Unlike "mustids", an empty "replaceids" still adds one empty
                                     // entry, which matches nothing on removal.
-                                    string[] strArray = ((string)configuarablePart[(object)"replaceids"]).Split(new char[1] { ';' });
+                                    string[] strArray = ((string)configuarablePart["replaceids"]).Split(new char[1] { ';' });
                                     foreach (string str in strArray)
                                     {
                                         part.Replaces.Add(str);
                                     }
                                 }
-                                if (configuarablePart.ContainsKey((object)"colourid"))
+                                if (configuarablePart.ContainsKey("colourid"))
                                 {
-                                    string str = (string)configuarablePart[(object)"colourid"];
-                                    part.ModelColor = str;
+                                    part.ModelColor = (string)configuarablePart["colourid"];
                                 }
-                                if (configuarablePart.ContainsKey((object)"prefab"))
+                                if (configuarablePart.ContainsKey("prefab"))
                                 {
-                                    string str = (string)configuarablePart[(object)"prefab"];
-                                    part.PrefabName = str;
+                                    part.PrefabName = (string)configuarablePart["prefab"];
                                 }
-                                if (configuarablePart.ContainsKey((object)"default"))
+                                if (configuarablePart.ContainsKey("default"))
                                 {
-                                    bool flag = (bool)configuarablePart[(object)"default"];
-                                    part.IsDefault = flag;
+                                    part.IsDefault = (bool)configuarablePart["default"];
                                 }
-                                if (configuarablePart.ContainsKey((object)"mustids"))
+                                if (configuarablePart.ContainsKey("mustids"))
                                 {
-                                    string str = (string)configuarablePart[(object)"mustids"];
+                                    string str = (string)configuarablePart["mustids"];
                                     if (str != "")
                                     {
                                         string[] strArray = str.Split(new char[1] { ';' });
@@ -286,7 +282,7 @@ namespace Lorneren.Bikes.Model.Proxies
                     }
                     else
                     {
-                        Debug.LogWarning("Model not in Lineup: " + (string)o[(object)"model"]);
+                        Debug.LogWarning("Model not in Lineup: " + (string)o["model"]);
                     }
                 }
             }

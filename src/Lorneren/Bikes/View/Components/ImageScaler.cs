@@ -93,15 +93,12 @@ namespace Lorneren.Bikes.View.Components
 				return;
 			}
 
-			float theScreenWidth = (float)aScreenWidth;
-			float theScreenHeight = (float)aScreenHeight;
-			
 			// Zero target sizes were rejected above, so this never divides by zero.
-			float theRatio = (float)targetWidth/targetHeight;
-			float theScreenRatio = theScreenWidth/theScreenHeight;
+			float theRatio = targetWidth/targetHeight;
+			float theScreenRatio = aScreenWidth/aScreenHeight;
 			
 			float theTextureSizeRatioTarget = textureSize > 0 ? textureSize/targetWidth : 1f;
-			float theTextureSizeRatioTargetHeight = textureSize > 0 ? textureSize/ (float)(targetHeight) : 1f;
+			float theTextureSizeRatioTargetHeight = textureSize > 0 ? textureSize/targetHeight : 1f;
 			
 			uiScale = Alsanex.UnityLib.UI.UICanvasScaler.GetUIScale();
 			if (allowScaleAllRatios || theScreenRatio > theRatio)

@@ -156,7 +156,7 @@ namespace Lorneren.Bikes.View.Mediators
 				// One extra item for the resting slot, e.g. 4 features give 5 slider items.
 				FeatureSlider.NumItems = _Features.Count + 1;
 				FeatureSlider.SetSliderPosition(0, 0.5f);
-				SendNotification("SelectBikeFeature", (object) null);
+				SendNotification("SelectBikeFeature", null);
 			}
 			else
 			{
