@@ -177,7 +177,6 @@ namespace Lorneren.Bikes.Model.Proxies
 							foreach ( DictionaryEntry entry in hash )
 							{
 								string key = ( string ) entry.Key;
-								string value = ( string ) entry.Value;
 
 								// Keys are upper-cased so lookups do not depend on the server's
 								// key case.

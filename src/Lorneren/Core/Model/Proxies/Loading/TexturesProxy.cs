@@ -118,8 +118,7 @@ namespace Lorneren.Core.Model.Proxies.Loading
 
             if (File.Exists(filename))
             {
-                Byte[] bufferData = new Byte[0];
-                bufferData = File.ReadAllBytes(filename);
+                Byte[] bufferData = File.ReadAllBytes(filename);
                 // LoadImage resizes the texture to the decoded image, so 1024x1024 is only the
                 // starting size.
                 texture = new Texture2D(1024, 1024, TextureFormat.ARGB32, false);
