@@ -27,7 +27,7 @@ namespace Lorneren.Tests
     /// download / remove / open a bike, variants, features, colours, camera modes and gestures, back.
     /// The program starts once on a copy of the feeds (a test takes a bundle off the server).
     /// </summary>
-    public class BikesDTests : IClassFixture<BikesDTests.App>
+    public class BikesBrowseTests : IClassFixture<BikesBrowseTests.App>
     {
         public class App : BikesApp
         {
@@ -44,7 +44,7 @@ namespace Lorneren.Tests
         }
 
         readonly App _App;
-        public BikesDTests(App aApp) { _App = aApp; _App.Home(); }
+        public BikesBrowseTests(App aApp) { _App = aApp; _App.Home(); }
 
         [Fact]
         public void TheRangePickerListsTheBikesOfEachRangeAndGoesBack()

@@ -31,13 +31,13 @@ namespace Lorneren.Tests
     /// Bikes configuration jobs through the started program, from an open Africa Twin: accessories and packs, prices and the
     /// shop list, outbound links, share, AR and the analytics they log.
     /// </summary>
-    public class BikesETests : IClassFixture<BikesETests.App>
+    public class BikesConfigureTests : IClassFixture<BikesConfigureTests.App>
     {
         public class App : BikesApp { }
 
         readonly App _App;
 
-        public BikesETests(App aApp) { _App = aApp; }
+        public BikesConfigureTests(App aApp) { _App = aApp; }
 
         // ---- Configure accessories and packs
 

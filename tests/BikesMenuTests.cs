@@ -23,7 +23,7 @@ namespace Lorneren.Tests
     /// onboarding, dialog / busy indicator / blocker / rotate hint. Each test launches Bikes afresh on a data
     /// folder of its own, against a copy of the feeds whose image and video URLs name this fixture's server.
     /// </summary>
-    public class BikesFTests : IClassFixture<BikesFTests.App>
+    public class BikesMenuTests : IClassFixture<BikesMenuTests.App>
     {
         public class App : BikesApp
         {
@@ -63,7 +63,7 @@ namespace Lorneren.Tests
         }
 
         readonly App _App;
-        public BikesFTests(App aApp) { _App = aApp; }
+        public BikesMenuTests(App aApp) { _App = aApp; }
 
         // ---- settings and market
 
