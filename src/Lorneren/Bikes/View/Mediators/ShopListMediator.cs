@@ -125,8 +125,8 @@ namespace Lorneren.Bikes.View.Mediators
 
 		private void Update()
 		{
-			// Accessories added on the live bike are appended to the snapshot; duplicates are not
-			// checked here, so each Update may add an accessory again.
+			// Accessories added on the live bike are appended to the snapshot; Accessories is a set,
+			// so an accessory already in it is not added again.
 			foreach(BikeItemVO item in TheBikeProxy.Bike.Accessories)
 			{
 				_ShopListBike.Accessories.Add(item);

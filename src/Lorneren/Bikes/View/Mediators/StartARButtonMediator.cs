@@ -9,8 +9,8 @@ using UnityEngine.UI;
 namespace Lorneren.Bikes.View.Mediators
 {
 	/// <summary>
-	/// Mediates the button that starts AR; hidden in kiosk mode and outside the desktop
-	/// configurator and model selection.
+	/// Mediates the button that starts AR; hidden in kiosk mode, in the desktop configurator and
+	/// in model selection.
 	/// </summary>
 	public class StartARButtonMediator : BaseMediator
 	{

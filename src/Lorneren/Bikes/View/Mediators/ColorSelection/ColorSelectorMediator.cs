@@ -95,8 +95,8 @@ namespace Lorneren.Bikes.View.Mediators.ColorSelection
 				promises.Add(new Promise(delegate(System.Action resolve, System.Action<System.Exception> reject) 
 					{
 						
-						// The icon promise has no rejection path, so one failed icon leaves
-						// Promise.All unresolved and the view keeps its old colours.
+						// The icon promise has no rejection path: a failed icon resolves with no
+						// sprite, so Promise.All still completes.
 						theColors.GetSpriteByID(colour.ID, colour.VariantID).Then((Sprite icon) => 
 							{
 								ColorItemVO vo = new ColorItemVO ()
