@@ -107,10 +107,7 @@ namespace Lorneren.Bikes.View.Components
             }
             else
             {
-                StopCoroutine("DoSlide");
-                _isAnimating = false;
-                RectTransform rt = transform as RectTransform;
-                rt.anchoredPosition = new Vector2(0f, rt.anchoredPosition.y);
+                StartSlide(true, false);
             }
 
         }
