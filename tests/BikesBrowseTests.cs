@@ -5,6 +5,7 @@ using System.Linq;
 using Lorneren.Bikes.Configuration;
 using Lorneren.Bikes.Model.Enums;
 using Lorneren.Bikes.Model.Proxies;
+using Lorneren.Bikes.Model.Proxies.ProductData;
 using Lorneren.Bikes.Model.VO;
 using Lorneren.Bikes.View.Components;
 using Lorneren.Bikes.View.Components.Viewcontroller;
@@ -141,6 +142,34 @@ namespace Lorneren.Tests
             var theInstance = (GameObject)theNotes.Last().Value;
             Assert.Equal("XAdventure-2019", theInstance.name);
             Assert.Equal("XA_Frame XA_Body_NH-436", string.Join(" ", ActiveParts(theInstance)));
+        }
+
+        [Fact]
+        public void ABikeTappedTwiceLoadsItsDataOnceAndPartsThatCannotBeReadReportANetworkError()
+        {
+            // Afresh on a data folder of its own, so no bike's data is loaded or stored yet.
+            _App.Start(Path.Combine(_App.Data, Guid.NewGuid().ToString("N")));
+            OpenBike("RACING", "FireBlade-2019", 2);
+            var theData = Proxy<ProductDataProxy>(ProductDataProxy.NAME);
+            Assert.Equal(new[] { "R-380", "NH-A66" }, theData.GetValidColorsByVariant().Select(c => c.ID));
+            Assert.Equal(new[] { "engine", "brakes" }, Proxy<BikeProxy>(BikeProxy.NAME).GetFeatures().Select(f => f.Id));
+            Assert.Equal(new[] { "Packs", "Luggage", "Protection" }, theData.GetAccessoryCategoryIDs().Select(c => c.CategoryName));
+
+            var theServerFile = Path.Combine(_App.FeedFolder, "api/products/v1/en-GB/bikes/AfricaTwin-2019/accessories");
+            var theContent = File.ReadAllText(theServerFile);
+            var theNotes = Listen("RequestNotificationPanel");
+            File.WriteAllText(theServerFile, "{\"categories\":[{\"iconType\":\"LUGGAGE\",\"accessories\":[{\"assetId\":\"at_topbox\",\"price\":\"on request\"}]}]}");
+            try {
+                OpenRange("ADVENTURE");
+                Download("AfricaTwin-2019");
+                Click("SELECT-AfricaTwin-2019");
+                Engine.RunUntil(() => theNotes.Count > 0);
+            } finally {
+                File.WriteAllText(theServerFile, theContent);
+            }
+            Assert.Equal(NotificationType.NetworkError, ((NotificationRequestVO)Assert.Single(theNotes).Value).NotificationType);
+            // The dialog's answer quits, so the tests after this one get a fresh start.
+            _App.Start();
         }
 
         [Fact]
@@ -344,10 +373,19 @@ namespace Lorneren.Tests
             return theList;
         }
 
-        static void OpenBike(string aRange, string aBike)
+        static void OpenBike(string aRange, string aBike, int aTaps = 1)
+        {
+            OpenRange(aRange);
+            Download(aBike);
+            // Taps in one frame, as a quick double tap lands before the bike's data.
+            for (int i = 0; i < aTaps; i++) ButtonNamed("SELECT-" + aBike).onClick.Invoke();
+            UntilExplored(aBike);
+        }
+
+        // From the open range list, unless the bike is downloaded already.
+        static void Download(string aBike)
         {
             var theModel = Model(aBike);
-            OpenRange(aRange);
             if (!theModel.AssetBundleLoaded) {
                 Click("SELECT-" + aBike);
                 Engine.RunUntil(() => Shown("DownloadButton"));
@@ -355,8 +393,6 @@ namespace Lorneren.Tests
                 Engine.RunUntil(() => theModel.AssetBundleLoaded);
                 Frames(10);
             }
-            Click("SELECT-" + aBike);
-            UntilExplored(aBike);
         }
 
         // As the list's remove does it.

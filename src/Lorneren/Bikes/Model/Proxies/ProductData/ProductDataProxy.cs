@@ -137,9 +137,8 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                             .Then(accdata =>
                             {
                                 theBikeModel = ParseModelAccessoryData(accdata, theBikeModel);
-                                // If the accessory parse fails and returns null, nothing is sent
-                                // and no error notice appears. The caller then never receives
-                                // BikeModelDataLoaded.
+                                // A failed accessory parse returns null, and is reported like a
+                                // failed model parse.
                                 if (theBikeModel != null)
                                 {
                                     Debug.LogWarning("Model data parsed!");
@@ -147,6 +146,10 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                                     
                                     TimeSpan theSpan = DateTime.Now - theStartTime;
                                     AnalyticsProxy.TrackEvent("AppStats", "ContentLoadTime", theSpan.TotalSeconds);
+                                }
+                                else
+                                {
+                                    SendCatchError(new Exception("Error in data"));
                                 }
                                 
                             })
@@ -825,7 +828,7 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                                         }
                                         // Colours are added for every variant, including those
                                         // later dropped as invalid or unmapped. They are never
-                                        // removed, so reloading the same bike appends duplicates.
+                                        // removed; reloading the same bike keeps the first ones.
                                         AddColour(theVariantColour, theVariant.Id);
                                     }
                                 }
@@ -1150,7 +1153,8 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                 foreach (string theVariant in theUsp.Variants)
                 {
                     VariantVO theVariantVO = GetVariant(theVariant, aModel.Id);
-                    if (theVariantVO != null)
+                    // A reload of the same model keeps the features it already has.
+                    if (theVariantVO != null && (theVariantVO.Features == null || !theVariantVO.Features.Exists(feature => feature.Id == theUsp.Id)))
                     {
                         // A camera of its own for each variant, so each keeps its own pose.
                         theTransitionCamera = UnityEngine.Object.Instantiate(theTransitionCamera);
@@ -1202,6 +1206,8 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
             {
                 _AccessoryCategoryMap.Add(modelId, new List<AccessoryCategoryItemVO>());
             }
+            // A reload of the same model lists its categories afresh.
+            _AccessoryCategoryMap[modelId].Clear();
 
             foreach (AccessoryCategoryVO theCategory in aModel.AccessoryCategories)
             {
@@ -1480,7 +1486,10 @@ namespace Lorneren.Bikes.Model.Proxies.ProductData
                 _ColorList.Add(variantId, new List<ColorMapVO>());
             }
 
-            _ColorList[variantId].Add(colorVO);
+            if (!_ColorList[variantId].Exists(color => color.ID == colorVO.ID))
+            {
+                _ColorList[variantId].Add(colorVO);
+            }
         }
     }
 }
