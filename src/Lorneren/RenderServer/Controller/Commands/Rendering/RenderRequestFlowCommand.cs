@@ -228,8 +228,8 @@ namespace Lorneren.RenderServer.Controller.Commands.Rendering
                     // On failure the ack receives the exception message in place of a path.
                     currentRequest.Socket.EmitAck(currentRequest.Packet, e.Message);
 
-                    SendRenderError(RenderError.SCREENSHOT_WRITE_ERROR);
-                    return;
+                    // The error alone, as the ack is answered; the request completes below.
+                    SendNotification("RenderServer.RenderError", RenderError.SCREENSHOT_WRITE_ERROR);
                 }
             }
 
